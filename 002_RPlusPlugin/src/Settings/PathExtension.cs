@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Markup;
+using RPlusPluginCommon;
+using System.Xaml;
+
+namespace RPlusPlugin.Settings
+{
+    public enum FilePathBase
+    {
+        Invalid,
+        ConfigrationFolder,
+        ApplicationFolder,
+        AssemblyFolder,
+        Absolution
+    }
+
+    [ContentProperty("Relative")]
+    public class PathExtension : MarkupExtension
+    {
+        public FilePathBase Base
+        {
+            get;
+            set;
+        }
+
+        public String Assembly
+        {
+            get;
+            set;
+        }
+
+        public String Relative
+        {
+            get;
+            set;
+        }
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            string basePath = string.Empty;
+            switch (Base)
+            {
+                case FilePathBase.ConfigrationFolder:
+                    basePath = Path.GetDirectoryName(ConfigHelper.GetConfigFilePath());
+                    break;
+                case FilePathBase.ApplicationFolder:
+                    basePath = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+                    break;
+                case FilePathBase.AssemblyFolder:
+                    basePath = Path.GetDirectoryName(System.Reflection.Assembly.Load(Assembly).Location);
+                    break;
+                case FilePathBase.Absolution:
+                    return Relative;
+                default:
+                    break;
+            }
+
+            return Path.Combine(basePath, Relative);
+        }
+    }
+}

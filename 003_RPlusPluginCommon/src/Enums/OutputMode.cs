@@ -1,0 +1,25 @@
+namespace RPlusPluginCommon.Enums
+{
+    /// <summary>
+    /// 输出模式
+    /// </summary>
+    public enum OutputMode
+    {
+        /// <summary>
+        /// 仅电脑屏幕
+        /// </summary>
+        PCScreenOnly,
+        /// <summary>
+        /// 复制
+        /// </summary>
+        Duplicate,
+        /// <summary>
+        /// 扩展
+        /// </summary>
+        Extend,
+        /// <summary>
+        /// 第二个屏幕
+        /// </summary>
+        SecondScreenOnly
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace RPlusPluginCommon.Enums
+{
+    /// <summary>
+    /// 分辨率状态，二进制置位的掩码，1为分辨率+，2为演示模式
+    /// </summary>
+    [Flags]
+    public enum ResolutionStatus
+    {
+        /// <summary>
+        /// 没有任何功能启用
+        /// </summary>
+        NothingEnabled = 0,
+        /// <summary>
+        /// 仅启用分辨率+功能
+        /// </summary>
+        ResolutionPlusEnabled = 1,
+        /// <summary>
+        /// 仅启用演示模式
+        /// </summary>
+        DemoModeEnabled = 2,
+        /// <summary>
+        /// 同时启用分辨率+与演示模式
+        /// </summary>
+        BothEnabled = DemoModeEnabled | ResolutionPlusEnabled
+    }
+}

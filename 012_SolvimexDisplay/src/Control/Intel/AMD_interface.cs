@@ -1,0 +1,6 @@
+using System.Security;
+using Solvimex.Display.Control;
+
+namespace Solvimex.Display.Control.Intel
+{
+}

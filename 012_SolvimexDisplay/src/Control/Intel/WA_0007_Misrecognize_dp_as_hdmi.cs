@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using Solvimex.Display.WorkAround;
+
+namespace Solvimex.Display.Control.Intel {
+	class WA_0007_Misrecognize_dp_as_hdmi : WorkAroundFramework {
+		private static GPUType targetGPU = GPUType.Intel;
+		private static OSType targetOS = OSType.Win7 | OSType.Vista | OSType.XP;
+		private static uint indexwa = 7;
+
+        /// <summary>
+        /// 一部のモデルのDP付きICHモデルではdpのIdentifyが起動(一部は終了時)によってしか起きないため。
+        /// 起動時~終了時の間は、DPにはHDMIと認識されてしまう。
+        /// そのため、切換先がDPの場合は、HDMIと認識されているdpコネクタを再認識させる。
+        /// </summary>
+        /// <param name="gputype"></param>
+        /// <param name="item"></param>
+        /// <param name="capableflag"></param>
+        /// <param name="hotkeyflag"></param>
+		public static void Converter(GPUType gputype, ref DataType.DisplayItem item, uint capableflag, uint hotkeyflag)
+        {
+            if( IsTarget( targetOS, targetGPU, indexwa, gputype ) ) {
+                int i;
+                int maxcount = 0;
+                int hdmimaxcount = 0;
+
+                if ((hotkeyflag & (uint)HotkeyType.DP) == (uint)HotkeyType.DP)
+                {
+                    maxcount = 1;
+                }
+                if ((hotkeyflag & (uint)HotkeyType.HDMIDP) == (uint)HotkeyType.HDMIDP)
+                {
+                    maxcount++;
+                }
+                if ((hotkeyflag & (uint)HotkeyType.HDMI) == (uint)HotkeyType.HDMI)
+                {
+                    hdmimaxcount = 1;
+                }
+
+                if (maxcount > 0) {
+                    int dpcount = 0;
+                    SortedList<uint, int> hdmitbl = new SortedList<uint, int>();
+                    for (i = 0; i < item.Count; i++) {
+                        DataType.DisplayPathInfo ytm_item = item[i];
+                        if (ytm_item.IsTargetAvailable) {
+                            switch (ytm_item.OutputConnector) {
+                                case OutputTechnology.HDMI: {
+                                        hdmitbl.Add(ytm_item.TargetID, i);
+                                        break;
+                                    }
+                                case OutputTechnology.DISPLAYPORT_EXTERNAL: {
+                                        dpcount++;
+                                        break;
+                                    }
+                                default: {
+                                        break;
+                                    }
+                            }
+                        }
+                    }
+
+                    if (hdmitbl.Count != hdmimaxcount || dpcount != maxcount) {
+                        if( hdmitbl.Count > 0 ) {
+                            i = hdmitbl.Values[0];
+                            item[i].OutputConnectorAlias = OutputTechnology.DISPLAYPORT_EXTERNAL;
+                            item[i].IsUseOutputConnectorAlias = true;
+                        }
+                    }
+                }
+            }
+        }
+	}
+}

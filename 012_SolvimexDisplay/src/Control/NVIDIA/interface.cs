@@ -1,0 +1,3 @@
+namespace Solvimex.Display.Control.NVIDIA
+{
+}
