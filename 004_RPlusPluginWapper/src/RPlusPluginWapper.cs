@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.IO;
+using Solvimex.Utility.Configuration;
 namespace RPlusPluginWapper
 {
     public class RPlusPluginWapper : IItemViewModelInstance

@@ -7,6 +7,7 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
+using Solvimex.Utility.Misc;
 
 namespace Solvimex.Display.Configuration
 {

@@ -1,8 +1,9 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
+using System.Linq;
 using Solvimex.Display.Control;
-using Solvimex.Display.Type;
+using Solvimex.Display.DataType;
 
 using System.Text.RegularExpressions;
 using System.IO;
@@ -16,7 +17,7 @@ namespace Solvimex.Display
     /// </summary>
     class DisplayScripter : IDisposable
     {
-        private DisplayDevice displayDevice;
+        private IDisplayDevice displayDevice;
 
         private string[] scriptString;
 
@@ -113,9 +114,8 @@ namespace Solvimex.Display
                 return;
             }
 
-            // The entry is changed in place and then added to paths. Whether this also changes
-            // allpaths depends on whether DisplayPathInfo is a class or a struct.
-            DisplayPathInfo dp = allpaths[devid];
+            // The entry is a copy of the target, changed and then added to paths; allpaths stays as it was.
+            DisplayPathInfo dp = allpaths[devid].Clone();
 
             /* マスターの最大モードを取得 */
             TargetModeInfo mode = displayDevice.GetPreferredMode(allpaths[devid]);
@@ -295,7 +295,7 @@ namespace Solvimex.Display
             {
                 /* ソースIDが同じなら同じソースで描画されていることになる */
                 DisplayPathInfo dpp = paths[paths.Count - 1];
-                dp.SourceMode = dpp.SourceMode;
+                dp.SourceMode = dpp.SourceMode.Clone();
                 dp.SourceMode.Grid = new PointL((int)gridx, (int)gridy);
                 dp.SourceID = (uint)sourceID;
                 paths.Add(dp);
@@ -355,7 +355,7 @@ namespace Solvimex.Display
                 {
                     return true;
                 }
-                if ((device == "RGB") && (outputtech != OutputTechnology.VGA))
+                if ((device == "RGB") && (outputtech != OutputTechnology.HD15))
                 {
                     return true;
                 }
@@ -388,7 +388,7 @@ namespace Solvimex.Display
                 switch (outputtech)
                 {
                     /* RGB */
-                    case OutputTechnology.VGA:
+                    case OutputTechnology.HD15:
                         if (device == "RGB")
                         {
                             return true;
@@ -609,7 +609,7 @@ namespace Solvimex.Display
         /// max_mon_count is read once at construction and limits how many Display entries are
         /// allowed.
         /// </summary>
-        public DisplayScripter(DisplayDevice dd, DisplayItem all, DisplayItem current, string[] script)
+        public DisplayScripter(IDisplayDevice dd, DisplayItem all, DisplayItem current, string[] script)
         {
             displayDevice = dd;
             scriptString = script;
@@ -753,6 +753,75 @@ namespace Solvimex.Display
                 DisplayItem.CalculateTopologyId(ref items);
             }
         }
+
+        /// <summary>
+        /// Writes items as a script that the two parsers read back: one Display entry per active
+        /// path in source order, then the Setter flags. The mode and position go in only with
+        /// IsSourceResolution, the monitor IDs only with IsTargetMonitor; without them
+        /// DynamicParser takes the preferred mode and places the entries side by side.
+        /// </summary>
+        public static string[] GenerateXML(DisplayItem items)
+        {
+            StringWriter sw = new StringWriter(CultureInfo.InvariantCulture);
+            sw.NewLine = "\n";
+            XmlTextWriter writer = new XmlTextWriter(sw);
+            writer.Formatting = Formatting.Indented;
+            writer.Indentation = 0;
+            writer.WriteProcessingInstruction("xml", "version=\"1.0\"");
+            writer.WriteStartElement("Generator");
+            writer.WriteStartElement("Displays");
+            /* 同じソースのパスは続けて書く（パーサは直前のエントリとだけ比べる） */
+            foreach (DisplayPathInfo path in items.OrderBy(p => p.SourceID))
+            {
+                if (path.SourceID == DisplayPathInfo.InvalidSourceID)
+                {
+                    continue;
+                }
+                writer.WriteStartElement("Display");
+                Module1.WriteAttribute(writer, "source", path.SourceID.ToString());
+                Module1.WriteAttribute(writer, "device", path.OutputConnectorName.ToUpper());
+                int rot = (path.Rotation == Rotation.Rotate90) ? 90 : (path.Rotation == Rotation.Rotate180) ? 180 : (path.Rotation == Rotation.Rotate270) ? 270 : 0;
+                Module1.WriteAttribute(writer, "rot", rot.ToString());
+                if (items.IsSourceResolution)
+                {
+                    SourceModeInfo smode = path.SourceMode;
+                    Module1.WriteAttribute(writer, "width", smode.Width.ToString());
+                    Module1.WriteAttribute(writer, "height", smode.Height.ToString());
+                    Module1.WriteAttribute(writer, "left", smode.Position.X.ToString());
+                    Module1.WriteAttribute(writer, "top", smode.Position.Y.ToString());
+                    Module1.WriteAttribute(writer, "gridx", smode.Grid.X.ToString());
+                    Module1.WriteAttribute(writer, "gridy", smode.Grid.Y.ToString());
+                    Module1.WriteAttribute(writer, "color", ((int)smode.PixelFormat * 8).ToString());
+                    Rational vsync = path.TargetMode.vSyncFreq;
+                    if (vsync.Denominator != 0)
+                    {
+                        Module1.WriteAttribute(writer, "freqn", vsync.Numerator.ToString("X"));
+                        Module1.WriteAttribute(writer, "freqd", vsync.Denominator.ToString("X"));
+                    }
+                    if (path.Scaling != ScalingType.Unknown)
+                    {
+                        Module1.WriteAttribute(writer, "scale", (path.Scaling == ScalingType.AspectRatioCenterdMax) ? "AspectRatioCenterd" : path.Scaling.ToString());
+                    }
+                }
+                if (items.IsTargetMonitor)
+                {
+                    Module1.WriteAttribute(writer, "edidm", path.TargetDevice.EdidManufactureId.ToString("X"));
+                    Module1.WriteAttribute(writer, "edidp", path.TargetDevice.EdidProductCodeId.ToString("X"));
+                    Module1.WriteAttribute(writer, "monitor", path.TargetDevice.MonitorFriendlyDeviceName);
+                }
+                writer.WriteEndElement();
+            }
+            writer.WriteEndElement();
+            writer.WriteStartElement("Setter");
+            Module1.WriteAttribute(writer, "sourceresolution", items.IsSourceResolution ? "1" : "0");
+            Module1.WriteAttribute(writer, "targetmonitor", items.IsTargetMonitor ? "1" : "0");
+            Module1.WriteAttribute(writer, "largedesktop", items.IsLargeDesktop ? "1" : "0");
+            writer.WriteEndElement();
+            writer.WriteEndElement();
+            writer.Close();
+            return Array.ConvertAll(sw.ToString().Split('\n'), line => line + "\n");
+        }
+
         /* 静的パーサ */
         static void staticGenMonitor(XmlReader reader, ref int nowsourceid, ref DisplayItem items)
         {
@@ -935,7 +1004,7 @@ namespace Solvimex.Display
             {
                 /* ソースIDが同じなら同じソースで描画されていることになる */
                 DisplayPathInfo dpp = items[items.Count - 1];
-                dpathinfo.SourceMode = dpp.SourceMode;
+                dpathinfo.SourceMode = dpp.SourceMode.Clone();
                 dpathinfo.SourceID = (uint)sourceID;
                 items.Add(dpathinfo);
             }

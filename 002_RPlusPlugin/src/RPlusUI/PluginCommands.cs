@@ -1,5 +1,6 @@
 using System.Windows;
 using RPlusPluginCommon.Interfaces;
+using Solvimex.Utility.Misc;
 namespace RPlusPlugin.RPlusUI
 {
     public static class PluginCommands

@@ -18,7 +18,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Solvimex.Utility.Common;
 using Solvimex.Utility.Misc;
 
 namespace RPlusPlugin.RPlusUI

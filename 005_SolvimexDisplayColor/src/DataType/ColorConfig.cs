@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Solvimex.Utility.BaseType;
-using Solvimex.Utility.Extension;
 using Solvimex.Utility.Misc;
 
 namespace Solvimex.Display.Color.DataType

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Windows;
 using Solvimex.Display.Control;
 using Solvimex.Display.DataType;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Color.Model
 {
     /// <summary>
     /// ディスプレイ管理
     /// </summary>
-    public class DisplayManagerModel : System.ComponentModel.ModelBase
+    public class DisplayManagerModel : ModelBase
     {
         //--------------------------------------------------
         // フィールド定義

@@ -10,6 +10,7 @@ using Solvimex.Display.Color.DataType;
 using Solvimex.Display.Color.Tools;
 using System.Collections.Generic;
 using Solvimex.Utility.Configuration;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Color.Model
 {

@@ -11,6 +11,7 @@ using System.ComponentModel;
 using Solvimex.Display.Color.DataType;
 using Solvimex.Display.Control;
 using Solvimex.Display.DataType;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Color.Model
 {

@@ -6,6 +6,7 @@
  */
 using System;
 using Solvimex.Display.Color.DataType;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Color.Model
 {

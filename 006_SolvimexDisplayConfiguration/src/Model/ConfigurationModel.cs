@@ -18,6 +18,7 @@ using Solvimex.Display.Configuration;
 using System.Threading;
 using Solvimex.Utility.Misc;
 using Solvimex.BIOS;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Configuration.Model
 {

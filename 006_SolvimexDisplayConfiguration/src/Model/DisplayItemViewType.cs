@@ -6,6 +6,7 @@ using System.Windows;
 using Solvimex.Display.DataType;
 using System.ComponentModel;
 using Solvimex.Display.Configuration.Properties;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Configuration.Model
 {

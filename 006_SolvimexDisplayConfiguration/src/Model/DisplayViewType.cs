@@ -4,6 +4,7 @@
  */
 using System.ComponentModel;
 using Solvimex.Display.DataType;
+using Solvimex.Display.MessageWindow.Base;
 
 namespace Solvimex.Display.Configuration.Model
 {

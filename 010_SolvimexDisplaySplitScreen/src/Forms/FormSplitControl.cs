@@ -8,7 +8,6 @@ using Solvimex.Display.DataType;
 using Solvimex.Display.SplitScreen.DataType;
 using Solvimex.Display.Tools;
 using Solvimex.Utility.Misc;
-using Solvimex.Utility.Common;
 using Microsoft.Win32;
 
 namespace Solvimex.Display.SplitScreen.Forms

@@ -19,6 +19,7 @@ using System.Windows;
 using Solvimex.Utility.BaseType;
 using Solvimex.Utility.Configuration;
 using Solvimex.Utility.Misc;
+using Solvimex.Display.MessageWindow.Base;
 
 using Solvimex.Display.TextScale.Modules;
 

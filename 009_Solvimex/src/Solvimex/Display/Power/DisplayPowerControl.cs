@@ -60,7 +60,7 @@ namespace Solvimex.Display.Power
                 {
                     if (path.SourceID == isourceid)
                     {
-                        if (displayDevice.SetMonitorPowerState(path, ison ? PowerState.ON : PowerState.Suspend) != DisplayErrorCode.Success)
+                        if (displayDevice.SetMonitorPowerState(path, ison ? PowerState.ON : PowerState.D2) != DisplayErrorCode.Success)
                             break;
                     }
                 }
@@ -74,7 +74,7 @@ namespace Solvimex.Display.Power
             bool f = false;
             if (issupproted_MonitorPowerControl)
             {
-                PowerState state = ison ? PowerState.ON : PowerState.Suspend;
+                PowerState state = ison ? PowerState.ON : PowerState.D2;
                 if (displayDevice.SetMonitorPowerState(path, state) == DisplayErrorCode.Success)
                     f = true;
             }
