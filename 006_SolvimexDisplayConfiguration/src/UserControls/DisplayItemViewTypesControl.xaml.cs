@@ -13,7 +13,6 @@ namespace Solvimex.Display.Configuration.UserControls
     using System.Windows.Controls;
     using System;
     using System.Windows.Interop;
-    using Solvimex.Display.Configuration.Infrastructure;
     public partial class DisplayItemViewTypesControl : UserControl
     {
         public static readonly DependencyProperty BoundTopologyProperty =

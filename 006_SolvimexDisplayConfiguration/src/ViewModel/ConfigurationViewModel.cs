@@ -3,8 +3,6 @@ using Solvimex.Utility.Configuration;
 using System.Globalization;
 using Solvimex.Display.Configuration.Cultures;
 using System.Windows.Threading;
-using Solvimex.Display.Configuration.Views;
-using Solvimex.Display.Configuration.Infrastructure;
 namespace Solvimex.Display.Configuration.ViewModel
 {
     public class ConfigurationViewModelInstance : IItemViewModelInstance

@@ -7,10 +7,8 @@
 using Solvimex.Display.SplitScreen.Properties;
 using System;
 using System.Windows;
-using Solvimex.Display.SplitScreen.Utility;
 using System.Windows.Shell;
 using System.Windows.Controls;
-using Solvimex.Display.DisplayAPI;
 
 namespace Solvimex.Display.SplitScreen.View
 {

@@ -73,16 +73,6 @@ namespace Solvimex.Utility.Misc
             _canExecute = canExecute;
         }
 
-        public bool CanExecute(T parameter)
-        {
-            return _canExecute(parameter);
-        }
-
-        public void Execute(T parameter)
-        {
-            _execute(parameter);
-        }
-
         public event EventHandler CanExecuteChanged
         {
             add { CommandManager.RequerySuggested += value; }
@@ -91,12 +81,12 @@ namespace Solvimex.Utility.Misc
 
         bool ICommand.CanExecute(object parameter)
         {
-            return CanExecute(parameter is T ? (T)parameter : default(T));
+            return _canExecute(parameter is T ? (T)parameter : default(T));
         }
 
         void ICommand.Execute(object parameter)
         {
-            Execute(parameter is T ? (T)parameter : default(T));
+            _execute(parameter is T ? (T)parameter : default(T));
         }
     }
 }
