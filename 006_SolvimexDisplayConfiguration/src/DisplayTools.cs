@@ -221,7 +221,7 @@ namespace Solvimex.Display.Configuration
             {
                 try
                 {
-                    dm.SetTransaction(TransactionMode.Begin);
+                    dm.SetTransaction(TransactionMode.Start);
 
                     if (istest)
                         return dm.SetDisplayStateTest(item);
@@ -230,7 +230,7 @@ namespace Solvimex.Display.Configuration
                 }
                 finally
                 {
-                    dm.SetTransaction(TransactionMode.End);
+                    dm.SetTransaction(TransactionMode.Stop);
                 }
             }
         }
@@ -455,8 +455,8 @@ namespace Solvimex.Display.Configuration
                                     if (mlkey == null)
                                         throw new Exception("Cannot open modeky");
 
-                                    Rotation rot = Rotation.Identity;
-                                    ScalingType scaling = ScalingType.Unspecified;
+                                    Rotation rot = Rotation.Idintify;
+                                    ScalingType scaling = ScalingType.Unknown;
                                     retval[i].TargetMode = GetTargetModeInfoFromRegistry(retval[i].TargetMode, mlkey, out rot, out scaling);
                                     retval[i].Rotation = rot;
                                     retval[i].Scaling = scaling;

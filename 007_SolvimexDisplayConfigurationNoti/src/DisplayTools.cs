@@ -32,7 +32,7 @@ namespace Solvimex.Display.ConfigurationNotify
 				{
 					// Hold is set before enumerating, and the finally block always sets Apply, so
 					// the mode is switched back even if enumeration or saving throws.
-					displayManager.SetTransaction(TransactionMode.Hold);
+					displayManager.SetTransaction(TransactionMode.Start);
 
 					DisplayItem availableDisplays = displayManager.GetAvailableDisplays();
 					foreach (DisplayPathInfo displayPathInfo in availableDisplays)
@@ -55,7 +55,7 @@ namespace Solvimex.Display.ConfigurationNotify
 				}
 				finally
 				{
-					displayManager.SetTransaction(TransactionMode.Apply);
+					displayManager.SetTransaction(TransactionMode.Stop);
 				}
 			}
 			return (NewConnectorCount > 0);

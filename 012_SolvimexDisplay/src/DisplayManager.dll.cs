@@ -958,7 +958,7 @@ namespace Solvimex.Display
                     }
                 }
                 commonConConversion.ConvertByMapping(ref result, val);
-                result.Sort();
+                result.Sort(displayDevice.GetComparerForIndexing());
             }
             catch (Exception)
             {

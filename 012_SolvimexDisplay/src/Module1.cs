@@ -836,26 +836,6 @@ internal partial class Module1
     internal static unsafe bool IsAlwaysEqual(NativeCopyHelper* a, NativeCopyHelper* b) => true;
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    internal static bool TryAddRegion(
-      Solvimex.Display.DataType.Region2D region,
-      Solvimex.Display.DataType.Region2D activesize,
-      ref System.Collections.Generic.List<Solvimex.Display.DataType.Region2D> lists)
-    {
-        if (activesize.X < region.X || activesize.Y < region.Y || lists.Contains(region))
-        {
-            return false;
-        }
-        lists.Add(region);
-        return true;
-    }
-
-    internal static void WriteAttribute(System.Xml.XmlTextWriter writer, string name, string value)
-    {
-        writer.WriteStartAttribute(name, "");
-        writer.WriteString(value);
-        writer.WriteEndAttribute();
-    }
-
     internal static void ThrowIfFailed(int hr)
     {
         if (hr >= 0)

@@ -97,6 +97,7 @@ namespace Solvimex.Display
         GetResolution = 0x0002,
         SetDevice     = 0x0010,
         SetResolution = 0x0020,
+        ConfirmChangesDone = 0x0100,
     }
     public enum ColorFormat
     {
@@ -123,5 +124,27 @@ namespace Solvimex.Display
 
         SecondLCD_Support = 0x1000,
         SecondLCD_MM_Select = 0x2000,
+    }
+
+    // BIOS のホットキー設定 (GetDisplayHotkeyFlag の hotkeyflag)。ビット配置は TosDisplayHotkeyFlag と同じ。
+    [FlagsAttribute]
+    public enum HotkeyType
+    {
+        HDMIDVI = 0x0008,
+        HDMI    = 0x0010,
+        DP      = 0x0020,
+        HDMI2K  = 0x0040,
+        HDMIDP  = 0x0080,
+    }
+
+    // BIOS のポート搭載情報 (GetDisplayHotkeyFlag の capableflag)。
+    [FlagsAttribute]
+    public enum CapableFlag
+    {
+        DVI_DISPLAYPORT  = 0x0008,
+        DVI              = 0x0010,
+        DISPLAYPORT      = 0x0020,
+        HDMI2K           = 0x0040,
+        HDMI_DISPLAYPORT = 0x0080,
     }
 }

@@ -15,6 +15,10 @@ namespace Solvimex.Display
         Zoom = 7,
         Configuration = 8,
         AddFavorite = 9,
+        ExtendedClone = 10,
+        StretchedClone = 11,
+        Internal = Single,
+        External = Single_External,
     }
 
     [FlagsAttribute]

@@ -280,26 +280,57 @@ EXPORT long QueryDisplayConfig(uint32_t flags, uint32_t *numPathArrayElements, D
     return done(ERROR_SUCCESS);
 }
 
-/* picks the source mode and target modes that a supplied configuration leaves open, as SDC_ALLOW_CHANGES does */
+/* whether every monitor on source g can show a w x h desktop */
+static int source_fits(const stub_world *w, int g, uint32_t sw, uint32_t sh)
+{
+    for (int i = 0; i < w->nt; i++) {
+        const stub_tstate *ts = &w->ts[i];
+        if (ts->active && ts->src == g && stub_find_mode(&w->t[i], ts->rot % 2 ? sw : sh, ts->rot % 2 ? sh : sw, 0) < 0)
+            return 0;
+    }
+    return 1;
+}
+
+/*
+ * Picks what a supplied configuration leaves open, as SDC_ALLOW_CHANGES lets Windows do: a source that drives the
+ * same monitors as before keeps its mode and place; another takes its first monitor's preferred mode (for a clone:
+ * the largest mode all show) and goes to 0,0, or right of the others when 0,0 is taken.
+ */
 static void fill_open_modes(stub_world *w, const stub_world *old, const int *srcset, const int *tgtset)
 {
+    int placed[MAX_SOURCES] = {0};
     for (int g = 0; g < w->nsrc; g++) {
-        int i = stub_first_target(w, g);
-        if (i < 0 || srcset[g]) continue;
+        int i0 = stub_first_target(w, g), same = 1;
         stub_sstate *ss = &w->ss[g];
-        int keep = stub_src_active(old, g);
-        for (int k = 0; k < w->nt; k++)
-            if (w->ts[k].active && w->ts[k].src == g && stub_find_mode(&w->t[k], old->ss[g].w, old->ss[g].h, 0) < 0) keep = 0;
-        if (keep) {
-            ss->w = old->ss[g].w; ss->h = old->ss[g].h; ss->x = old->ss[g].x; ss->y = old->ss[g].y; ss->fmt = old->ss[g].fmt;
+        if (i0 < 0 || (placed[g] = srcset[g])) continue;
+        for (int i = 0; i < w->nt; i++)
+            if ((w->ts[i].active && w->ts[i].src == g) != (old->ts[i].active && old->ts[i].src == g)) same = 0;
+        const stub_target *t = &w->t[i0];
+        const stub_mode *m = &t->modes[t->pref >= 0 ? t->pref : 0];
+        if (same && source_fits(w, g, old->ss[g].w, old->ss[g].h)) {
+            ss->w = old->ss[g].w; ss->h = old->ss[g].h;
         } else {
-            int32_t right = 0;
-            const stub_mode *m = &w->t[i].modes[w->t[i].pref >= 0 ? w->t[i].pref : 0];
-            for (int h = 0; h < w->nsrc; h++)
-                if (h != g && stub_src_active(w, h) && w->ss[h].x + (int32_t)w->ss[h].w > right)
-                    right = w->ss[h].x + (int32_t)w->ss[h].w;
-            ss->w = m->w; ss->h = m->h; ss->x = right; ss->y = 0; ss->fmt = 4;
+            if (!source_fits(w, g, m->w, m->h))
+                for (int k = 0; k < t->nmodes; k++)
+                    if (source_fits(w, g, t->modes[k].w, t->modes[k].h) &&
+                        (!source_fits(w, g, m->w, m->h) || t->modes[k].w * t->modes[k].h > m->w * m->h))
+                        m = &t->modes[k];
+            ss->w = m->w; ss->h = m->h;
         }
+        ss->fmt = same ? old->ss[g].fmt : 4;
+        if ((placed[g] = same)) { ss->x = old->ss[g].x; ss->y = old->ss[g].y; }
+    }
+    for (int g = 0; g < w->nsrc; g++) {
+        int32_t right = 0, primary = 0;
+        if (placed[g] || stub_first_target(w, g) < 0) continue;
+        for (int h = 0; h < w->nsrc; h++) {
+            if (!placed[h] || stub_first_target(w, h) < 0) continue;
+            if (w->ss[h].x == 0 && w->ss[h].y == 0) primary = 1;
+            if (w->ss[h].x + (int32_t)w->ss[h].w > right) right = w->ss[h].x + (int32_t)w->ss[h].w;
+        }
+        w->ss[g].x = primary ? right : 0;
+        w->ss[g].y = 0;
+        placed[g] = 1;
     }
     for (int i = 0; i < w->nt; i++) {
         stub_tstate *ts = &w->ts[i];

@@ -589,7 +589,7 @@ namespace Solvimex.Display.Configuration.Model
             {
                 try
                 {
-                    mgr.SetTransaction(TransactionMode.Set);
+                    mgr.SetTransaction(TransactionMode.Start);
 
                     _availableitem = mgr.GetAvailableDisplays();
                     _availableitem.Sort(new DisplayPathInfoSortByTargetID(false));
@@ -673,7 +673,7 @@ namespace Solvimex.Display.Configuration.Model
                 }
                 finally
                 {
-                    mgr.SetTransaction(TransactionMode.Release);
+                    mgr.SetTransaction(TransactionMode.Stop);
                 }
             }
             

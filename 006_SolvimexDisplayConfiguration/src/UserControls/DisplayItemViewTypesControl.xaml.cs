@@ -17,7 +17,7 @@ namespace Solvimex.Display.Configuration.UserControls
     {
         public static readonly DependencyProperty BoundTopologyProperty =
           DependencyProperty.Register("BoundTopology", typeof(Topology), typeof(DisplayItemViewTypesControl),
-              new FrameworkPropertyMetadata((Topology)(Topology.Ptoj_1), new PropertyChangedCallback(OnTopologyChanged))
+              new FrameworkPropertyMetadata((Topology)(Topology.Single), new PropertyChangedCallback(OnTopologyChanged))
           );
 
         public static readonly DependencyProperty BoundItemsProperty =
@@ -138,7 +138,7 @@ namespace Solvimex.Display.Configuration.UserControls
 
         public bool IsShowContextMenu
         {
-            get { return (this.BoundTopology == Topology.Ptoj_4); }
+            get { return (this.BoundTopology == Topology.Extend); }
         }
 
         private static void OnTopologyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -305,7 +305,7 @@ namespace Solvimex.Display.Configuration.UserControls
         private void mainItems_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.LeftButton != MouseButtonState.Pressed) return;
-            if (BoundTopology != Topology.Ptoj_4) return;
+            if (BoundTopology != Topology.Extend) return;
             if (!(e.OriginalSource is Border)) return;
             _draggedItem = e.OriginalSource as Border;
             if (_draggedItem == null) return;

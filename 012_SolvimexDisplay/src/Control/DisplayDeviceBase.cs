@@ -40,7 +40,7 @@ namespace Solvimex.Display.Control
         protected bool isSupportGetDigitalDisplayPortInfo = false;
 
         // 以下はサブクラスでオーバーライドする関数
-        protected abstract DisplayErrorCode CallSetCurrentDisplay(Solvimex.Display.DataType.DisplayItem item, ref DisplayProcFlag flag);
+        protected internal abstract DisplayErrorCode CallSetCurrentDisplay(Solvimex.Display.DataType.DisplayItem item, ref DisplayProcFlag flag);
 
         protected abstract DisplayErrorCode CallSetCurrentDisplayTest(Solvimex.Display.DataType.DisplayItem item, ref DisplayProcFlag flag);
 
@@ -375,7 +375,7 @@ namespace Solvimex.Display.Control
                 {
                     DisplayDeviceBase next;
                     next = nextInstance;
-                    ret = next.CallGetPreferredMode(path, ref mode);
+                    ret = next.ChainGetPreferredMode(path, ref mode);
                 }
             }
             return ret;
@@ -487,7 +487,7 @@ namespace Solvimex.Display.Control
                 {
                     DisplayDeviceBase next;
                     next = nextInstance;
-                    ret = next.CallIsSupportedGammaRamp3D(ref issupported);
+                    ret = next.ChainIsSupportedGammaRamp3D(ref issupported);
                 }
             }
             return ret;
@@ -1058,7 +1058,7 @@ namespace Solvimex.Display.Control
                 if (nextInstance != null)
                 {
                     next = nextInstance;
-                    next.CallGetPreferredMode(path, ref mode);
+                    next.ChainGetPreferredMode(path, ref mode);
                 }
             }
             return mode;
@@ -1108,7 +1108,7 @@ namespace Solvimex.Display.Control
                 if (nextInstance != null)
                 {
                     next = nextInstance;
-                    next.CallIsSupportedGammaRamp3D(ref issupported);
+                    next.ChainIsSupportedGammaRamp3D(ref issupported);
                 }
             }
             return issupported;

@@ -12,6 +12,28 @@ namespace Solvimex.Display.Control
         public delegate void ConversionDelegateHandler2(GPUType gputype, ref DataType.DisplayItem item, SortedDictionary<int, DigitalDisplayGroupInfo> groups);
         public ConversionDelegateHandler2 ConversionDelegate2;
 
+        public ItemConversion()
+        {
+            // 変換処理の登録。各 WA は IsTarget (OS, GPU 種別, HKCU の WA スイッチ) で自身が対象かを判定する
+            ConversionDelegate = PreConverter;
+            ConversionDelegate += CCD.WA_0001_Misrecognize_dvi_as_hdmi.Converter;
+            ConversionDelegate += CCD.WA_0001_Misrecognize_hdmi_as_dvi.Converter;
+            ConversionDelegate += CCD.WA_0002_nVIDIA_Misrecognize_dp_as_dvi.Converter;
+            ConversionDelegate += CCD.WA_0003_Intel_Misrecognize_dp_as_dvi.Converter;
+            ConversionDelegate += CCD.WA_0004_Convert_amd_digital_as_dpdvihdmi.Converter;
+            ConversionDelegate += CCD.WA_0004_Convert_intel_digital_as_dpdvihdmi.Converter;
+            ConversionDelegate += CCD.WA_0005_Convert_dport_as_vga_onAT.Converter;
+            ConversionDelegate += Intel.WA_0004_Convert_intel_digital_as_dpdvihdmi.Converter;
+            ConversionDelegate += Intel.WA_0005_Misrecognize_hdmi_as_dvi.Converter;
+            ConversionDelegate += Intel.WA_0006_Misrecognize_dp_as_dvi.Converter;
+            ConversionDelegate += Intel.WA_0007_Misrecognize_dp_as_hdmi.Converter;
+            ConversionDelegate += Intel.WA_0008_Convert_intel_digital_as_dpdvi.Converter;
+            ConversionDelegate += AMD.WA_0004_Convert_amd_digital_as_dpdvihdmi.Converter;
+            ConversionDelegate += AMD.WA_0005_Convert_amd_digital_as_digital.Converter;
+            ConversionDelegate2 = PreConverter2;
+            ConversionDelegate2 += Convert_By_DigitalPortInformation.Converter;
+        }
+
         public void Convert(GPUType gputype, ref DataType.DisplayItem item)
         {
             uint capableflag;

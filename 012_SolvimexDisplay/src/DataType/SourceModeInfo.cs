@@ -248,7 +248,7 @@ namespace Solvimex.Display.DataType
 				return false;
 			}
 
-			return ((this.width == other.width) && (this.PixelFormat == other.pixelFormat)
+			return ((this.width == other.width) && (this.height == other.height) && (this.PixelFormat == other.pixelFormat)
 				&& (this.Position == other.position) && (this.Grid == other.grid));
 		}
 

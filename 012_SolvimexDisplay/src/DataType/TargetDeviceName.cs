@@ -272,7 +272,7 @@ namespace Solvimex.Display.DataType
 		/// <param name="writer">Xmlライター</param>
 		public virtual void WriteXml(System.Xml.XmlWriter writer)
 		{
-			XmlSerializer outpututype_Serializer = new XmlSerializer(typeof(DataType.OutputTechnology));
+			XmlSerializer outpututype_Serializer = new XmlSerializer(typeof(OutputTechnology));
 			XmlSerializer uint_Serializer = new XmlSerializer(typeof(UInt32));
 			XmlSerializer string_Serializer = new XmlSerializer(typeof(String));
 
@@ -297,7 +297,7 @@ namespace Solvimex.Display.DataType
 					throw new XmlException("Error in Deserialization");
 				}
 
-				XmlSerializer outpututype_Serializer = new XmlSerializer(typeof(DataType.OutputTechnology));
+				XmlSerializer outpututype_Serializer = new XmlSerializer(typeof(OutputTechnology));
 				XmlSerializer uint_Serializer = new XmlSerializer(typeof(UInt32));
 				XmlSerializer string_Serializer = new XmlSerializer(typeof(String));
 

@@ -41,7 +41,7 @@ namespace Solvimex.Display.WorkAround
 			}
 			foreach (GPUType type in Enum.GetValues(typeof(GPUType))) 
 			{
-				if (type != GPUType.NONE && (type & targetGPU) == type && (type & nowGPU) == type) 
+				if (type != GPUType.Unknown && (type & targetGPU) == type && (type & nowGPU) == type) 
 				{
 					if (isWorkaroundAllowByReg(generateRegKey(nowOS, nowGPU), indexwa)) 
 					{
@@ -50,6 +50,21 @@ namespace Solvimex.Display.WorkAround
 				}
 			}
 			return false;
+		}
+
+		// 実行中の OS (Windows NT 5.x = XP, 6.0 = Vista, 6.1 以降 = Win7)。Windows 以外は Unknown
+		public static OSType GetNowOS()
+		{
+			OperatingSystem os = Environment.OSVersion;
+			if (os.Platform != PlatformID.Win32NT)
+			{
+				return OSType.Unknown;
+			}
+			if (os.Version.Major < 6)
+			{
+				return (os.Version.Major == 5) ? OSType.XP : OSType.Unknown;
+			}
+			return (os.Version.Major == 6 && os.Version.Minor == 0) ? OSType.Vista : OSType.Win7;
 		}
 
 		protected static bool IsFlagged(uint flag1, uint flag2)

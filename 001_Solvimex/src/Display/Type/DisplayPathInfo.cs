@@ -136,16 +136,6 @@ namespace Solvimex.Display.Type
 		}
 
 		#region Operator overriding
-		/// <summary>
-		/// Operator overriding(not equal)
-		/// </summary>
-		/// <param name="a">left value</param>
-		/// <param name="b">right value</param>
-		/// <returns>True:not equal,False:equal</returns>
-		public static bool operator !=(PointL a, PointL b)
-		{
-			return !(a==b);
-		}
 		public override string ToString()
 		{
 			// Writes an offset string, e.g. (1920,0) gives "+1920+0". A negative value gives
@@ -189,29 +179,6 @@ namespace Solvimex.Display.Type
 			this.y=yy;
 		}
 		#region Operator overriding
-		/// <summary>
-		/// Operator overriding(not equal)
-		/// </summary>
-		/// <param name="a">Left value</param>
-		/// <param name="b">Right value</param>
-		/// <returns>True:not equal,False:equal</returns>
-		public static bool operator !=(Region2D a, Region2D  b)
-		{
-			return !(a==b);
-		}
-		/// <summary>
-		/// Operator overriding(less than)
-		/// </summary>
-		/// <param name="a">Left value</param>
-		/// <param name="b">Right value</param>
-		/// <returns>True:less than,False:the others</returns>
-		public static bool operator <(Region2D  a, Region2D  b)
-		{
-			// Defined as "not equal and not greater", so it relies on the == and > operators
-			// declared in the other part of this partial struct staying consistent with each
-			// other.
-			return (a==b) ? false : !(a>b);
-		}
 		public override string ToString()
 		{
 			// Same "+x+y" form as PointL, e.g. (1920,1080) gives "+1920+1080".
@@ -410,16 +377,6 @@ namespace Solvimex.Display.Type
 		}
 
 		#region Operator overriding
-		/// <summary>
-		/// Not equal
-		/// </summary>
-		/// <param name="a">left value</param>
-		/// <param name="b">right value</param>
-		/// <returns>True:not equal,False:equal</returns>
-		public static bool operator !=(Rect a, Rect b)
-		{
-			return !(a==b);
-		}
 		#endregion //Operator overriding
 	}
 	/// <summary>
@@ -457,16 +414,6 @@ namespace Solvimex.Display.Type
 		}
 
 		#region Operator overriding
-		/// <summary>
-		/// Notequal
-		/// </summary>
-		/// <param name="a">left value</param>
-		/// <param name="b">right value</param>
-		/// <returns>True:not equal,False:equal</returns>
-		public static bool operator !=(Luid a, Luid b)
-		{
-			return !(a==b);
-		}
 		public override string ToString()
 		{
 			// Both parts are printed in hex. A negative low part shows its two's-complement bits,
@@ -593,16 +540,6 @@ namespace Solvimex.Display.Type
 		}
 		#region Operator overriding
 
-		/// <summary>
-		/// Not equal operator
-		/// </summary>
-		/// <param name="a">left value</param>
-		/// <param name="b">right value</param>
-		/// <returns>value</returns>
-		public static bool operator !=(Rational a, Rational b)
-		{
-			return !(a==b);
-		}
 		#endregion //Operator overriding
 
 		/// <summary>

@@ -45,7 +45,7 @@ namespace Solvimex.Display.Control.AMD
         /// </summary>
         /// <param name="item">target item data.</param>
         /// <returns>success, error, fail</returns>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item,
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item,
                                                                   ref DisplayProcFlag flag)
         {
             // Set Preference/
@@ -239,7 +239,7 @@ namespace Solvimex.Display.Control.AMD
             {
                 int autoGammaDriverIndex = GetAdapterDevicePath(path.AdapterDevicePath, AMDSignature);
 
-                result = DisplayErrorCode.Success;
+                result = SetRegamma(autoGammaDriverIndex, path);
             }
             catch (Exception)
             {

@@ -44,6 +44,8 @@ namespace Solvimex.Display.Control.CCD
         // DISPLAYCONFIG_TARGET_DEVICE_NAME_FLAGS.edidIdsValid
         private const uint DISPLAYCONFIG_TARGET_EDID_IDS_VALID = 0x00000004;
 
+        private const string DevicePathProtocol = @"\\?\";
+
         private const int ERROR_SUCCESS = 0;
         private const int ERROR_INSUFFICIENT_BUFFER = 122;
 
@@ -232,7 +234,7 @@ namespace Solvimex.Display.Control.CCD
         /// <summary>
         /// <para>Set Preference of the Display Device (Implements CallSetCurrentDisplay in DiplayDeviceBase.)</para>
         /// </summary>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             if (!this.isSupported)
                 return DisplayErrorCode.NotSupport;
@@ -603,20 +605,13 @@ namespace Solvimex.Display.Control.CCD
                 return (SetDisplayConfig(0, null, 0, null, flags) == ERROR_SUCCESS) ? DisplayErrorCode.Success : DisplayErrorCode.Fail;
             }
 
-            // 解像度の指定がなければ推奨解像度で構成する
-            DisplayItem target = item.Clone();
-            if (!target.IsSourceResolution)
-            {
-                RoundResolution(ref target);
-            }
-
             DISPLAYCONFIG_PATH_INFO[] paths;
             DISPLAYCONFIG_MODE_INFO[] modes;
             bool complete;
-            if (!BuildConfig(target, out paths, out modes, out complete))
+            if (!BuildConfig(item, out paths, out modes, out complete))
                 return DisplayErrorCode.Fail;
 
-            // モードを省いたパスはOSに補完させる
+            // 解像度の指定がない(モードを省いた)パスはOSに補完させる
             flags |= SDC_USE_SUPPLIED_DISPLAY_CONFIG | (complete ? 0u : SDC_ALLOW_CHANGES);
             return (SetDisplayConfig((uint)paths.Length, paths, (uint)modes.Length, modes, flags) == ERROR_SUCCESS)
                 ? DisplayErrorCode.Success : DisplayErrorCode.Fail;
@@ -680,12 +675,13 @@ namespace Solvimex.Display.Control.CCD
                     }
                     p.sourceInfo.modeInfoIdx = (uint)index;
 
-                    // 信号のモードは、ソースと同じ大きさか拡大縮小の指定があるときだけ渡す
+                    // 信号のモードは、リフレッシュレートが合い、ソースと同じ大きさか拡大縮小の指定があるときだけ渡す
                     TargetModeInfo tm = dpi.TargetMode;
                     bool rotated = (dpi.Rotation == Rotation.Rotate90 || dpi.Rotation == Rotation.Rotate270);
                     uint w = rotated ? sm.Height : sm.Width;
                     uint h = rotated ? sm.Width : sm.Height;
                     if (tm != null && tm.ActiveSize.X > 0 && tm.ActiveSize.Y > 0 && tm.vSyncFreq.Denominator > 0
+                        && (dpi.RefreshRate.Denominator == 0 || dpi.RefreshRate.RefreshRateRounded == tm.vSyncFreq.RefreshRateRounded)
                         && ((tm.ActiveSize.X == w && tm.ActiveSize.Y == h) || dpi.Scaling == ScalingType.Stretched
                             || dpi.Scaling == ScalingType.Centered || dpi.Scaling == ScalingType.AspectRatioCenterdMax))
                     {
@@ -853,13 +849,18 @@ namespace Solvimex.Display.Control.CCD
                                         tn.monitorFriendlyDeviceName, tn.monitorDevicePath);
         }
 
+        /// <summary>
+        /// <para>Device path of the adapter without the protocol (\\?\): it also names the adapter's key in the storage.</para>
+        /// </summary>
         private static string GetAdapterName(LUID adapterId)
         {
             DISPLAYCONFIG_ADAPTER_NAME an = new DISPLAYCONFIG_ADAPTER_NAME();
             an.header.type = DISPLAYCONFIG_DEVICE_INFO_GET_ADAPTER_NAME;
             an.header.size = (uint)Marshal.SizeOf(typeof(DISPLAYCONFIG_ADAPTER_NAME));
             an.header.adapterId = adapterId;
-            return (DisplayConfigGetDeviceInfo(ref an) == ERROR_SUCCESS) ? an.adapterDevicePath : String.Empty;
+            if (DisplayConfigGetDeviceInfo(ref an) != ERROR_SUCCESS)
+                return String.Empty;
+            return an.adapterDevicePath.StartsWith(DevicePathProtocol) ? an.adapterDevicePath.Substring(DevicePathProtocol.Length) : an.adapterDevicePath;
         }
 
         private static OutputTechnology ToOutputTechnology(uint tech)

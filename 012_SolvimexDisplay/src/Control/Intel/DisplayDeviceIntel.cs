@@ -253,7 +253,7 @@ namespace Solvimex.Display.Control.Intel
         /**********************************
          * Set Current DisplayDevice 
          * ********************************/
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             DisplayErrorCode re;
             Solvimex.Display.Control.Legacy.DisplayDeviceLegacy ddlob = null;
@@ -285,7 +285,7 @@ namespace Solvimex.Display.Control.Intel
                     for (int i = 0; i < item.Count; i++)
                     {
                         CallGetPreferredMode(item[i], ref item[i].TargetMode);
-                        item[i].SourceMode.PixelFormat = Solvimex.Display.DataType.ColorFormat._32bpp;
+                        item[i].SourceMode.PixelFormat = ColorFormat._32bpp;
                         item[i].SourceMode.Width = item[i].TargetMode.ActiveSize.X;
                         item[i].SourceMode.Height = item[i].TargetMode.ActiveSize.Y;
                         item[i].RefreshRate = item[i].TargetMode.vSyncFreq;
@@ -432,7 +432,7 @@ namespace Solvimex.Display.Control.Intel
                 return DisplayErrorCode.NotSupport;
             }
 
-            comparer = new Solvimex.Display.Control.Intel.DisplayPathInfoComparer(this.isSupportGetDigitalDisplayPortInfo);
+            comparer = new Solvimex.Display.Control.DisplayPathInfoComparer(this.isSupportGetDigitalDisplayPortInfo);
             return DisplayErrorCode.Success;
         }
         protected override DisplayErrorCode CallGetComparerForClone(ref IComparer<DisplayPathInfo> comparer)
@@ -442,7 +442,7 @@ namespace Solvimex.Display.Control.Intel
                 return DisplayErrorCode.NotSupport;
             }
 
-            comparer = new Solvimex.Display.Control.Intel.DisplayPathInfoComparerForClone(this.isSupportGetDigitalDisplayPortInfo);
+            comparer = new Solvimex.Display.Control.DisplayPathInfoComparerForClone(this.isSupportGetDigitalDisplayPortInfo);
             return DisplayErrorCode.Success;
         }
 

@@ -146,7 +146,7 @@ namespace Solvimex.Display.Control.Legacy
         /// </summary>
         /// <param name="item">target item data.</param>
         /// <returns>success, error, fail</returns>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             if (!this.isSupported)
                 return DisplayErrorCode.NotSupport;
@@ -216,10 +216,11 @@ namespace Solvimex.Display.Control.Legacy
                 if (ChangeDisplaySettingsEx(changes[i].Key, ref dm, IntPtr.Zero, flags[i], IntPtr.Zero) != DISP_CHANGE_SUCCESSFUL)
                     return DisplayErrorCode.Fail;
             }
+            // 登録した変更をまとめて適用する
             if (ChangeDisplaySettingsEx(null, IntPtr.Zero, IntPtr.Zero, 0, IntPtr.Zero) != DISP_CHANGE_SUCCESSFUL)
                 return DisplayErrorCode.Fail;
 
-            flag |= DisplayProcFlag.SetDevice | DisplayProcFlag.SetResolution;
+            flag |= DisplayProcFlag.SetDevice | DisplayProcFlag.SetResolution | DisplayProcFlag.ConfirmChangesDone;
             return DisplayErrorCode.Success;
         }
 

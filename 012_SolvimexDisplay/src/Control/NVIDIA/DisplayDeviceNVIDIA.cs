@@ -26,7 +26,7 @@ namespace Solvimex.Display.Control.NVIDIA
          * Set Current DisplayDevice
          * **************************/
 
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item, ref DisplayProcFlag flag)
         {
             DisplayErrorCode re;
 
@@ -65,6 +65,20 @@ namespace Solvimex.Display.Control.NVIDIA
         {
             return (DisplayDeviceBase.GetPreferedModeFromEDID(GetEDID(path), ref mode)) ? DisplayErrorCode.Success : DisplayErrorCode.Fail;
         }
+
+        // NVIDIAではサポートされていないのかlength > 2で読み出せないため未サポート
+        protected override DisplayErrorCode CallReadI2C(DisplayPathInfo path, uint address, uint subaddress, int length, ref List<byte> buffer)
+        { return DisplayErrorCode.NotSupport; }
+
+        // WriteI2Cまだ呼んでるかもしれないので未サポート
+        protected override DisplayErrorCode CallWriteI2C(DisplayPathInfo path, uint address, uint subaddress, List<byte> buffer)
+        { return DisplayErrorCode.NotSupport; }
+
+        protected override DisplayErrorCode CallReadAUX(DisplayPathInfo path, uint address, int length, ref List<byte> buffer, AUXOpType optype)
+        { return DisplayErrorCode.NotSupport; }
+
+        protected override DisplayErrorCode CallWriteAUX(DisplayPathInfo path, uint address, List<byte> buffer, AUXOpType optype)
+        { return DisplayErrorCode.NotSupport; }
 
         protected override DisplayErrorCode CallGetSupportedMultiMonitorsCount(ref int count)
         {
@@ -136,7 +150,7 @@ namespace Solvimex.Display.Control.NVIDIA
                 return DisplayErrorCode.NotSupport;
             }
 
-            comparer = new Solvimex.Display.Control.NVIDIA.DisplayPathInfoComparer(false);
+            comparer = new Solvimex.Display.Control.DisplayPathInfoComparer(false);
             return DisplayErrorCode.Success;
         }
         protected override DisplayErrorCode CallGetComparerForClone(ref IComparer<DisplayPathInfo> comparer)
@@ -146,7 +160,7 @@ namespace Solvimex.Display.Control.NVIDIA
                 return DisplayErrorCode.NotSupport;
             }
 
-            comparer = new Solvimex.Display.Control.NVIDIA.DisplayPathInfoComparerForClone(false);
+            comparer = new Solvimex.Display.Control.DisplayPathInfoComparerForClone(false);
             return DisplayErrorCode.Success;
         }
 

@@ -43,7 +43,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         /// <param name="item">target item data.</param>
         /// <param name="flag">for 1st or 2nd process.</param>
         /// <returns>success, error, fail</returns>
-        protected override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item,
+        protected internal override DisplayErrorCode CallSetCurrentDisplay(DisplayItem item,
                                                                   ref DisplayProcFlag flag)
         {
             // SetDisplayDeviceOnly is only method of this driver own.
@@ -99,7 +99,8 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
             if (!this.isSupported)
                 return DisplayErrorCode.NotSupport;
 
-            return ddNVIDIA.CallGetEDID(path, ref edid);
+            edid.AddRange(ddNVIDIA.GetEDID(path));
+            return (edid.Count > 0) ? DisplayErrorCode.Success : DisplayErrorCode.NotSupport;
         }
 
         /// <summary>
@@ -361,6 +362,11 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         /// </summary>
         private void DisposeResources()
         {
+            if (this.ddNVIDIA != null)
+            {
+                this.ddNVIDIA.Dispose();
+                this.ddNVIDIA = null;
+            }
             // Free Library. 
             if (isSupported && this.hNvCplLib != IntPtr.Zero)
             {
@@ -471,6 +477,86 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
             return true;
         }
 
+        private void ConvertNvDisplayInfoToDisplayPathInfo(ref tagNVDISPLAYINFO displayInfo, ref DisplayPathInfo pathinfo)
+        {
+            int temprotation = (int)displayInfo.rotation;
+
+            switch (temprotation) {
+                default:
+                    pathinfo.Rotation = Rotation.Rotate0;
+                    break;
+                case 90:
+                    pathinfo.Rotation = Rotation.Rotate90;
+                    break;
+                case 180:
+                    pathinfo.Rotation = Rotation.Rotate180;
+                    break;
+                case 270:
+                    pathinfo.Rotation = Rotation.Rotate270;
+                    break;
+            }
+            if ((displayInfo.flags & 0x08000000) != 0) {
+                switch (((int)displayInfo.gpuscale) + 1) {
+                    default:
+                        pathinfo.Scaling = ScalingType.Unknown;
+                        break;
+                    case 0:
+                        pathinfo.Scaling = ScalingType.Identity;
+                        break;
+                    case 2:
+                        pathinfo.Scaling = ScalingType.Preferred;
+                        break;
+                    case 3:
+                        pathinfo.Scaling = ScalingType.Stretched;
+                        break;
+                    case 4:
+                        pathinfo.Scaling = ScalingType.Centered;
+                        break;
+                    case 6:
+                        pathinfo.Scaling = ScalingType.AspectRatioCenterdMax;
+                        break;
+                }
+            }
+
+            Rational temp_freq = new Rational((uint)displayInfo.freq, (uint)1);
+            pathinfo.RefreshRate = temp_freq;
+
+            Region2D temprect = new Region2D((uint)displayInfo.activeWidth, (uint)displayInfo.activeHeight);
+            Region2D tempvisibleResolution = new Region2D((uint)displayInfo.visibleWidth, (uint)displayInfo.visibleHeight);
+            Rational temppixelAspectRatio = new Rational((uint)displayInfo.freq, (uint)1);
+            Rational temprefreshRate = new Rational(1, 1);
+
+            pathinfo.TargetMode = new TargetModeInfo(1,
+                                                    temprefreshRate,
+                                                    temppixelAspectRatio,
+                                                    tempvisibleResolution,
+                                                    temprect,
+                                                    0,
+                                                    ScanlineOrdering.Progressive);
+
+            ColorFormat tempcolorformat = ColorFormat.Unknown;
+
+            switch (displayInfo.depth)
+            {
+                case 8:
+                    tempcolorformat = ColorFormat._8bpp;
+                    break;
+                case 16:
+                    tempcolorformat = ColorFormat._16bpp;
+                    break;
+                case 24:
+                    tempcolorformat = ColorFormat._24bpp;
+                    break;
+                default:
+                    tempcolorformat = ColorFormat._32bpp;
+                    break;
+            }
+            PointL temppoint = new PointL(displayInfo.x, displayInfo.y);
+            pathinfo.SourceMode = new SourceModeInfo((uint)displayInfo.width,
+                                                     (uint)displayInfo.height,
+                                                     tempcolorformat,
+                                                     temppoint);
+        }
         /// <summary>
         /// <para>Set display.</para>
         /// </summary>

@@ -120,7 +120,7 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
                 key.SetValue("RefreshRateD",						(int)pathinfo.RefreshRate.Denominator,		RegistryValueKind.DWord);
                 key.SetValue("SourceID",							(int)pathinfo.SourceID,						RegistryValueKind.DWord);
                 key.SetValue("TargetID",							(int)pathinfo.TargetID,						RegistryValueKind.DWord);
-                if( pathinfo.SourceID != UInt32.MaxValue && pathinfo.SourceMode != null){
+                if( pathinfo.SourceMode != null){
                     skey = key.CreateSubKey("Source");
                     if( skey == null ){
                         throw new Exception("Cannot Open Registry");

@@ -54,20 +54,6 @@ namespace Solvimex.Display.Control.NVIDIA
             return GetPreferedModeFromEDID(GetEDID(path), ref mode) ? DisplayErrorCode.Success : DisplayErrorCode.Failed;
         }
 
-        // NVIDIAではサポートされていないのかlength > 2で読み出せないため未サポート
-        protected override DisplayErrorCode CallReadI2C(DisplayPathInfo path, uint address, uint subaddress, int length, ref List<byte> buffer)
-        { return DisplayErrorCode.NotSupport; }
-
-        // WriteI2Cまだ呼んでるかもしれないので未サポート
-        protected override DisplayErrorCode CallWriteI2C(DisplayPathInfo path, uint address, uint subaddress, List<byte> buffer)
-        { return DisplayErrorCode.NotSupport; }
-
-        protected override DisplayErrorCode CallReadAUX(DisplayPathInfo path, uint address, int length, ref List<byte> buffer, AUXOpType optype)
-        { return DisplayErrorCode.NotSupport; }
-
-        protected override DisplayErrorCode CallWriteAUX(DisplayPathInfo path, uint address, List<byte> buffer, AUXOpType optype)
-        { return DisplayErrorCode.NotSupport; }
-
         /// <summary>
         /// CallGetSupportedMultiMonitorsCount
         /// </summary>
