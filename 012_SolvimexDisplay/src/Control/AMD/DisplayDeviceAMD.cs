@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using Solvimex.CommonUtil;
 using Solvimex.Display.DataType;
 using Solvimex.Display.NativeAPIInterface;
 using Solvimex.Display.Control.Legacy;

@@ -4,7 +4,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Solvimex.Display.DataType;
-using Solvimex.Display.Util;
 using Solvimex.Display.Control.Legacy;
 
 namespace Solvimex.Display.Control.Intel

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Solvimex.Display.DataType;
-using Solvimex.Display.Util;
 
 namespace Solvimex.Display.Control.NVIDIA
 {

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using Solvimex.Display.NativeAPIInterface;
 using Solvimex.Display.DataType;
-using Solvimex.CommonUtil;
 using Solvimex.Display.Control.NVIDIA;
 
 namespace Solvimex.Display.Control.NVIDIALEGACY
