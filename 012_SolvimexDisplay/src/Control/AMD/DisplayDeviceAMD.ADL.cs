@@ -42,15 +42,6 @@ namespace Solvimex.Display.Control.AMD
         /// </summary>
         private bool isADLCreated;
 
-        /// <summary>
-        /// <para>One display that ADL reports.</para>
-        /// </summary>
-        private struct ADLDisplay
-        {
-            public int AdapterIndex;
-            public ADLDisplayInfo Info;
-        }
-
         //--------------------------------------------
         // Constructor
         //--------------------------------------------
@@ -130,7 +121,7 @@ namespace Solvimex.Display.Control.AMD
             try
             {
                 ADLDisplayMap[] mapArray = PtrToArray<ADLDisplayMap>(maps, numMaps);
-                List<ADLDisplay> displays = GetDisplays();
+                List<ADLDisplayInfo> displays = GetDisplays();
 
                 foreach (ADLDisplayTarget target in PtrToArray<ADLDisplayTarget>(targets, numTargets))
                 {
@@ -172,10 +163,10 @@ namespace Solvimex.Display.Control.AMD
             if (!this.isSupported)
                 return DisplayErrorCode.NotSupport;
 
-            List<ADLDisplay> displays = GetDisplays();
-            foreach (ADLDisplay d in displays)
+            List<ADLDisplayInfo> displays = GetDisplays();
+            foreach (ADLDisplayInfo d in displays)
             {
-                item.Add(NewDisplayPathInfo(d.Info.displayID, displays));
+                item.Add(NewDisplayPathInfo(d.displayID, displays));
             }
 
             if (item.Count == 0)
@@ -357,7 +348,7 @@ namespace Solvimex.Display.Control.AMD
             if (!this.isSupported || ADL_Display_DisplayMapConfig_Set == null)
                 return DisplayErrorCode.NotSupport;
 
-            List<ADLDisplay> displays = GetDisplays();
+            List<ADLDisplayInfo> displays = GetDisplays();
             List<uint> sources = new List<uint>();
             List<ADLDisplayMap> maps = new List<ADLDisplayMap>();
             List<ADLDisplayTarget> targets = new List<ADLDisplayTarget>();
@@ -369,8 +360,8 @@ namespace Solvimex.Display.Control.AMD
                     continue;
 
                 int adapter = GetAdapterDevicePath(path.AdapterDevicePath, AMDSignature);
-                int d = displays.FindIndex(x => x.Info.displayID.iDisplayLogicalAdapterIndex == adapter &&
-                                                x.Info.displayID.iDisplayLogicalIndex == (int)path.TargetID);
+                int d = displays.FindIndex(x => x.displayID.iDisplayLogicalAdapterIndex == adapter &&
+                                                x.displayID.iDisplayLogicalIndex == (int)path.TargetID);
                 if (d < 0)
                     return DisplayErrorCode.Fail;
 
@@ -396,7 +387,7 @@ namespace Solvimex.Display.Control.AMD
                     ADLDisplayMap map = new ADLDisplayMap();
                     map.iDisplayMapIndex = mapIndex;
                     map.displayMode.iAdapterIndex = adapter;
-                    map.displayMode.displayID = displays[d].Info.displayID;
+                    map.displayMode.displayID = displays[d].displayID;
                     map.displayMode.iXPos = sm.Position.X;
                     map.displayMode.iYPos = sm.Position.Y;
                     map.displayMode.iXRes = (int)sm.Width;
@@ -409,7 +400,7 @@ namespace Solvimex.Display.Control.AMD
                 }
 
                 ADLDisplayTarget target = new ADLDisplayTarget();
-                target.displayID = displays[d].Info.displayID;
+                target.displayID = displays[d].displayID;
                 target.iDisplayMapIndex = mapIndex;
                 targets.Add(target);
 
@@ -571,9 +562,9 @@ namespace Solvimex.Display.Control.AMD
         /// <summary>
         /// <para>The connected displays of all adapters, each once.</para>
         /// </summary>
-        private List<ADLDisplay> GetDisplays()
+        private List<ADLDisplayInfo> GetDisplays()
         {
-            List<ADLDisplay> result = new List<ADLDisplay>();
+            List<ADLDisplayInfo> result = new List<ADLDisplayInfo>();
 
             foreach (AdapterInfo adapter in GetAdapters())
             {
@@ -587,13 +578,10 @@ namespace Solvimex.Display.Control.AMD
                     {
                         if ((info.iDisplayInfoValue & ADLDefines.ADL_DISPLAY_DISPLAYINFO_DISPLAYCONNECTED) == 0)
                             continue;
-                        if (result.Exists(x => x.Info.displayID.iDisplayLogicalAdapterIndex == info.displayID.iDisplayLogicalAdapterIndex &&
-                                               x.Info.displayID.iDisplayLogicalIndex == info.displayID.iDisplayLogicalIndex))
+                        if (result.Exists(x => x.displayID.iDisplayLogicalAdapterIndex == info.displayID.iDisplayLogicalAdapterIndex &&
+                                               x.displayID.iDisplayLogicalIndex == info.displayID.iDisplayLogicalIndex))
                             continue;
-                        ADLDisplay d = new ADLDisplay();
-                        d.AdapterIndex = adapter.iAdapterIndex;
-                        d.Info = info;
-                        result.Add(d);
+                        result.Add(info);
                     }
                 }
                 finally
@@ -607,7 +595,7 @@ namespace Solvimex.Display.Control.AMD
         /// <summary>
         /// <para>A path of a display: adapter "AMDn", target the ADL display index.</para>
         /// </summary>
-        private DisplayPathInfo NewDisplayPathInfo(ADLDisplayID id, List<ADLDisplay> displays)
+        private DisplayPathInfo NewDisplayPathInfo(ADLDisplayID id, List<ADLDisplayInfo> displays)
         {
             DisplayPathInfo dpi = new DisplayPathInfo();
             dpi.AdapterDevicePath = MakeAdapterDevicePath(id.iDisplayLogicalAdapterIndex, AMDSignature);
@@ -615,12 +603,12 @@ namespace Solvimex.Display.Control.AMD
             dpi.SourceID = DisplayPathInfo.InvalidSourceID;
             dpi.IsTargetAvailable = true;
 
-            int d = displays.FindIndex(x => x.Info.displayID.iDisplayLogicalAdapterIndex == id.iDisplayLogicalAdapterIndex &&
-                                            x.Info.displayID.iDisplayLogicalIndex == id.iDisplayLogicalIndex);
+            int d = displays.FindIndex(x => x.displayID.iDisplayLogicalAdapterIndex == id.iDisplayLogicalAdapterIndex &&
+                                            x.displayID.iDisplayLogicalIndex == id.iDisplayLogicalIndex);
             if (d >= 0)
             {
-                dpi.OutputConnector = ConvDevTypeToGeneric((uint)displays[d].Info.iDisplayConnector, (uint)displays[d].Info.iDisplayType);
-                dpi.OutputConnectorDisplayName = displays[d].Info.strDisplayName;
+                dpi.OutputConnector = ConvDevTypeToGeneric((uint)displays[d].iDisplayConnector, (uint)displays[d].iDisplayType);
+                dpi.OutputConnectorDisplayName = displays[d].strDisplayName;
             }
             else
             {
