@@ -6,6 +6,7 @@
  * Not Windows code.
  */
 #include <errno.h>
+#include <stddef.h>
 #include <stdio.h>
 #include <string.h>
 #include "winapi_stub.h"
@@ -101,6 +102,7 @@ _Static_assert(sizeof(DEVMODEW) == 220, "DEVMODEW");
 #define SDC_USE_SUPPLIED_DISPLAY_CONFIG 0x20
 #define SDC_VALIDATE           0x40
 #define SDC_APPLY              0x80
+#define SDC_SAVE_TO_DATABASE   0x200
 #define PATH_ACTIVE            0x1
 #define MODE_IDX_INVALID       0xFFFFFFFFu
 #define MODE_SOURCE            1
@@ -352,7 +354,9 @@ EXPORT long SetDisplayConfig(uint32_t numPathArrayElements, DISPLAYCONFIG_PATH_I
     int supplied = (flags & (SDC_USE_SUPPLIED_DISPLAY_CONFIG | SDC_TOPOLOGY_SUPPLIED)) != 0, ret;
     int srcset[MAX_SOURCES] = {0}, tgtset[MAX_TARGETS] = {0};
 
-    if (!(flags & SDC_VALIDATE) == !(flags & SDC_APPLY)) return done(ERROR_INVALID_PARAMETER);
+    if (!(flags & SDC_VALIDATE) == !(flags & SDC_APPLY) ||
+        ((flags & SDC_SAVE_TO_DATABASE) && !(flags & SDC_USE_SUPPLIED_DISPLAY_CONFIG)))
+        return done(ERROR_INVALID_PARAMETER);
     if ((topo != 0) == supplied || (topo && topo != 1 && topo != 2 && topo != 4 && topo != 8 && topo != SDC_USE_DATABASE_CURRENT))
         return done(ERROR_INVALID_PARAMETER);
     if (topo && (numPathArrayElements || pathArray || numModeInfoArrayElements || modeInfoArray))
@@ -587,9 +591,12 @@ EXPORT int EnumDisplaySettingsExW(const WCHAR *lpszDeviceName, uint32_t iModeNum
     stub_world w;
     int g;
     (void)dwFlags;
-    if (!lpDevMode || stub_load(&w) || (g = source_by_name(&w, lpszDeviceName)) < 0) return fail(0, ERROR_INVALID_PARAMETER);
-    memset((char *)lpDevMode + 64, 0, sizeof *lpDevMode - 64);
-    lpDevMode->dmSize = sizeof *lpDevMode;
+    uint16_t size = lpDevMode ? lpDevMode->dmSize : 0;
+    if (size < offsetof(DEVMODEW, dmICMMethod) || stub_load(&w) || (g = source_by_name(&w, lpszDeviceName)) < 0)
+        return fail(0, ERROR_INVALID_PARAMETER);
+    if (size > sizeof *lpDevMode) size = sizeof *lpDevMode;
+    memset((char *)lpDevMode + 64, 0, size - 64u);   /* only as far as the caller's dmSize */
+    lpDevMode->dmSize = size;
     lpDevMode->dmSpecVersion = 0x0401;
     lpDevMode->dmFields = DM_BITSPERPEL | DM_PELSWIDTH | DM_PELSHEIGHT | DM_DISPLAYFLAGS | DM_DISPLAYFREQUENCY;
     if (iModeNum == ENUM_CURRENT_SETTINGS || iModeNum == ENUM_REGISTRY_SETTINGS) {
