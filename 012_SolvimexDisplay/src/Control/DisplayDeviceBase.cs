@@ -1638,6 +1638,35 @@ namespace Solvimex.Display.Control
             }
         }
 
+        /// <summary>
+        /// 保存されたアイテムのうち、表示する出力がすべて接続されているもののキーを返す (ベンダー API の CallGetAvailableDisplays)
+        /// </summary>
+        protected DisplayErrorCode GetConnectedItemKeys(QueryMultiPath queryMultiPath, ref List<string> keys)
+        {
+            Solvimex.Display.DataType.DisplayItem all = new Solvimex.Display.DataType.DisplayItem();
+
+            if (!isSupported)
+            {
+                return DisplayErrorCode.NotSupport;
+            }
+            if (CallGetAllDisplayPaths(ref all) != DisplayErrorCode.Success)
+            {
+                return DisplayErrorCode.Fail;
+            }
+
+            Solvimex.Display.DataType.DisplayItem item;
+            for (int i = 0; (item = queryMultiPath(i)) != null; i++)
+            {
+                if (item.IsShown && item.Key.Length > 0 && item.Count > 0 &&
+                    item.All(path => path.SourceID == Solvimex.Display.DataType.DisplayPathInfo.InvalidSourceID ||
+                                     all.Any(a => a.AdapterDevicePath == path.AdapterDevicePath && a.TargetID == path.TargetID)))
+                {
+                    keys.Add(item.Key);
+                }
+            }
+            return DisplayErrorCode.Success;
+        }
+
         public static Topology CalcTopology(Solvimex.Display.DataType.DisplayItem item)
         {
             int i;

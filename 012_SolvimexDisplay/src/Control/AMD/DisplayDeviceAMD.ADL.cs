@@ -184,23 +184,7 @@ namespace Solvimex.Display.Control.AMD
         /// </summary>
         protected override DisplayErrorCode CallGetAvailableDisplays(QueryMultiPath queryMultiPath, ref List<String> keys)
         {
-            DisplayItem all = new DisplayItem();
-
-            if (!this.isSupported)
-                return DisplayErrorCode.NotSupport;
-
-            if (CallGetAllDisplayPaths(ref all) != DisplayErrorCode.Success)
-                return DisplayErrorCode.Fail;
-
-            DisplayItem item;
-            for (int i = 0; (item = queryMultiPath(i)) != null; i++)
-            {
-                if (item.IsShown && item.Key.Length > 0 && item.Count > 0 && IsConnectedItem(item, all))
-                {
-                    keys.Add(item.Key);
-                }
-            }
-            return DisplayErrorCode.Success;
+            return GetConnectedItemKeys(queryMultiPath, ref keys);
         }
 
         /// <summary>
@@ -615,30 +599,6 @@ namespace Solvimex.Display.Control.AMD
                 dpi.OutputConnector = OutputTechnology.Unknown;
             }
             return dpi;
-        }
-
-        /// <summary>
-        /// <para>All the active paths of the item are connected now.</para>
-        /// </summary>
-        private static bool IsConnectedItem(DisplayItem item, DisplayItem all)
-        {
-            foreach (DisplayPathInfo path in item)
-            {
-                if (path.SourceID == DisplayPathInfo.InvalidSourceID)
-                    continue;
-                bool found = false;
-                foreach (DisplayPathInfo a in all)
-                {
-                    if (a.IsTargetAvailable && a.AdapterDevicePath == path.AdapterDevicePath && a.TargetID == path.TargetID)
-                    {
-                        found = true;
-                        break;
-                    }
-                }
-                if (!found)
-                    return false;
-            }
-            return true;
         }
 
         /// <summary>

@@ -287,39 +287,7 @@ namespace Solvimex.Display.Control.Intel
          ********************/
         protected override DisplayErrorCode CallGetAvailableDisplays(QueryMultiPath queryMultiPath, ref List<string> keys)
         {
-            DisplayItem all = new DisplayItem();
-
-            if (!isSupported)
-            {
-                return DisplayErrorCode.NotSupport;
-            }
-            if (CallGetAllDisplayPaths(ref all) != DisplayErrorCode.Success)
-            {
-                return DisplayErrorCode.Fail;
-            }
-
-            DisplayItem item;
-            for (int i = 0; (item = queryMultiPath(i)) != null; i++)
-            {
-                if (!item.IsShown || item.Key.Length == 0 || item.Count == 0)
-                {
-                    continue;
-                }
-                bool connected = true;
-                foreach (DisplayPathInfo path in item)
-                {
-                    if (path.SourceID != DisplayPathInfo.InvalidSourceID && !UidDevType.ContainsKey(path.TargetID))
-                    {
-                        connected = false;
-                        break;
-                    }
-                }
-                if (connected)
-                {
-                    keys.Add(item.Key);
-                }
-            }
-            return DisplayErrorCode.Success;
+            return GetConnectedItemKeys(queryMultiPath, ref keys);
         }
 
         /********************

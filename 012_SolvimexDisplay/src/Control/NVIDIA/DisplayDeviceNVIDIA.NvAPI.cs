@@ -214,44 +214,7 @@ namespace Solvimex.Display.Control.NVIDIA
          *********************/
         protected override DisplayErrorCode CallGetAvailableDisplays(QueryMultiPath queryMultiPath, ref List<string> keys)
         {
-            DisplayItem all = new DisplayItem();
-
-            if (!isSupported)
-            {
-                return DisplayErrorCode.NotSupport;
-            }
-            if (CallGetAllDisplayPaths(ref all) != DisplayErrorCode.Success)
-            {
-                return DisplayErrorCode.Fail;
-            }
-
-            DisplayItem item;
-            for (int i = 0; (item = queryMultiPath(i)) != null; i++)
-            {
-                if (!item.IsShown || item.Key.Length == 0 || item.Count == 0)
-                {
-                    continue;
-                }
-                bool connected = true;
-                foreach (DisplayPathInfo path in item)
-                {
-                    if (path.SourceID == DisplayPathInfo.InvalidSourceID)
-                    {
-                        continue;
-                    }
-                    bool found = false;
-                    foreach (DisplayPathInfo a in all)
-                    {
-                        found |= (a.AdapterDevicePath == path.AdapterDevicePath && a.TargetID == path.TargetID);
-                    }
-                    connected &= found;
-                }
-                if (connected)
-                {
-                    keys.Add(item.Key);
-                }
-            }
-            return DisplayErrorCode.Success;
+            return GetConnectedItemKeys(queryMultiPath, ref keys);
         }
 
         /*********************

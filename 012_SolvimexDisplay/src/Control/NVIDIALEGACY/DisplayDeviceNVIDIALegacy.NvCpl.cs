@@ -211,32 +211,7 @@ namespace Solvimex.Display.Control.NVIDIALEGACY
         /// </summary>
         protected override DisplayErrorCode CallGetAvailableDisplays(QueryMultiPath queryMultiPath, ref List<String> keys)
         {
-            DisplayItem all = new DisplayItem();
-
-            if (!this.isSupported)
-                return DisplayErrorCode.NotSupport;
-
-            if (CallGetAllDisplayPaths(ref all) != DisplayErrorCode.Success)
-                return DisplayErrorCode.Fail;
-
-            DisplayItem item;
-            for (int i = 0; (item = queryMultiPath(i)) != null; i++)
-            {
-                if (!item.IsShown || item.Key.Length == 0 || item.Count == 0)
-                    continue;
-
-                bool connected = true;
-                foreach (DisplayPathInfo path in item)
-                {
-                    if (path.SourceID != DisplayPathInfo.InvalidSourceID)
-                        connected &= Array.Exists(all.ToArray(), a => a.AdapterDevicePath == path.AdapterDevicePath && a.TargetID == path.TargetID);
-                }
-                if (connected)
-                {
-                    keys.Add(item.Key);
-                }
-            }
-            return DisplayErrorCode.Success;
+            return GetConnectedItemKeys(queryMultiPath, ref keys);
         }
 
         //--------------------------------------------
