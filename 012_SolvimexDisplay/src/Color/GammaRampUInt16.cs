@@ -49,6 +49,22 @@ namespace Solvimex.Display.Color
             return myArray;
         }
 
+        /// <summary>
+        /// TargetModeInfo のガンマテーブル、なければ色 (ガンマ・輝度・コントラスト) から R, G, B のランプを作る
+        /// </summary>
+        public static UInt16[][] GetGammaRamps(Solvimex.Display.DataType.TargetModeInfo tm, int size)
+        {
+            if (tm.IsUseGammaTable)
+            {
+                return new UInt16[][] { tm.GammaTable.Red, tm.GammaTable.Green, tm.GammaTable.Blue };
+            }
+            Solvimex.Display.Color.DataType.ColorsData c = tm.Colors;
+            return new UInt16[][] {
+                GetGammaRamp(c.Red.Gamma, c.Red.Brightness, c.Red.Contrast, size),
+                GetGammaRamp(c.Green.Gamma, c.Green.Brightness, c.Green.Contrast, size),
+                GetGammaRamp(c.Blue.Gamma, c.Blue.Brightness, c.Blue.Contrast, size) };
+        }
+
         public static bool CalcFromGammaRamp(UInt16[] ramp, double maxbrightness, double defaultcontrast,
             out double gamma, out double brightness, out double contrast)
         {

@@ -411,24 +411,10 @@ namespace Solvimex.Display.Control.AMD
         /// <returns>success, error, fail</returns>
         private DisplayErrorCode SetRegamma(int adapter, DisplayPathInfo path)
         {
-            TargetModeInfo tm = path.TargetMode;
-            ushort[][] channels;
-
             if (ADL_Display_Regamma_Set == null || adapter < 0)
                 return DisplayErrorCode.NotSupport;
 
-            if (tm.IsUseGammaTable)
-            {
-                channels = new ushort[][] { tm.GammaTable.Red, tm.GammaTable.Green, tm.GammaTable.Blue };
-            }
-            else
-            {
-                ColorsData c = tm.Colors;
-                channels = new ushort[][] {
-                    GammaRampUInt16.GetGammaRamp(c.Red.Gamma, c.Red.Brightness, c.Red.Contrast, ADLDefines.ADL_GAMMA_RAMP_SIZE),
-                    GammaRampUInt16.GetGammaRamp(c.Green.Gamma, c.Green.Brightness, c.Green.Contrast, ADLDefines.ADL_GAMMA_RAMP_SIZE),
-                    GammaRampUInt16.GetGammaRamp(c.Blue.Gamma, c.Blue.Brightness, c.Blue.Contrast, ADLDefines.ADL_GAMMA_RAMP_SIZE) };
-            }
+            ushort[][] channels = GammaRampUInt16.GetGammaRamps(path.TargetMode, ADLDefines.ADL_GAMMA_RAMP_SIZE);
 
             ADLRegamma regamma = new ADLRegamma();
             regamma.Feature = ADLDefines.ADL_USE_GAMMA_RAMP;

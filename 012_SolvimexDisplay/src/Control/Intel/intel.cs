@@ -247,27 +247,13 @@ namespace Solvimex.Display.Control.Intel
 
         private DisplayErrorCode SetGammaArray(DisplayPathInfo path)
         {
-            TargetModeInfo tm = path.TargetMode;
-            ushort[][] channels;
 
             if (!isSupported)
             {
                 return DisplayErrorCode.NotSupport;
             }
 
-            // ガンマテーブルを使うか、色の値からランプを作る
-            if (tm.IsUseGammaTable)
-            {
-                channels = new ushort[][] { tm.GammaTable.Red, tm.GammaTable.Green, tm.GammaTable.Blue };
-            }
-            else
-            {
-                ColorsData c = tm.Colors;
-                channels = new ushort[][] {
-                    GammaRampUInt16.GetGammaRamp(c.Red.Gamma, c.Red.Brightness, c.Red.Contrast, IGFX.MAX_GAMMA_ELEMENTS),
-                    GammaRampUInt16.GetGammaRamp(c.Green.Gamma, c.Green.Brightness, c.Green.Contrast, IGFX.MAX_GAMMA_ELEMENTS),
-                    GammaRampUInt16.GetGammaRamp(c.Blue.Gamma, c.Blue.Brightness, c.Blue.Contrast, IGFX.MAX_GAMMA_ELEMENTS) };
-            }
+            ushort[][] channels = GammaRampUInt16.GetGammaRamps(path.TargetMode, IGFX.MAX_GAMMA_ELEMENTS);
 
             ushort[] ramp = new ushort[IGFX.MAX_GAMMA_ELEMENTS * 3];
             for (int ch = 0; ch < 3; ch++)

@@ -331,20 +331,7 @@ namespace Solvimex.Display.Control.Legacy
         /// </summary>
         internal static DisplayErrorCode SetDeviceGammaRamp(string deviceName, DisplayPathInfo path)
         {
-            TargetModeInfo tm = path.TargetMode;
-            ushort[][] channels;
-            if (tm.IsUseGammaTable)
-            {
-                channels = new ushort[][] { tm.GammaTable.Red, tm.GammaTable.Green, tm.GammaTable.Blue };
-            }
-            else
-            {
-                ColorsData c = tm.Colors;
-                channels = new ushort[][] {
-                    GammaRampUInt16.GetGammaRamp(c.Red.Gamma, c.Red.Brightness, c.Red.Contrast, GAMMA_RAMP_SIZE),
-                    GammaRampUInt16.GetGammaRamp(c.Green.Gamma, c.Green.Brightness, c.Green.Contrast, GAMMA_RAMP_SIZE),
-                    GammaRampUInt16.GetGammaRamp(c.Blue.Gamma, c.Blue.Brightness, c.Blue.Contrast, GAMMA_RAMP_SIZE) };
-            }
+            ushort[][] channels = GammaRampUInt16.GetGammaRamps(path.TargetMode, GAMMA_RAMP_SIZE);
 
             // WORD[3][256]
             ushort[] ramp = new ushort[GAMMA_RAMP_SIZE * 3];
