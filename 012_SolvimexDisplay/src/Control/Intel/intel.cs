@@ -247,7 +247,6 @@ namespace Solvimex.Display.Control.Intel
 
         private DisplayErrorCode SetGammaArray(DisplayPathInfo path)
         {
-
             if (!isSupported)
             {
                 return DisplayErrorCode.NotSupport;
