@@ -14,6 +14,9 @@ namespace Solvimex.Display.Control.CCD
         //--------------------------------------------
         // Windows API (wingdi.h, winuser.h)
         //--------------------------------------------
+        // the WA_* converters (connectors the OS misrecognises) judge by the GPU types the chain uses
+        private ItemConversion myconConversion = new ItemConversion();
+
         private const uint QDC_ALL_PATHS = 0x00000001;
         private const uint QDC_ONLY_ACTIVE_PATHS = 0x00000002;
 
@@ -344,6 +347,7 @@ namespace Solvimex.Display.Control.CCD
             {
                 item.Add(dpi);
             }
+            myconConversion.Convert(useGPUType, ref item);
             return DisplayErrorCode.Success;
         }
 
