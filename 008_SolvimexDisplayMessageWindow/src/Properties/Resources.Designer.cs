@@ -1,0 +1,77 @@
+namespace Solvimex.Display.MessageWindow.Properties {
+    /// <summary>
+    ///   ローカライズされた文字列などを検索するための、厳密に型指定されたリソース クラスです。
+    /// </summary>
+    // このクラスは StronglyTypedResourceBuilder クラスが ResGen
+    // または Visual Studio のようなツールを使用して自動生成されました。
+    // メンバーを追加または削除するには、.ResX ファイルを編集して、/str オプションと共に
+    // ResGen を実行し直すか、または VS プロジェクトをビルドし直します。
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    public class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   このクラスで使用されているキャッシュされた ResourceManager インスタンスを返します。
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Solvimex.Display.MessageWindow.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   厳密に型指定されたこのリソース クラスを使用して、すべての resource lookup に対し現在のスレッドの CurrentUICulture プロパティ
+        ///   をオーバーライドします。
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        /// <summary>
+        ///   「OK」 に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        public static string General_OK {
+            get {
+                return ResourceManager.GetString("General_OK", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   「ディスプレイ接続ポートの警告」 に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        public static string WarnMsg_Title {
+            get {
+                return ResourceManager.GetString("WarnMsg_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   「次のグループのポートは内部で回路を共有しているため、同じグループのポートに同時に接続したディスプレイは一方しか表示されません。」 に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        public static string WarnMsg_Message {
+            get {
+                return ResourceManager.GetString("WarnMsg_Message", resourceCulture);
+            }
+        }
+    }
+}
