@@ -3,12 +3,16 @@
  * (GetDisplayConfigBufferSizes, QueryDisplayConfig, SetDisplayConfig, DisplayConfigGetDeviceInfo) and the GDI
  * display-settings calls (EnumDisplayDevicesW, EnumDisplaySettingsExW, ChangeDisplaySettingsExW), with the
  * wingdi.h / winuser.h layouts. It serves the monitors of the data file and the state file (winapi_stub.c).
+ * It also registers and posts window messages (RegisterWindowMessageW, PostMessageW) into a message log (below).
  * Not Windows code.
  */
 #include <errno.h>
 #include <stddef.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
+#include <strings.h>
+#include <sys/file.h>
 #include "winapi_stub.h"
 
 typedef struct { uint32_t LowPart; int32_t HighPart; } LUID;
@@ -700,4 +704,100 @@ EXPORT long ChangeDisplaySettingsExW(const WCHAR *lpszDeviceName, DEVMODEW *lpDe
         return done(stub_save(&w) ? DISP_CHANGE_FAILED : DISP_CHANGE_SUCCESSFUL);
     }
     return done(apply_pending(&w, dwflags & CDS_TEST));
+}
+
+/*
+ * Window messages: RegisterWindowMessageW and PostMessageW. No window exists here. The message log (the file named by
+ * SOLVIMEX_MESSAGE_LOG, default: the data file's name + ".messages") holds the registered names, so that a name gets
+ * the same number (0xC000-0xFFFF, case-insensitive, in order of first registration) in every process, and each
+ * message posted to HWND_BROADCAST:
+ *   register <number> <name>
+ *   post HWND_BROADCAST <name, or the number of an unregistered message> <number> wParam=<hex> lParam=<hex>
+ */
+#define HWND_BROADCAST              ((void *)0xFFFF)
+#define MAXINTATOM                  0xC000u
+#define ERROR_NOT_ENOUGH_MEMORY     8
+#define ERROR_INVALID_WINDOW_HANDLE 1400
+
+/* opens the message log for reading and appending, locked against the other processes; NULL if it cannot */
+static FILE *open_message_log(void)
+{
+    char path[4096];
+    const char *e = getenv("SOLVIMEX_MESSAGE_LOG");
+    FILE *f;
+    if (e && *e) {
+        snprintf(path, sizeof path, "%s", e);
+    } else {
+        stub_data_file(path, sizeof path - 10);
+        strcat(path, ".messages");
+    }
+    if (!(f = fopen(path, "a+"))) return NULL;
+    flock(fileno(f), LOCK_EX);
+    if (fseek(f, 0, SEEK_END) == 0 && ftell(f) == 0)
+        fprintf(f, "# window messages of the user32 stand-in (stubs/winapi): registered names, posts to HWND_BROADCAST\n");
+    return f;
+}
+
+static void close_message_log(FILE *f)
+{
+    fflush(f);
+    flock(fileno(f), LOCK_UN);
+    fclose(f);
+}
+
+/* the number registered for name, or with name empty the name registered for msg (0 if none); count: names registered */
+static uint32_t find_message(FILE *f, char *name, size_t n, uint32_t msg, uint32_t *count)
+{
+    char line[1024], reg[800];
+    uint32_t num, k = 0, found = 0;
+    rewind(f);
+    while (!found && fgets(line, sizeof line, f)) {
+        if (sscanf(line, "register %x %799[^\n]", &num, reg) != 2) continue;
+        k++;
+        if (*name ? !strcasecmp(reg, name) : num == msg) found = num;
+    }
+    if (found && !*name) snprintf(name, n, "%s", reg);
+    if (count) *count = k;
+    fseek(f, 0, SEEK_END);
+    return found;
+}
+
+EXPORT uint32_t RegisterWindowMessageW(const WCHAR *lpString)
+{
+    char name[800];
+    size_t o = 0, k;
+    uint32_t num, count;
+    FILE *f;
+    for (k = 0; lpString && lpString[k]; k++) { /* the name in UTF-8, at most 255 characters as an atom */
+        WCHAR c = lpString[k];
+        if (k == 255) return fail(0, ERROR_INVALID_PARAMETER);
+        if (c < 0x80) {
+            name[o++] = (char)c;
+        } else if (c < 0x800) {
+            name[o++] = (char)(0xC0 | c >> 6); name[o++] = (char)(0x80 | (c & 0x3F));
+        } else {
+            name[o++] = (char)(0xE0 | c >> 12); name[o++] = (char)(0x80 | (c >> 6 & 0x3F)); name[o++] = (char)(0x80 | (c & 0x3F));
+        }
+    }
+    name[o] = 0;
+    if (!o) return fail(0, ERROR_INVALID_PARAMETER);
+    if (!(f = open_message_log())) return fail(0, ERROR_GEN_FAILURE);
+    if (!(num = find_message(f, name, sizeof name, 0, &count)) && count <= 0xFFFF - MAXINTATOM) {
+        num = MAXINTATOM + count;
+        fprintf(f, "register 0x%04X %s\n", num, name);
+    }
+    close_message_log(f);
+    return num ? (uint32_t)done(num) : (uint32_t)fail(0, ERROR_NOT_ENOUGH_MEMORY);
+}
+
+EXPORT int PostMessageW(void *hWnd, uint32_t Msg, uintptr_t wParam, intptr_t lParam)
+{
+    char name[800] = "";
+    FILE *f;
+    if (hWnd != HWND_BROADCAST) return fail(0, ERROR_INVALID_WINDOW_HANDLE);
+    if (!(f = open_message_log())) return fail(0, ERROR_GEN_FAILURE);
+    if (Msg < MAXINTATOM || !find_message(f, name, sizeof name, Msg, NULL)) snprintf(name, sizeof name, "0x%04X", Msg);
+    fprintf(f, "post HWND_BROADCAST %s 0x%04X wParam=0x%lX lParam=0x%lX\n", name, Msg, (unsigned long)wParam, (unsigned long)lParam);
+    close_message_log(f);
+    return (int)done(1);
 }

@@ -33,6 +33,11 @@ static void data_file(char *buf, size_t n)
     }
 }
 
+void stub_data_file(char *buf, size_t n)
+{
+    data_file(buf, n);
+}
+
 static char *trim(char *s)
 {
     char *e;

@@ -7,6 +7,7 @@
 #ifndef WINAPI_STUB_H
 #define WINAPI_STUB_H
 
+#include <stddef.h>
 #include <stdint.h>
 
 #define EXPORT __attribute__((visibility("default")))
@@ -86,5 +87,6 @@ int stub_primary(const stub_world *w);
 void stub_wcopy(WCHAR *dst, int n, const char *src);
 int stub_wmatch(const WCHAR *a, const char *b);   /* case-insensitive */
 void stub_gdi_name(char *buf, int gs);
+void stub_data_file(char *buf, size_t n);          /* SOLVIMEX_DISPLAY_STUB, or displays.txt beside the library */
 
 #endif
