@@ -3,6 +3,8 @@
  * (GetDisplayConfigBufferSizes, QueryDisplayConfig, SetDisplayConfig, DisplayConfigGetDeviceInfo) and the GDI
  * display-settings calls (EnumDisplayDevicesW, EnumDisplaySettingsExW, ChangeDisplaySettingsExW), with the
  * wingdi.h / winuser.h layouts. It serves the monitors of the data file and the state file (winapi_stub.c).
+ * SystemParametersInfoW (mouse speed, non-client metrics) and GetDpiForSystem serve the user's system parameters
+ * kept in the same state file (its dpi line is the DPI the session started with).
  * Not Windows code.
  */
 #include <errno.h>
@@ -700,4 +702,99 @@ EXPORT long ChangeDisplaySettingsExW(const WCHAR *lpszDeviceName, DEVMODEW *lpDe
         return done(stub_save(&w) ? DISP_CHANGE_FAILED : DISP_CHANGE_SUCCESSFUL);
     }
     return done(apply_pending(&w, dwflags & CDS_TEST));
+}
+
+/* SystemParametersInfoW: the mouse speed and the non-client metrics, kept in the state file */
+#define SPI_GETNONCLIENTMETRICS 0x0029
+#define SPI_SETNONCLIENTMETRICS 0x002A
+#define SPI_GETMOUSESPEED       0x0070
+#define SPI_SETMOUSESPEED       0x0071
+
+typedef struct {
+    int32_t lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    uint8_t lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    WCHAR lfFaceName[32];
+} LOGFONTW;
+
+typedef struct {
+    uint32_t cbSize;
+    int32_t iBorderWidth, iScrollWidth, iScrollHeight, iCaptionWidth, iCaptionHeight;
+    LOGFONTW lfCaptionFont;
+    int32_t iSmCaptionWidth, iSmCaptionHeight;
+    LOGFONTW lfSmCaptionFont;
+    int32_t iMenuWidth, iMenuHeight;
+    LOGFONTW lfMenuFont, lfStatusFont, lfMessageFont;
+    int32_t iPaddedBorderWidth;
+} NONCLIENTMETRICSW;
+
+static int32_t *ncm_metric(NONCLIENTMETRICSW *n, int k)
+{
+    int32_t *m[STUB_NMETRICS] = {&n->iBorderWidth, &n->iScrollWidth, &n->iScrollHeight, &n->iCaptionWidth, &n->iCaptionHeight,
+                                 &n->iSmCaptionWidth, &n->iSmCaptionHeight, &n->iMenuWidth, &n->iMenuHeight, &n->iPaddedBorderWidth};
+    return m[k];
+}
+
+static LOGFONTW *ncm_font(NONCLIENTMETRICSW *n, int k)
+{
+    LOGFONTW *f[STUB_NFONTS] = {&n->lfCaptionFont, &n->lfSmCaptionFont, &n->lfMenuFont, &n->lfStatusFont, &n->lfMessageFont};
+    return f[k];
+}
+
+EXPORT int SystemParametersInfoW(uint32_t uiAction, uint32_t uiParam, void *pvParam, uint32_t fWinIni)
+{
+    stub_world w;
+    NONCLIENTMETRICSW *n = pvParam;
+    /* without iPaddedBorderWidth (before Vista) the structure is 4 bytes shorter */
+    int ncm_ok = n && (n->cbSize == sizeof *n || n->cbSize == sizeof *n - 4) && uiParam == n->cbSize;
+    (void)fWinIni;
+    if (stub_load(&w)) return fail(0, ERROR_GEN_FAILURE);
+    switch (uiAction) {
+    case SPI_GETMOUSESPEED:
+        if (!pvParam) return fail(0, ERROR_INVALID_PARAMETER);
+        *(int32_t *)pvParam = w.sp.mousespeed;
+        return (int)done(1);
+    case SPI_SETMOUSESPEED:
+        if ((intptr_t)pvParam < 1 || (intptr_t)pvParam > 20) return fail(0, ERROR_INVALID_PARAMETER);
+        w.sp.mousespeed = (int)(intptr_t)pvParam;
+        break;
+    case SPI_GETNONCLIENTMETRICS:
+        if (!ncm_ok) return fail(0, ERROR_INVALID_PARAMETER);
+        for (int k = 0; k < STUB_NMETRICS; k++)
+            if (k < STUB_NMETRICS - 1 || n->cbSize == sizeof *n) *ncm_metric(n, k) = w.sp.metrics[k];
+        for (int k = 0; k < STUB_NFONTS; k++) {
+            LOGFONTW *lf = ncm_font(n, k);
+            memset(lf, 0, sizeof *lf);
+            lf->lfHeight = w.sp.font[k].height;
+            lf->lfWeight = w.sp.font[k].weight;
+            lf->lfCharSet = 1;   /* DEFAULT_CHARSET */
+            stub_wcopy(lf->lfFaceName, 32, w.sp.font[k].face);
+        }
+        return (int)done(1);
+    case SPI_SETNONCLIENTMETRICS:
+        if (!ncm_ok) return fail(0, ERROR_INVALID_PARAMETER);
+        for (int k = 0; k < STUB_NMETRICS; k++) {
+            int v = (k < STUB_NMETRICS - 1 || n->cbSize == sizeof *n) ? *ncm_metric(n, k) : w.sp.metrics[k];
+            if (v < 0 || (k != 0 && k != STUB_NMETRICS - 1 && v == 0)) return fail(0, ERROR_INVALID_PARAMETER);
+            w.sp.metrics[k] = v;
+        }
+        for (int k = 0; k < STUB_NFONTS; k++) {
+            LOGFONTW *lf = ncm_font(n, k);
+            int i;
+            w.sp.font[k].height = lf->lfHeight;
+            w.sp.font[k].weight = lf->lfWeight;
+            for (i = 0; i < 31 && lf->lfFaceName[i]; i++) w.sp.font[k].face[i] = lf->lfFaceName[i] < 128 ? (char)lf->lfFaceName[i] : '?';
+            w.sp.font[k].face[i] = 0;
+        }
+        break;
+    default:
+        return fail(0, ERROR_INVALID_PARAMETER);
+    }
+    return stub_save(&w) ? fail(0, ERROR_GEN_FAILURE) : (int)done(1);
+}
+
+/* the DPI the session started with (the state file's dpi line) */
+EXPORT uint32_t GetDpiForSystem(void)
+{
+    stub_world w;
+    return stub_load(&w) ? 96 : (uint32_t)w.sp.dpi;
 }

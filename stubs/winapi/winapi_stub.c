@@ -116,11 +116,51 @@ static int adapter_of_source(const stub_world *w, int gs)
     return -1;
 }
 
+static const char *font_names[STUB_NFONTS] = {"caption", "smcaption", "menu", "status", "message"};
+
+/* the system parameters before anything is set: Windows' defaults at 96 DPI */
+static void default_params(stub_params *sp)
+{
+    static const int metrics[STUB_NMETRICS] = {1, 17, 17, 22, 22, 22, 22, 19, 19, 4};
+    sp->dpi = 96;
+    sp->mousespeed = 10;
+    memcpy(sp->metrics, metrics, sizeof metrics);
+    for (int k = 0; k < STUB_NFONTS; k++) sp->font[k] = (stub_font){-12, 400, "Segoe UI"};
+}
+
+static int parse_params(stub_params *sp, char *s)
+{
+    int *m = sp->metrics, off = 0;
+    char name[16];
+    stub_font ft;
+    if (sscanf(s, "dpi %d", &sp->dpi) == 1 || sscanf(s, "mousespeed %d", &sp->mousespeed) == 1) return 1;
+    if (sscanf(s, "metrics %d %d %d %d %d %d %d %d %d %d", m, m + 1, m + 2, m + 3, m + 4, m + 5, m + 6, m + 7, m + 8, m + 9) == 10)
+        return 1;
+    if (sscanf(s, "font %15s %d %d %n", name, &ft.height, &ft.weight, &off) == 3 && off)
+        for (int k = 0; k < STUB_NFONTS; k++)
+            if (!strcmp(name, font_names[k])) {
+                snprintf(ft.face, sizeof ft.face, "%s", s + off);
+                sp->font[k] = ft;
+                return 1;
+            }
+    return 0;
+}
+
+static void save_params(const stub_params *sp, FILE *f)
+{
+    const int *m = sp->metrics;
+    fprintf(f, "dpi %d\nmousespeed %d\n", sp->dpi, sp->mousespeed);
+    fprintf(f, "metrics %d %d %d %d %d %d %d %d %d %d\n", m[0], m[1], m[2], m[3], m[4], m[5], m[6], m[7], m[8], m[9]);
+    for (int k = 0; k < STUB_NFONTS; k++)
+        fprintf(f, "font %s %d %d %s\n", font_names[k], sp->font[k].height, sp->font[k].weight, sp->font[k].face);
+}
+
 static void parse_state(stub_world *w, FILE *f)
 {
     char line[4096];
     while (fgets(line, sizeof line, f)) {
         char *s = trim(line);
+        if (parse_params(&w->sp, s)) continue;
         uint32_t id, rot, sc, tw, th, hz, sw, sh, fmt, bpp;
         int n, x, y, off, i;
         if (sscanf(s, "path %u %d %u %u %ux%u@%u", &id, &n, &rot, &sc, &tw, &th, &hz) == 7) {
@@ -154,6 +194,7 @@ int stub_load(stub_world *w)
     int ret;
 
     memset(w, 0, sizeof *w);
+    default_params(&w->sp);
     data_file(path, sizeof path);
     if (!(f = fopen(path, "r"))) return ERROR_GEN_FAILURE;
     ret = parse_data(w, f);
@@ -183,6 +224,7 @@ int stub_save(const stub_world *w)
     snprintf(tmp, sizeof tmp, "%s.tmp", w->statefile);
     if (!(f = fopen(tmp, "w"))) return -1;
     fprintf(f, "# applied display configuration of the display stand-in (stubs/winapi)\n");
+    save_params(&w->sp, f);
     for (int gs = 0; gs < w->nsrc; gs++) {
         const stub_sstate *ss = &w->ss[gs];
         if (stub_src_active(w, gs))

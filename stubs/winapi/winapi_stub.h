@@ -60,6 +60,17 @@ typedef struct {                     /* one source (\\.\DISPLAYn) */
     uint32_t pw, ph, prot, phz, pbpp; int32_t px, py;
 } stub_sstate;
 
+typedef struct { int32_t height, weight; char face[32]; } stub_font;
+
+/* the user's system parameters (SystemParametersInfoW, GetDpiForSystem) */
+#define STUB_NMETRICS 10     /* border, scroll w/h, caption w/h, small caption w/h, menu w/h, padded border */
+#define STUB_NFONTS   5      /* caption, small caption, menu, status, message */
+typedef struct {
+    int dpi, mousespeed;
+    int metrics[STUB_NMETRICS];
+    stub_font font[STUB_NFONTS];
+} stub_params;
+
 typedef struct {
     stub_adapter ad[MAX_ADAPTERS]; int nad;
     stub_target t[MAX_TARGETS]; int nt;
@@ -67,6 +78,7 @@ typedef struct {
     char deftopo[16];
     stub_tstate ts[MAX_TARGETS];
     stub_sstate ss[MAX_SOURCES];
+    stub_params sp;
     char statefile[4096];
 } stub_world;
 

@@ -243,7 +243,7 @@ namespace Solvimex.Display.TextScale.UserControls
             // The colour arrives packed as 0xAARRGGBB, and each shift-and-mask pulls out one byte:
             // 0xC0112233 gives alpha 0xC0, red 0x11, green 0x22 and blue 0x33, so the DWM alpha
             // becomes the brush opacity.
-            var c = Color.FromArgb((Byte)((color >> 24) & 0xff), (Byte)((color >> 16) & 0xff), (Byte)((color >> 8) & 0xff), (Byte)((color >> 0) & 0xff));
+            var c = System.Windows.Media.Color.FromArgb((Byte)((color >> 24) & 0xff), (Byte)((color >> 16) & 0xff), (Byte)((color >> 8) & 0xff), (Byte)((color >> 0) & 0xff));
             // The brush is captured only at construction, so a control that already exists keeps
             // this colour.
             DwmColorBrush = new SolidColorBrush(c);

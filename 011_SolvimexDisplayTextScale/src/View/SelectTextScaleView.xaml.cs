@@ -18,21 +18,6 @@ public partial class SelectTextScaleView : UserControl
 }
 public partial class SelectTextScaleView : UserControl, IComponentConnector
 {
-    private bool _contentLoaded;
-
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [System.Diagnostics.DebuggerNonUserCode]
-    public void InitializeComponent()
-    {
-        if (_contentLoaded)
-        {
-            return;
-        }
-        _contentLoaded = true;
-        System.Uri resourceLocater = new("/Solvimex.Display.TextScale;component/view/selecttextscaleview.xaml", System.UriKind.Relative);
-        System.Windows.Application.LoadComponent(this, resourceLocater);
-    }
-
     [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
     [System.Diagnostics.DebuggerNonUserCode]
     internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
@@ -40,11 +25,4 @@ public partial class SelectTextScaleView : UserControl, IComponentConnector
         return System.Delegate.CreateDelegate(delegateType, this, handler);
     }
 
-    [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    [System.Diagnostics.DebuggerNonUserCode]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void IComponentConnector.Connect(int connectionId, object target)
-    {
-        _contentLoaded = true;
-    }
 }

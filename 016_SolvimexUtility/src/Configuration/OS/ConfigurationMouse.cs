@@ -1,6 +1,6 @@
 /*
  * The mouse pointer speed of the current user. ResetMouseSpeed puts back the Windows default
- * (10 on the 1-20 scale), applied at once and kept in the user profile.
+ * (10 on the 1-20 scale), SetMouseSpeed another speed; both apply at once and are kept in the user profile.
  */
 using System;
 using Solvimex.Utility.Misc;
@@ -19,7 +19,15 @@ namespace Solvimex.Utility.Configuration.OS
         /// </summary>
         public static void ResetMouseSpeed()
         {
-            NativeMethods.SystemParametersInfo(NativeMethods.SPI.SPI_SETMOUSESPEED, 0, new IntPtr(DefaultMouseSpeed),
+            SetMouseSpeed(DefaultMouseSpeed);
+        }
+
+        /// <summary>
+        /// マウスの速度 (1-20) を設定する
+        /// </summary>
+        public static bool SetMouseSpeed(int speed)
+        {
+            return NativeMethods.SystemParametersInfo(NativeMethods.SPI.SPI_SETMOUSESPEED, 0, new IntPtr(speed),
                 NativeMethods.SPIF_UPDATEINIFILE | NativeMethods.SPIF_SENDCHANGE);
         }
     }
