@@ -745,7 +745,8 @@ EXPORT int SystemParametersInfoW(uint32_t uiAction, uint32_t uiParam, void *pvPa
     stub_world w;
     NONCLIENTMETRICSW *n = pvParam;
     /* without iPaddedBorderWidth (before Vista) the structure is 4 bytes shorter */
-    int ncm_ok = n && (n->cbSize == sizeof *n || n->cbSize == sizeof *n - 4) && uiParam == n->cbSize;
+    int ncm_ok = (uiAction == SPI_GETNONCLIENTMETRICS || uiAction == SPI_SETNONCLIENTMETRICS) && n &&
+                 (n->cbSize == sizeof *n || n->cbSize == sizeof *n - 4) && uiParam == n->cbSize;
     (void)fWinIni;
     if (stub_load(&w)) return fail(0, ERROR_GEN_FAILURE);
     switch (uiAction) {

@@ -836,7 +836,7 @@ namespace Solvimex.Display.TextScale.Model {
 					stage |= ApplyStage.Stage2;
 				}
 
-                if (RequireStage == ApplyStage.Stage3) {
+                if ((RequireStage & ApplyStage.Stage3) == ApplyStage.Stage3) {
 					s.DoConf(conf, ApplyStage.Stage3);
 					stage |= ApplyStage.Stage3;
 				}
