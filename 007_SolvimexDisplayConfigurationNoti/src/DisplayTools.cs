@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
 using Solvimex.BIOS;
-using Solvimex.BIOS.StructureType;
 using Solvimex.Display;
 using Solvimex.Display.DataType;
 using Solvimex.Display.MessageWindow.Defines;
