@@ -83,7 +83,8 @@ namespace Solvimex.Utility.Notification
                         return;
                     });
 
-                this.Dispatcher.Invoke(disp);
+                // Invoke(Delegate, params object[]) の形で呼ぶ（Mono の WindowsBase には Invoke(Action) がない）
+                this.Dispatcher.Invoke((Delegate)disp);
             }
         }
 
@@ -116,7 +117,7 @@ namespace Solvimex.Utility.Notification
                         return;
                     });
 
-                this.Dispatcher.Invoke(disp);
+                this.Dispatcher.Invoke((Delegate)disp);
             }
 
         }
@@ -148,7 +149,7 @@ namespace Solvimex.Utility.Notification
                         return;
                     });
 
-                this.Dispatcher.Invoke(disp);
+                this.Dispatcher.Invoke((Delegate)disp);
             }
         }
 

@@ -190,12 +190,21 @@ namespace Solvimex.Display.ConfigurationNotify.Model
 				}
 				// ShowDialog is modal, so the activation handler does not return until the dialog
 				// closes.
-				WarnMsgDialogProxy.GetWarnMsgDialog(displayDevices, this._cultureino).ShowDialog();
+				ShowWarnMsgDialog(displayDevices);
 				break;
 			default:
 				break;
 			}
 
+		}
+
+		/// <summary>
+		/// The only member that touches WPF types, so that the Configuration path of ToastActivate also runs where
+		/// WPF is absent (Mono).
+		/// </summary>
+		private void ShowWarnMsgDialog(List<List<DisplayDevice>> displayDevices)
+		{
+			WarnMsgDialogProxy.GetWarnMsgDialog(displayDevices, this._cultureino).ShowDialog();
 		}
 		#endregion
 
