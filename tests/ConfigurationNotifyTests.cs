@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Win32;
+using Solvimex.BIOS;
+using Solvimex.Display;
 using Solvimex.Display.ConfigurationNotify;
 using Solvimex.Display.ConfigurationNotify.Model;
 using Solvimex.Display.ConfigurationNotify.Properties;
@@ -158,6 +161,35 @@ namespace Solvimex.Tests
             SetOption("AlwaysShowConfigurationMessage", "1");
             Assert.True(Notify(new ConfigurationNotifyModel(), "conf"));
             Assert.False(Notify(new ConfigurationNotifyModel(), "conf"));
+        }
+
+        [Fact]
+        public void WarningPorts_SharedGroupsOnly_LastKeyFirst_UnmappedConnectorsLeftOut()
+        {
+            var groups = new SortedDictionary<int, DigitalDisplayGroupInfo>();
+            OutputTechnology[][] connectors = {
+                new[] { OutputTechnology.HDMI, OutputTechnology.DISPLAYPORT_EXTERNAL },
+                new[] { OutputTechnology.DVI },
+                new[] { OutputTechnology.HD15, OutputTechnology.SVIDEO, OutputTechnology.DVI } };
+            for (int g = 0; g < connectors.Length; g++)
+            {
+                groups[g] = new DigitalDisplayGroupInfo();
+                for (int c = 0; c < connectors[g].Length; c++)
+                    groups[g].Connectors[c] = new DigitalDisplayPortInfo(connectors[g][c], false);
+            }
+            BIOSHandler.IsOverrideDigitalDisplayPortInfo = true;
+            BIOSHandler.OverridedIsSupportGetDigitalDisplayPortInfo = true;
+            BIOSHandler.OverridedDigitalDisplayPortInfo = groups;
+            try
+            {
+                Assert.Equal("DVI,ANALOGRGB DISPLAYPORT,HDMI",
+                    string.Join(" ", DisplayTools.GetExculusivePorts().Select(d => string.Join(",", d))));
+            }
+            finally
+            {
+                BIOSHandler.IsOverrideDigitalDisplayPortInfo = false;
+                BIOSHandler.OverridedDigitalDisplayPortInfo = null;
+            }
         }
     }
 }
