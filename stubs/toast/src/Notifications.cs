@@ -4,8 +4,8 @@
  * A notifier's Show writes the toast to a log a user can read and then answers as the user would:
  * - SOLVIMEX_TOAST_LOG: the log (default: SolvimexToasts.log in the temporary folder); one line a toast:
  *   time, app id, answer and the toast's XML, separated by tabs.
- * - SOLVIMEX_TOAST_ANSWER: activated, dismissed (the default: the toast timed out) or failed; Show raises that
- *   event on the calling thread before it returns.
+ * - SOLVIMEX_TOAST_ANSWER: activated, failed or dismissed (the default, and for any other value: the toast timed
+ *   out); Show raises that event on the calling thread before it returns.
  */
 using System;
 using System.IO;
@@ -33,6 +33,7 @@ namespace Windows.UI.Notifications
 
         public static XmlDocument GetTemplateContent(ToastTemplateType type)
         {
+            // ToastImageAndText01-04: an image before the text elements.
             string binding = (type < ToastTemplateType.ToastText01) ? "<image id=\"1\" src=\"\"/>" : string.Empty;
             for (int id = 1; id <= TextCount[(int)type % 4]; id++)
             {
@@ -91,13 +92,18 @@ namespace Windows.UI.Notifications
 
         public void Show(ToastNotification notification)
         {
-            string answer = (Environment.GetEnvironmentVariable("SOLVIMEX_TOAST_ANSWER") ?? "dismissed").ToLowerInvariant();
+            string answer = (Environment.GetEnvironmentVariable("SOLVIMEX_TOAST_ANSWER") ?? string.Empty).ToLowerInvariant();
+            if ((answer != "activated") && (answer != "failed"))
+            {
+                answer = "dismissed";
+            }
             string log = Environment.GetEnvironmentVariable("SOLVIMEX_TOAST_LOG");
             if (string.IsNullOrEmpty(log))
             {
                 log = Path.Combine(Path.GetTempPath(), "SolvimexToasts.log");
             }
-            File.AppendAllText(log, string.Format("{0:s}\t{1}\t{2}\t{3}{4}", DateTime.Now, _applicationId, answer, notification.Content.GetXml(), Environment.NewLine));
+            File.AppendAllText(log, string.Format("{0:s}\t{1}\t{2}\t{3}{4}",
+                DateTime.Now, _applicationId, answer, notification.Content.GetXml(), Environment.NewLine));
             notification.Answer(answer);
         }
     }
