@@ -210,6 +210,23 @@ namespace Solvimex.Tests
             Assert.Equal(ApplyStage.None, settings.GetRequireStage(new ConfigData()));
         }
 
+        /// <summary>On Windows the model reads every entry of the shipped scales.xml; one that fails stops the page.</summary>
+        [Fact]
+        public void ShippedScales_EachEntryLoadsAtItsScale()
+        {
+            Setup();
+            var scales = ConfigDataContainer.LoadFromXMLFile(
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "profile", "TextScale", "scales.xml"));
+
+            Assert.Equal(9, scales.Configs.Count);
+            foreach (var item in scales.Configs)
+            {
+                var wm = new WindowMetricsClass(TextSizeType.Custom);
+                Assert.True(wm.Load(item.Value));
+                Assert.Equal(int.Parse(item.Key), wm.VirtualDPI.Scale);
+            }
+        }
+
         [Fact]
         public void CustomScale_ScalesTheMetrics_AndDpiOnlyDataGetsTheSame()
         {
