@@ -20,6 +20,10 @@ namespace RPlusPluginCommon.Enums
         /// <summary>
         /// 第二个屏幕
         /// </summary>
-        SecondScreenOnly
+        SecondScreenOnly,
+
+        // 同上的其他名称（配置中使用）
+        PCOnly = PCScreenOnly,
+        SecondonlyOnly = SecondScreenOnly
     }
 }

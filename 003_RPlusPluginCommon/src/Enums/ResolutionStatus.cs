@@ -23,6 +23,18 @@ namespace RPlusPluginCommon.Enums
         /// <summary>
         /// 同时启用分辨率+与演示模式
         /// </summary>
-        BothEnabled = DemoModeEnabled | ResolutionPlusEnabled
+        BothEnabled = DemoModeEnabled | ResolutionPlusEnabled,
+
+        // 同じ状态的其他名称（插件的视图模型与配置中使用）
+        UNKNOWN = NothingEnabled,
+        RESOLUTION_ON = ResolutionPlusEnabled,
+        DEMO_ON = DemoModeEnabled,
+        None = NothingEnabled,
+        RPlusOnly = ResolutionPlusEnabled,
+        RPlusDemo = BothEnabled,
+        /// <summary>
+        /// 仅演示模式（没有分辨率+时不成立）
+        /// </summary>
+        Other = DemoModeEnabled
     }
 }
