@@ -2,16 +2,13 @@
  * Stand-in for the kernel32.dll calls the display core makes on Linux (built as libkernel32.so):
  * LoadLibraryW/GetProcAddress/FreeLibrary load only the display stand-ins "gdi32.dll" and "user32.dll" (from the
  * folder of this library); vendor driver DLLs (nvapi64.dll, atiadlxx.dll, ...) are absent. No device file
- * exists: CreateFileW fails, DeviceIoControl and CloseHandle too. GetPrivateProfileStringW/WritePrivateProfileStringW
- * read and rewrite real INI files (UTF-8) as Windows does. Not Windows code.
+ * exists: CreateFileW fails, DeviceIoControl and CloseHandle too. Not Windows code.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
-#include <stdlib.h>
-#include <strings.h>
 #include <string.h>
 #include <ctype.h>
 #include "winapi_stub.h"
@@ -88,8 +85,14 @@ EXPORT int CloseHandle(void *hObject)
     return 0;
 }
 
-/* ---- INI profile API: [section] lines and key=value lines, names matched case-insensitively, the blanks around
- * names and values and one pair of quotes around a value dropped. The file is UTF-8; strings are UTF-16. ---- */
+/*
+ * The INI profile calls of the ResolutionPlus plug-in (GetPrivateProfileStringW, WritePrivateProfileStringW): they read
+ * and rewrite a real INI file as Windows does: [section] lines and key=value lines, names matched case-insensitively,
+ * the blanks around names and values and one pair of quotes around a value dropped. The file is UTF-8; the strings
+ * are UTF-16.
+ */
+#include <stdlib.h>
+#include <strings.h>
 
 typedef struct { char *p; size_t n, cap; } ini_buf;
 
