@@ -94,7 +94,6 @@ namespace Solvimex.Tests
         public void IniHelper_WritesAndReadsAFile_MissingKeyGivesDefault_RemovedKeyIsGone()
         {
             string file = Path.Combine(Path.GetTempPath(), "rplus-" + Guid.NewGuid().ToString("N") + ".ini");
-            File.WriteAllText(file, "");
             new Ini.IniDocument(new Ini.IniSection("Program", new Ini.IniEntry { Key = "Width", Value = "1366" }, new Ini.IniEntry { Key = "Height", Value = "768" })).Save(file);
 
             SyncIni.IniDocument doc = SyncIni.IniDocument.Load(file);
@@ -107,6 +106,7 @@ namespace Solvimex.Tests
             Ini.IniSection read = Ini.IniDocument.Load(file).Section("Program");
             Assert.Equal(new[] { "Width=\"1920\"", "Depth=\"32\"" }, read.Entries().Select(u => u.ToString()));
             Assert.Equal("16", RPlusPluginHelper.GetProfileEntry("Program", "Height", "16", file).Single());
+            File.Delete(file);
         }
 
         /// <summary>Writes a fixed text or, with Name, the display value of that name.</summary>

@@ -6,7 +6,7 @@ namespace RPlusPlugin.IniHelper
     {
         public virtual void Save(string fileName)
         {
-            System.IO.File.Open(fileName, System.IO.FileMode.Truncate).Close();
+            System.IO.File.Open(fileName, System.IO.FileMode.Create).Close();
             IniPath iniPath = new IniPath();
             iniPath.IniFileName = fileName;
             Save(iniPath);
