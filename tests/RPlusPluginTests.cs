@@ -24,11 +24,12 @@ namespace Solvimex.Tests
     public class RPlusPluginTests
     {
         const string StatusKey = @"Software\SOLVIMEX\ResolutionPlus";
+        static readonly string Images = Path.Combine(Path.GetTempPath(), "Images");
 
         /// <summary>The status store as Configuration.xml sets it up (modes: None 0, RPlusOnly 1, RPlusDemo 3).</summary>
         static RPlusPluginSetting Setting(params string[] modes)
         {
-            var setting = new RPlusPluginSetting { KeyPath = StatusKey, ValueName = "Status", SampleImageFolder = "/opt/rplus/Images" };
+            var setting = new RPlusPluginSetting { KeyPath = StatusKey, ValueName = "Status", SampleImageFolder = Images };
             foreach (var mode in modes.Length > 0 ? modes : new[] { "None=0", "RPlusOnly=1", "RPlusDemo=3" })
             {
                 string[] f = mode.Split('=');
@@ -87,7 +88,7 @@ namespace Solvimex.Tests
             setting.SetResolutionStatus(ResolutionStatus.RESOLUTION_ON);
             setting.SetResolutionStatus(ResolutionStatus.DEMO_ON);
             Assert.Equal(ResolutionStatus.None, setting.GetResolutionStatus());
-            Assert.Equal("/opt/rplus/Images/None.png", setting.GetSampleImage(ResolutionStatus.UNKNOWN).LocalPath);
+            Assert.Equal(Path.Combine(Images, "None.png"), setting.GetSampleImage(ResolutionStatus.UNKNOWN).LocalPath);
         }
 
         [Fact]
