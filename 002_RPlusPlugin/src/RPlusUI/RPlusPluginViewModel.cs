@@ -70,7 +70,6 @@ namespace RPlusPlugin.RPlusUI
                 Name = config.Name;
                 NameSpace = config.NameSpace;
                 Caption = config.Caption;
-                IsSupprotedBySystem = true;
                 ContentObject = new ContainerRootControl();
             }
         }
