@@ -117,7 +117,8 @@ namespace Solvimex.Tests
             // JalraLix.exe beside the assembly: here a script that writes down its arguments.
             string dir = Path.GetDirectoryName(typeof(ConfigurationNotifyModel).Assembly.Location);
             string exe = Path.Combine(dir, "JalraLix.exe"), launched = _log + ".launch";
-            Assert.False(File.Exists(exe));
+            // The built program stands aside while the script takes its place.
+            if (File.Exists(exe)) File.Move(exe, exe + ".built");
             File.WriteAllText(exe, "#!/bin/sh\necho \"$@\" > \"" + launched + "\"\n");
             try
             {
@@ -133,6 +134,7 @@ namespace Solvimex.Tests
             finally
             {
                 File.Delete(exe);
+                if (File.Exists(exe + ".built")) File.Move(exe + ".built", exe);
             }
         }
 

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using JalraLix.Base;
+using JalraLix.Model;
+using Microsoft.Win32;
+using Solvimex.Display.ConfigurationNotify.Model;
+using Solvimex.Utility.Configuration;
+using Solvimex.Utility.Notification;
+using Xunit;
+
+namespace Solvimex.Tests
+{
+    /// <summary>
+    /// The main program's own jobs that run without WPF: the second instance's messages to the first (IPC), the
+    /// store of committed pages (DspConfModel), the page list (ItemManagerModel) and the /notify lookup.
+    /// </summary>
+    public class JalraLixTests
+    {
+        static string TempPath(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jalralix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, name);
+        }
+
+        [Fact]
+        public void SecondInstance_LaunchAndDuplicate_ReachTheFirstInstancesHandler()
+        {
+            string port = "JalraLixTests." + Guid.NewGuid().ToString("N");
+            List<RemoteDataInfo.RemoteDataInfoEventArg> received = new List<RemoteDataInfo.RemoteDataInfoEventArg>();
+            new RemoteDataServer(port).AddHandler(received.Add);
+
+            // App.OnStartup of a second instance started with "/launch Solvimex.Display.Configuration".
+            RemoteDataClient client = new RemoteDataClient(port);
+            client.SendMessage((int)RemoteDataClient.EventsId.Launch, "Solvimex.Display.Configuration");
+            client.SendMessage((int)RemoteDataClient.EventsId.Duplicate, string.Empty);
+
+            // MainWindow.OnTrance reads the number as RemoteEventMode.
+            Assert.Equal(2, received.Count);
+            Assert.Equal(RemoteEventMode.ActiveMenu, (RemoteEventMode)received[0].Mode);
+            Assert.Equal("Solvimex.Display.Configuration", received[0].Message);
+            Assert.Equal(RemoteEventMode.ActiveWindow, (RemoteEventMode)received[1].Mode);
+        }
+
+        [Fact]
+        public void SecondInstance_WithoutAFirstOne_SendsNothingAndGoesOn()
+        {
+            new RemoteDataClient("JalraLixTests." + Guid.NewGuid().ToString("N")).SendMessage((int)RemoteDataClient.EventsId.Duplicate, string.Empty);
+        }
+
+        static ConfigData PageData(string value)
+        {
+            ConfigData data = new ConfigData();
+            DataSet set = new DataSet("Settings");
+            DataTable table = ConfigData.MakePluginTable("Display");
+            table.Rows.Add("Mode", value);
+            set.Tables.Add(table);
+            data.Plugins["Settings"] = set;
+            return data;
+        }
+
+        [Fact]
+        public void DspConf_CommittedPage_IsStoredAndReadBack()
+        {
+            string path = TempPath(DspConfModel.FileName);
+            DspConfModel model = new DspConfModel(path);
+            model.UpdateSetting("Solvimex.Display.Configuration", PageData("clone"), ApplyStage.NonVolatile);
+            model.CommitSettings();
+
+            DspConfModel.DspConf stored = DspConfModel.DspConf.LoadFromXMLFile(path);
+            Assert.Equal(ApplyStage.NonVolatile, stored.Stages["Solvimex.Display.Configuration"]);
+            DataTable table = stored.Settings.Configs["Solvimex.Display.Configuration"].Plugins["Settings"].Tables["Display"];
+            Assert.Equal("clone", table.Rows[0]["Value"]);
+        }
+
+        [Fact]
+        public void DspConf_LaterCommit_KeepsOtherPages_AndAPageWithoutDataDropsItsOld()
+        {
+            string path = TempPath(DspConfModel.FileName);
+            DspConfModel first = new DspConfModel(path);
+            first.UpdateSetting("Solvimex.Display.Configuration", PageData("clone"), ApplyStage.NonVolatile);
+            first.UpdateSetting("Solvimex.Display.TextScale", PageData("150"), ApplyStage.Stage1);
+            first.CommitSettings();
+
+            // The next run of the program.
+            DspConfModel next = new DspConfModel(path);
+            next.UpdateSetting("Solvimex.Display.TextScale", null, ApplyStage.Volatile);
+            next.CommitSettings();
+
+            DspConfModel.DspConf stored = DspConfModel.DspConf.LoadFromXMLFile(path);
+            Assert.True(stored.Settings.Configs.ContainsKey("Solvimex.Display.Configuration"));
+            Assert.False(stored.Settings.Configs.ContainsKey("Solvimex.Display.TextScale"));
+            Assert.Equal(ApplyStage.Volatile, stored.Stages["Solvimex.Display.TextScale"]);
+        }
+
+        [Fact]
+        public void PageList_BesideTheProgram_CreatesThePagesThatLoadHere()
+        {
+            // Mono loads the pages whose assemblies stand beside the tests and need no WPF to start.
+            ItemManagerModel items = new ItemManagerModel(ItemManagerModel.DefaultItemListPath);
+            Assert.Contains(items[0], item => item.NameSpace + "." + item.Name == "Solvimex.Display.TextScale");
+        }
+
+        [Fact]
+        public void PageList_DepthsComments_AndPagesThatDoNotLoadAreLeftOut()
+        {
+            string path = TempPath(ItemManagerModel.ItemListFileName);
+            File.WriteAllLines(path, new[] {
+                "# comment",
+                "1 Solvimex.Display.TextScale.ViewModel.TextScaleItemViewModelInstance, Solvimex.Display.TextScale",
+                "0 No.Such.PageInstance, NoSuchAssembly",
+                "notify Solvimex.Display.ConfigurationNotify.Model.ConfigurationNotifyModel, Solvimex.Display.ConfigurationNotify" });
+            ItemManagerModel items = new ItemManagerModel(path);
+            Assert.Equal(2, items.ItemDepth);
+            Assert.Empty(items[0]);
+            Assert.Equal("TextScale", items[1].Single().Name);
+        }
+
+        [Fact]
+        public void Notify_Configuration_Conf_ShowsTheToastThroughTheStandIn()
+        {
+            // App.ShowNotificaton for "/notify Configuration /notifyopt conf".
+            TestEnvironment.Displays();
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\SOLVIMEX\DisplayUtility\Solvimex.Display.Configuration", false);
+            string log = TempPath("toasts.log");
+            Environment.SetEnvironmentVariable("SOLVIMEX_TOAST_LOG", log);
+            Environment.SetEnvironmentVariable("SOLVIMEX_TOAST_ANSWER", "dismissed");
+
+            INotificationModel model = new NotifactionItemManagerModel().GetModel("Configuration");
+            Assert.IsType<ConfigurationNotifyModel>(model);
+            Assert.True(model.Initalize(new[] { "conf" }));
+            System.Windows.Threading.Dispatcher dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+            bool unloaded = false;
+            ToastNotificationProc toast = new ToastNotificationProc("Solvimex.Display.Utility", model);
+            toast.Unloaded += (o, e) => unloaded = true;
+            toast.ShowNotification();
+
+            Assert.True(unloaded);
+            Assert.Contains("\tSolvimex.Display.Utility\tdismissed\t", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void Notify_ModelFoundByNameSpaceAndName_UnknownNameGivesNone()
+        {
+            NotifactionItemManagerModel models = new NotifactionItemManagerModel();
+            Assert.IsType<ConfigurationNotifyModel>(models.GetModel("Solvimex.Display.Configuration"));
+            Assert.Null(models.GetModel("NoSuchNotification"));
+        }
+    }
+}
