@@ -142,9 +142,9 @@ namespace Solvimex.Display.Configuration
         {
             if (x.GetOutputConnector() == y.GetOutputConnector())
                 return 0;
-            if (x.GetOutputConnector() == DisplayDeviceTechnology.Internal)
+            if (x.GetOutputConnector() == OutputTechnology.INTERNAL)
                 return leftvalue;
-            if (y.GetOutputConnector() == DisplayDeviceTechnology.Internal)
+            if (y.GetOutputConnector() == OutputTechnology.INTERNAL)
                 return rightvalue;
             return 0;
         }

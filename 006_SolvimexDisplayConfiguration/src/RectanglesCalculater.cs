@@ -17,6 +17,7 @@ using System.Collections.ObjectModel;
 using Solvimex.Display.DataType;
 using Solvimex.Display.Configuration.Model;
 using System.Linq;
+using Rect = System.Windows.Rect;
 
 namespace Solvimex.Display.Configuration
 {

@@ -7,6 +7,7 @@ using Solvimex.Display.DataType;
 using System.ComponentModel;
 using Solvimex.Display.Configuration.Properties;
 using Solvimex.Display.MessageWindow.Base;
+using Rect = System.Windows.Rect;
 
 namespace Solvimex.Display.Configuration.Model
 {

@@ -72,7 +72,7 @@ namespace Solvimex.Display.Configuration.Model
             Key = string.Format("{0}{1:X8}", _basevalue.AdapterDevicePath, _basevalue.TargetID);
             // An internal connector uses the localised internal-panel name, and any other
             // connector uses the monitor's friendly name.
-            DisplayName = string.Format("{0}", _basevalue.OutputConnector == DisplayDeviceTechnology.Internal ? Properties.Resources.Dev_InernalLCD : _basevalue.TargetDevice.MonitorFriendlyDeviceName);
+            DisplayName = string.Format("{0}", _basevalue.OutputConnector == OutputTechnology.INTERNAL ? Properties.Resources.Dev_InernalLCD : _basevalue.TargetDevice.MonitorFriendlyDeviceName);
         }
     }
 }

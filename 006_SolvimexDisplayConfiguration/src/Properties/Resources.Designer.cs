@@ -60,11 +60,56 @@ namespace Solvimex.Display.Configuration.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Display properties.
+        /// </summary>
+        public static string Button_OpenDisplaySetting {
+            get {
+                return ResourceManager.GetString("Button_OpenDisplaySetting", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Display.
         /// </summary>
         public static string Dev_InernalLCD {
             get {
                 return ResourceManager.GetString("Dev_InernalLCD", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connected displays.
+        /// </summary>
+        public static string Display_DisplayInformation {
+            get {
+                return ResourceManager.GetString("Display_DisplayInformation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Display.
+        /// </summary>
+        public static string Display_SettingParentProperty {
+            get {
+                return ResourceManager.GetString("Display_SettingParentProperty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Make this my main display.
+        /// </summary>
+        public static string Display_SettingPrimary {
+            get {
+                return ResourceManager.GetString("Display_SettingPrimary", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Display Settings.
+        /// </summary>
+        public static string Display_SettingTitle {
+            get {
+                return ResourceManager.GetString("Display_SettingTitle", resourceCulture);
             }
         }
         
