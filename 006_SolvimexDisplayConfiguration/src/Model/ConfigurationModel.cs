@@ -189,9 +189,14 @@ namespace Solvimex.Display.Configuration.Model
             return false;
         }
 
+        /// <summary>
+        /// A device arriving or leaving brings a burst of display changes, so the refresh waits
+        /// for the timer's five ticks and the changes meanwhile are skipped.
+        /// </summary>
         public void UpdateConnectedDisplayDevices()
         {
-            UpdateDisplaySettings();
+            _connecteidinterval = 0;
+            _dispatchTimer.Start();
         }
 
         public void UpdateDisplaySettings()
