@@ -219,6 +219,8 @@ namespace Solvimex.Display.Configuration.Model
             }
 
             DisplayItem newsettings = NowDisplaySettings.Clone();
+            // The caller's path is the available list's own, which other layouts may hold too.
+            path = path.Clone();
 
             // Single mode holds one display, so the new path replaces whatever is there.
             if (SelectedTopology == Topology.Single && NowDisplaySettings.Count > 0)

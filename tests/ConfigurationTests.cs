@@ -1,0 +1,156 @@
+using System.Linq;
+using System.Windows;
+using Solvimex.Display;
+using Solvimex.Display.Configuration.Model;
+using Solvimex.Display.Configuration.ViewModel;
+using Xunit;
+
+namespace Solvimex.Tests
+{
+    /// <summary>
+    /// The Configuration page (006) as its view model drives ConfigurationModel: the program's own singletons
+    /// (DisplayItemViewModel.Instance over ConfigurationModel.Instance), on the display API stand-in's internal panel
+    /// (target 4352, 1920x1080) and HDMI monitor (target 4354, "XYZ 27Q", 2560x1440), starting in internal-only mode.
+    /// </summary>
+    public class ConfigurationTests
+    {
+        const uint Panel = 4352, Hdmi = 4354;
+
+        readonly ConfigurationModel _model = ConfigurationModel.Instance;
+        readonly DisplayItemViewModel _vm = DisplayItemViewModel.Instance;
+
+        public ConfigurationTests()
+        {
+            TestEnvironment.Displays();
+            _model.IsCommiting = false;
+            _model.UpdateDisplaySettings();
+        }
+
+        /// <summary>The edited layout: "target:source@x,y WxH" per path, by target.</summary>
+        string Layout()
+        {
+            return string.Join(" ", _model.NowDisplaySettings.OrderBy(p => p.TargetID).Select(p => string.Format("{0}:{1}@{2},{3} {4}x{5}",
+                p.TargetID, p.SourceID, p.SourceMode.Position.X, p.SourceMode.Position.Y, p.SourceMode.Width, p.SourceMode.Height)));
+        }
+
+        static string Applied()
+        {
+            return string.Join(" ", TestEnvironment.Applied().OrderBy(p => p.TargetId).Select(p => string.Format("{0}@{1},{2} {3}x{4}",
+                p.TargetId, p.X, p.Y, p.Width, p.Height)));
+        }
+
+        DisplayViewType Check(uint target)
+        {
+            return _vm.AvailableDisplays.Single(d => d.Value.TargetID == target);
+        }
+
+        DisplayItemViewType Screen(uint target)
+        {
+            return _vm.NowDisplaySettings.Single(i => i.Values.Any(p => p.TargetID == target));
+        }
+
+        [Fact]
+        public void ConnectedDisplays_AreListedWithTheirNamesAndModes_OnlyThePanelInUse()
+        {
+            Assert.Equal(new[] { "XYZ 27Q", Display.Configuration.Properties.Resources.Dev_InernalLCD },
+                _vm.AvailableDisplays.Select(d => d.DisplayName));
+            Assert.Equal(new[] { "2560x1440", "1920x1080" }, _model.AvailableDisplaySettings.Select(p =>
+                p.TargetMode.ActiveSize.X + "x" + p.TargetMode.ActiveSize.Y));
+            Assert.False(Check(Hdmi).IsEnabled);
+            Assert.True(Check(Panel).IsEnabled);
+            Assert.Equal(Topology.Single, _vm.SelectedTopology);
+            Assert.True(_vm.IsAvailableMultiDisplays);
+        }
+
+        [Fact]
+        public void AddingHdmiInExtend_PlacesItRightOfThePanel_ThenCloneAndBackToSingle()
+        {
+            _vm.SelectedTopology = Topology.Extend;
+            Check(Hdmi).IsEnabled = false;
+            Assert.Equal("4352:0@0,0 1920x1080", Layout());
+            Assert.False(_model.CanCommitDisplaySettings());
+
+            Check(Hdmi).IsEnabled = true;
+            Assert.Equal("4352:0@0,0 1920x1080 4354:1@1920,0 2560x1440", Layout());
+            Assert.Equal(2, _vm.NowDisplaySettings.Count);
+
+            _vm.SelectedTopology = Topology.Clone;
+            Assert.Equal("4352:0@0,0 1024x768 4354:0@0,0 1024x768", Layout());
+            Assert.Single(_vm.NowDisplaySettings);
+
+            _vm.SelectedTopology = Topology.Internal;
+            Assert.Equal(Topology.Single, _model.SelectedTopology);
+            Assert.Equal("4352:0@0,0 1024x768", Layout());
+            Assert.False(_model.IsModifiedDisplaySettings());
+        }
+
+        [Fact]
+        public void AddingInCloneKeepsTheExtendLayout()
+        {
+            _vm.SelectedTopology = Topology.Extend;
+            Check(Hdmi).IsEnabled = false;
+            Check(Hdmi).IsEnabled = true;
+            _vm.SelectedTopology = Topology.Clone;
+            Check(Hdmi).IsEnabled = false;
+            Check(Hdmi).IsEnabled = true;
+
+            _vm.SelectedTopology = Topology.Extend;
+            Assert.Equal("4352:0@0,0 1920x1080 4354:1@1920,0 2560x1440", Layout());
+        }
+
+        [Fact]
+        public void SettingThePrimary_MovesItToTheOrigin()
+        {
+            _vm.SelectedTopology = Topology.Extend;
+            Assert.Equal("4352:1@2560,0 1920x1080 4354:0@0,0 2560x1440", Layout());
+
+            Screen(Panel).IsMainDisplay = true;
+
+            Assert.Equal("4352:1@0,0 1920x1080 4354:0@-2560,0 2560x1440", Layout());
+            Assert.True(Screen(Panel).IsMainDisplay);
+            Assert.False(Screen(Hdmi).IsMainDisplay);
+        }
+
+        [Fact]
+        public void MovingAScreen_SnapsItToTheOthersEdge()
+        {
+            _vm.SelectedTopology = Topology.Extend;
+
+            Screen(Panel).Position = new Point(300, 1500);
+
+            Assert.Equal("4352:1@300,1440 1920x1080 4354:0@0,0 2560x1440", Layout());
+        }
+
+        [Fact]
+        public void Commit_AppliesTheLayout_AndRevertRestoresTheEarlierOne()
+        {
+            Assert.Equal("4352@0,0 1920x1080", Applied());
+            _vm.SelectedTopology = Topology.Extend;
+            Assert.True(_model.CanCommitDisplaySettings() && _model.IsModifiedDisplaySettings());
+
+            _model.Commit();
+            Assert.Equal("4352@2560,0 1920x1080 4354@0,0 2560x1440", Applied());
+            _model.UndoDisplaySettings();
+            Assert.Equal("4352@0,0 1920x1080", Applied());
+            Assert.False(_model.IsCommiting);
+
+            _model.Commit();
+            _model.CommitCurrentDisplaySettings();
+            Assert.Equal("4352@2560,0 1920x1080 4354@0,0 2560x1440", Applied());
+            Assert.Equal(Topology.Extend, _model.CurrentDisplaySettings.TopologyId);
+            Assert.False(_model.IsModifiedDisplaySettings());
+        }
+
+        [Fact]
+        public void CommitWithAnotherPrimary_AppliesThatScreenAtTheOrigin()
+        {
+            _vm.SelectedTopology = Topology.Extend;
+            Screen(Panel).IsMainDisplay = true;
+
+            _model.Commit();
+            _model.CommitCurrentDisplaySettings();
+
+            Assert.Equal("4352@0,0 1920x1080 4354@-2560,0 2560x1440", Applied());
+        }
+    }
+}
