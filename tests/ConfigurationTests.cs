@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using System.Windows;
+using System.Windows.Threading;
 using Solvimex.Display;
 using Solvimex.Display.Configuration.Model;
 using Solvimex.Display.Configuration.ViewModel;
@@ -60,6 +62,48 @@ namespace Solvimex.Tests
             Assert.True(Check(Panel).IsEnabled);
             Assert.Equal(Topology.Single, _vm.SelectedTopology);
             Assert.True(_vm.IsAvailableMultiDisplays);
+        }
+
+        [Fact]
+        public void TheHostsEntry_HandsOutThePage_WhoseApplyWaitsForAChangedLayout()
+        {
+            var page = new ConfigurationViewModelInstance().Instance;
+
+            Assert.Same(ConfigurationViewModel.Instance, page);
+            Assert.Equal("Solvimex.Display.Configuration", page.NameSpace + "." + page.Name);
+            Assert.False(page.CommitCommand.CanExecute());
+            _vm.SelectedTopology = Topology.Extend;
+            Assert.True(page.CommitCommand.CanExecute());
+        }
+
+        [Fact]
+        public void AnUnpluggedMonitor_LeavesTheListAfterTheDeviceChangesSettle()
+        {
+            TestEnvironment.Displays(hdmiConnected: false);
+            _model.UpdateConnectedDisplayDevices();
+            Assert.Equal(2, _vm.AvailableDisplays.Count);
+
+            var frame = new DispatcherFrame();
+            var wait = new DispatcherTimer { Interval = System.TimeSpan.FromSeconds(6) };
+            wait.Tick += (s, e) => { wait.Stop(); frame.Continue = false; };
+            wait.Start();
+            Dispatcher.PushFrame(frame);
+
+            Assert.Equal(new[] { Panel }, _vm.AvailableDisplays.Select(d => d.Value.TargetID));
+        }
+
+        [Fact]
+        public void MonitorsOfOneName_AreNumbered()
+        {
+            string data = System.Environment.GetEnvironmentVariable("SOLVIMEX_DISPLAY_STUB");
+            string[] lines = File.ReadAllLines(data);
+            string[] hdmiEdid = lines.SkipWhile(l => !l.StartsWith("target 4354")).Where(l => l.StartsWith("edid ")).ToArray();
+            File.WriteAllLines(data, lines.Where(l => !l.StartsWith("edid ")).SelectMany(l => l.StartsWith("pnp ") ? new[] { l }.Concat(hdmiEdid) : new[] { l }));
+            _model.UpdateDisplaySettings();
+
+            Assert.Equal(new[] { "XYZ 27Q (1)", "XYZ 27Q (2)" }, _model.AvailableDisplaySettings.Select(p => p.TargetDevice.MonitorFriendlyDeviceName));
+            Assert.Equal("XYZ 27Q (2)", _model.CurrentDisplaySettings.Single().TargetDevice.MonitorFriendlyDeviceName);
+            Assert.Equal("XYZ 27Q (1)", Check(Hdmi).DisplayName);
         }
 
         [Fact]
