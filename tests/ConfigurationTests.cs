@@ -83,6 +83,7 @@ namespace Solvimex.Tests
             _model.UpdateConnectedDisplayDevices();
             Assert.Equal(2, _vm.AvailableDisplays.Count);
 
+            // The model's timer ticks on the dispatcher of the thread that created it: the tests' thread.
             var frame = new DispatcherFrame();
             var wait = new DispatcherTimer { Interval = System.TimeSpan.FromSeconds(6) };
             wait.Tick += (s, e) => { wait.Stop(); frame.Continue = false; };
@@ -140,6 +141,20 @@ namespace Solvimex.Tests
 
             _vm.SelectedTopology = Topology.Extend;
             Assert.Equal("4352:0@0,0 1920x1080 4354:1@1920,0 2560x1440", Layout());
+        }
+
+        [Fact]
+        public void AMonitorTheSystemRefuses_StaysUnticked_WithTheReason()
+        {
+            _vm.SelectedTopology = Topology.Extend;
+            Check(Hdmi).IsEnabled = false;
+            TestEnvironment.Displays(hdmiConnected: false);
+            Check(Hdmi).IsEnabled = true;
+
+            Assert.False(Check(Hdmi).IsEnabled);
+            Assert.Equal("4352:0@0,0 1920x1080", Layout());
+            Assert.Equal(Display.Configuration.Properties.Resources.Error_CannotAddDisplayAnyMore,
+                ((System.ComponentModel.IDataErrorInfo)_vm)["AvailableDisplays"]);
         }
 
         [Fact]
