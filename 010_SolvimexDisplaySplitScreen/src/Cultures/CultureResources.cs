@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 using Solvimex.Display.SplitScreen.Properties;
+using App = System.Windows.Application;
 
 namespace Solvimex.Display.SplitScreen.Cultures
 {

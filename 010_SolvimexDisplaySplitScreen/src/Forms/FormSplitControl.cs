@@ -12,6 +12,9 @@ using Microsoft.Win32;
 
 namespace Solvimex.Display.SplitScreen.Forms
 {
+    // Color: System.Drawing's, not the namespace Solvimex.Display.Color of the display core
+    using Color = System.Drawing.Color;
+
     /// <summary>画面分割設定画面</summary>
     public partial class FormSplitControl : Form
     {
