@@ -701,3 +701,77 @@ EXPORT long ChangeDisplaySettingsExW(const WCHAR *lpszDeviceName, DEVMODEW *lpDe
     }
     return done(apply_pending(&w, dwflags & CDS_TEST));
 }
+
+/*
+ * SetWindowPos for the windows of Mono's WinForms on X11, whose HWND is an X window id: moves and sizes the
+ * top-level X window that holds it on the display named by DISPLAY, and restacks it (HWND_TOP/HWND_TOPMOST: on top;
+ * another window: just below that one's top-level window). SWP_SHOWWINDOW is left to the toolkit's own Show, which
+ * keeps its Visible in step. libX11 is loaded when first needed; an X error (no such window) fails the call as
+ * Windows does for a bad handle.
+ */
+#include <dlfcn.h>
+
+#define SWP_NOSIZE   0x0001
+#define SWP_NOMOVE   0x0002
+#define SWP_NOZORDER 0x0004
+#ifndef ERROR_INVALID_WINDOW_HANDLE
+#define ERROR_INVALID_WINDOW_HANDLE 1400
+#endif
+
+typedef struct { int x, y, width, height, border_width; unsigned long sibling; int stack_mode; } XWindowChanges;
+#define CWX (1 << 0)
+#define CWY (1 << 1)
+#define CWWidth (1 << 2)
+#define CWHeight (1 << 3)
+#define CWSibling (1 << 5)
+#define CWStackMode (1 << 6)
+#define Above 0
+#define Below 1
+
+static void *x11;
+static int x_failed;
+static int x_error(void *dpy, void *ev) { (void)dpy; (void)ev; x_failed = 1; return 0; }
+
+/* the child of the root window that holds w (w itself for a top-level window) */
+static unsigned long x_toplevel(void *dpy, unsigned long w)
+{
+    int (*query)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned int *) = dlsym(x11, "XQueryTree");
+    int (*xfree)(void *) = dlsym(x11, "XFree");
+    unsigned long root, parent, *children;
+    unsigned int n;
+    while (!x_failed && query(dpy, w, &root, &parent, &children, &n)) {
+        if (children) xfree(children);
+        if (parent == root) break;
+        w = parent;
+    }
+    return w;
+}
+
+EXPORT int SetWindowPos(void *hWnd, void *hWndInsertAfter, int X, int Y, int cx, int cy, uint32_t uFlags)
+{
+    void *(*open_display)(const char *), *(*set_handler)(void *), *old, *dpy;
+    int (*configure)(void *, unsigned long, unsigned int, XWindowChanges *), (*sync)(void *, int), (*close_display)(void *);
+    XWindowChanges c = { X, Y, cx > 0 ? cx : 1, cy > 0 ? cy : 1, 0, 0, Below };
+    unsigned int mask = 0;
+    if (!x11 && !(x11 = dlopen("libX11.so.6", RTLD_NOW))) return fail(0, ERROR_MOD_NOT_FOUND);
+    open_display = dlsym(x11, "XOpenDisplay"); configure = dlsym(x11, "XConfigureWindow");
+    sync = dlsym(x11, "XSync"); close_display = dlsym(x11, "XCloseDisplay"); set_handler = dlsym(x11, "XSetErrorHandler");
+    if (!hWnd) return fail(0, ERROR_INVALID_WINDOW_HANDLE);
+    if (!(dpy = open_display(NULL))) return fail(0, ERROR_GEN_FAILURE);
+    if (!(uFlags & SWP_NOMOVE)) mask |= CWX | CWY;
+    if (!(uFlags & SWP_NOSIZE)) mask |= CWWidth | CWHeight;
+    if (!(uFlags & SWP_NOZORDER)) {
+        mask |= CWStackMode;
+        if ((intptr_t)hWndInsertAfter == 0 || (intptr_t)hWndInsertAfter == -1) c.stack_mode = Above;  /* HWND_TOP, HWND_TOPMOST */
+        else if ((intptr_t)hWndInsertAfter < 0) mask &= ~CWStackMode;                                  /* HWND_BOTTOM, NOTOPMOST */
+        else mask |= CWSibling;
+    }
+    x_failed = 0;
+    old = set_handler((void *)x_error);
+    if (mask & CWSibling) c.sibling = x_toplevel(dpy, (unsigned long)(uintptr_t)hWndInsertAfter);
+    configure(dpy, x_toplevel(dpy, (unsigned long)(uintptr_t)hWnd), mask, &c);
+    sync(dpy, 0);
+    set_handler(old);
+    close_display(dpy);
+    return x_failed ? fail(0, ERROR_INVALID_WINDOW_HANDLE) : (int)done(1);
+}
