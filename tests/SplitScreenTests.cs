@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Solvimex.Display.SplitScreen.DataType;
 using Solvimex.Display.SplitScreen.Forms;
@@ -37,6 +38,93 @@ namespace Solvimex.Tests
                 yield return child;
                 foreach (Control d in All(child)) yield return d;
             }
+        }
+
+        /// <summary>A profile changed on the settings page and committed is what the page reads back from its XML file.</summary>
+        [Fact]
+        public void SettingsPage_ProfileChangedAndSaved_IsReadBackFromTheXmlFile()
+        {
+            var page = SplitScreenSettingsItemViewModel.Instance;
+            File.Delete(SplitScreenSettingsItemViewModel.ConfigFileName);
+            page.ReloadProfile();
+            page.AddProfileCommand.Execute();
+            page.SelectedKind = SplitScreenType.WideSplitViewRight;
+            page.SelectedProfile.ProfileSCKey = 0x31;
+            page.Config.EnableScreenSplit = true;
+            Assert.True(page.CommitCommand.CanExecute());
+            page.CommitCommand.Execute();
+            Assert.False(page.CommitCommand.CanExecute());
+
+            // An edit not committed: the page's refresh keeps it, the reload message drops it.
+            page.SelectedKind = SplitScreenType.Custom;
+            Assert.False(page.UpdateSplitScreenConf.CanExecute());
+            page.ReloadProfile();
+
+            ProfileItemType read = page.Config.ProfileItems.Single();
+            Assert.Equal(SplitScreenType.WideSplitViewRight, read.SplitKind);
+            Assert.Equal(0x31u, read.ProfileSCKey);
+            Assert.True(page.Config.EnableScreenSplit);
+        }
+
+        /// <summary>The profile-change message's index (lParam) selects that profile; an index past the list is refused.</summary>
+        [Fact]
+        public void SettingsPage_ProfileChangeMessageIndex_SelectsThatProfile()
+        {
+            var page = SplitScreenSettingsItemViewModel.Instance;
+            page.Config.ProfileItems.Clear();
+            foreach (string name in new[] { "a", "b", "c" }) page.Config.ProfileItems.Add(Profile(name, 1920));
+            page.CommitCommand.Execute();
+
+            Assert.True(page.UpdateIndexSplitScreenConf.CanExecute(2));
+            page.UpdateIndexSplitScreenConf.Execute(2);
+
+            Assert.Same(page.Config.ProfileItems[2], page.SelectedProfile);
+            Assert.False(page.CommitCommand.CanExecute());   // the split screen program switched it: nothing to save
+            Assert.False(page.UpdateIndexSplitScreenConf.CanExecute(3));
+        }
+
+        /// <summary>DeepCopy equals its original and shares nothing with it, down to a row of a monitor's areas; profile order counts.</summary>
+        [Fact]
+        public void Config_DeepCopy_IsEqualAndIndependent()
+        {
+            var config = new SplitScreenConfig();
+            config.ProfileItems.Add(Profile("a", 960, 960));
+            config.ProfileItems.Add(Profile("b", 1920));
+
+            SplitScreenConfig copy = config.DeepCopy();
+            Assert.True(copy == config);
+            copy.ProfileItems[0].Monitors[0].VSize[1][0] = 540;
+            Assert.Equal(1080u, config.ProfileItems[0].Monitors[0].VSize[1][0]);
+            Assert.True(copy != config);
+
+            SplitScreenConfig swapped = config.DeepCopy();
+            swapped.ProfileItems.Move(0, 1);
+            Assert.NotEqual(config, swapped);
+        }
+
+        /// <summary>
+        /// 016's XMLSerializable: the configuration written to its file (root element named as the split screen program
+        /// reads it) loads back equal, hotkeys included; a missing or broken file loads as null.
+        /// </summary>
+        [Fact]
+        public async Task XmlFile_RoundTripsTheConfig_MissingOrBrokenGivesNull()
+        {
+            var config = new SplitScreenConfig { EnableScreenSplit = true, SelectedNumber = 1 };
+            config.ProfileItems.Add(Profile("a", 1280, 640));
+            config.ProfileItems.Add(new ProfileItemType { ProfileName = "b", SplitKind = SplitScreenType.SquareSplitViewLeft });
+            config.ShortCutKey.ChangeNext = 0x27;
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+
+            config.SaveToXMLFile(file);
+            SplitScreenConfig read = SplitScreenConfig.LoadFromXMLFile(file);
+
+            Assert.Equal(config, read);
+            Assert.Equal(config.ShortCutKey, read.ShortCutKey);
+            Assert.Contains("<Solvimex.Display.SplitScreen.SplitScreenConfig", File.ReadAllText(file));
+            File.WriteAllText(file, "<Solvimex.Display.SplitScreen.SplitScreenConfig><broken");
+            Assert.Null(await SplitScreenConfig.LoadFromXMLFileAsync(file));
+            File.Delete(file);
+            Assert.Null(SplitScreenConfig.LoadFromXMLFile(file));
         }
 
         /// <summary>
