@@ -213,15 +213,6 @@ namespace Solvimex.Display.SplitScreen.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Remove.
-        /// </summary>
-        public static string IDS_REMOVE {
-            get {
-                return ResourceManager.GetString("IDS_REMOVE", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Edit areas.
         /// </summary>
         public static string IDS_EDIT {

@@ -44,7 +44,6 @@ namespace Solvimex.Display.SplitScreen.ViewModel
         private DelegateCommand _updateSplitScreenConf;
         private ICommand _updateIndexSplitScreenConf;
         private DelegateCommand _addProfileCommand;
-        private DelegateCommand _removeProfileCommand;
         private DelegateCommand _editProfileCommand;
 
         public static SplitScreenSettingsItemViewModel Instance { get { return _instance; } }
@@ -118,11 +117,6 @@ namespace Solvimex.Display.SplitScreen.ViewModel
             get { return _addProfileCommand ?? (_addProfileCommand = new DelegateCommand(DoAddProfile, () => true)); }
         }
 
-        public DelegateCommand RemoveProfileCommand
-        {
-            get { return _removeProfileCommand ?? (_removeProfileCommand = new DelegateCommand(DoRemoveProfile, () => Config.SelectedItem != null)); }
-        }
-
         /// <summary>Customプロファイルの分割エリアを画面上で編集する</summary>
         public DelegateCommand EditProfileCommand
         {
@@ -151,13 +145,6 @@ namespace Solvimex.Display.SplitScreen.ViewModel
         {
             Config.ProfileItems.Add(new ProfileItemType { ProfileName = Properties.Resources.IDS_PROFILE_NAME + " " + (Config.ProfileCount + 1) });
             SelectedProfile = Config.ProfileItems.Last();
-        }
-
-        private void DoRemoveProfile()
-        {
-            Config.ProfileItems.RemoveAt(Config.SelectedNumber);
-            Config.SelectedNumber = System.Math.Min(Config.SelectedNumber, Config.ProfileCount - 1);
-            OnPropertyChanged("SelectedProfile", "SelectedKind");
         }
 
         /// <summary>
