@@ -149,12 +149,19 @@ namespace Solvimex.Tests
                 () => All(overlay).OfType<Button>().Single(b => b.Name == "buttonOK").PerformClick(),
             });
             var timer = new Timer { Interval = 200 };
-            timer.Tick += (s, e) => { if (steps.Count > 0) steps.Dequeue()(); };
+            Exception failed = null;
+            timer.Tick += (s, e) =>
+            {
+                // A failed step, or steps that leave the editor open, close it: ShowDialog returns and the test fails.
+                try { if (steps.Count > 0) steps.Dequeue()(); else Application.OpenForms.OfType<FormSplitControl>().ToList().ForEach(f => f.Close()); }
+                catch (Exception ex) { failed = ex; steps.Clear(); }
+            };
             timer.Start();
 
             DialogResult result = SplitScreenSettingsItemViewModel.Instance.EditProfile(profile);
             timer.Dispose();
 
+            Assert.Null(failed);
             Assert.Equal(DialogResult.OK, result);
             ProfileItemType.MonitorType m = profile.Monitors.Single();
             Assert.Equal(new uint[] { 1920 }, m.HSize);
