@@ -220,5 +220,14 @@ namespace Solvimex.Display.SplitScreen.Properties {
                 return ResourceManager.GetString("IDS_EDIT", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Template: choose the template of the selected profile. ....
+        /// </summary>
+        public static string IDS_HELP_TEXT {
+            get {
+                return ResourceManager.GetString("IDS_HELP_TEXT", resourceCulture);
+            }
+        }
     }
 }
