@@ -248,19 +248,19 @@ namespace Solvimex.Display.Color.DataType
             get
             {
                 var result = new GammaArray();
-                if (GammaRamp.ContainsKey(ColorChannel.RED))
+                if (GammaRamp.ContainsKey(ColorChannel.Red))
                 {
-                    result.Red = GammaRamp[ColorChannel.RED].ToArray();
+                    result.Red = GammaRamp[ColorChannel.Red].ToArray();
                 }
 
-                if (GammaRamp.ContainsKey(ColorChannel.GREEN))
+                if (GammaRamp.ContainsKey(ColorChannel.Green))
                 {
-                    result.Green = GammaRamp[ColorChannel.GREEN].ToArray();
+                    result.Green = GammaRamp[ColorChannel.Green].ToArray();
                 }
 
-                if (GammaRamp.ContainsKey(ColorChannel.BLUE))
+                if (GammaRamp.ContainsKey(ColorChannel.Blue))
                 {
-                    result.Blue = GammaRamp[ColorChannel.BLUE].ToArray();
+                    result.Blue = GammaRamp[ColorChannel.Blue].ToArray();
                 }
 
                 return result;
@@ -270,9 +270,9 @@ namespace Solvimex.Display.Color.DataType
                 // The old ramp is cleared before the new lists are added, so a null channel array
                 // in value throws after the clear and leaves the ramp partly filled.
                 GammaRamp.Clear();
-                GammaRamp.Add(ColorChannel.RED, new List<UInt16>(value.Red));
-                GammaRamp.Add(ColorChannel.GREEN, new List<UInt16>(value.Green));
-                GammaRamp.Add(ColorChannel.BLUE, new List<UInt16>(value.Blue));
+                GammaRamp.Add(ColorChannel.Red, new List<UInt16>(value.Red));
+                GammaRamp.Add(ColorChannel.Green, new List<UInt16>(value.Green));
+                GammaRamp.Add(ColorChannel.Blue, new List<UInt16>(value.Blue));
             }
         }
         #endregion
@@ -306,9 +306,9 @@ namespace Solvimex.Display.Color.DataType
         /// </summary>
         public void InitGammaRamp()
         {
-            GammaRamp[ColorChannel.RED] = new List<ushort>();
-            GammaRamp[ColorChannel.GREEN] = new List<ushort>();
-            GammaRamp[ColorChannel.BLUE] = new List<ushort>();
+            GammaRamp[ColorChannel.Red] = new List<ushort>();
+            GammaRamp[ColorChannel.Green] = new List<ushort>();
+            GammaRamp[ColorChannel.Blue] = new List<ushort>();
         }
 
         /// <summary>
@@ -345,19 +345,19 @@ namespace Solvimex.Display.Color.DataType
             // Init runs first so that any channel missing from GammaRamp keeps whatever Init set
             // up.
             result.Init();
-            if (GammaRamp.ContainsKey(ColorChannel.RED))
+            if (GammaRamp.ContainsKey(ColorChannel.Red))
             {
-                result.Red = GammaRamp[ColorChannel.RED].ToArray();
+                result.Red = GammaRamp[ColorChannel.Red].ToArray();
             }
 
-            if (GammaRamp.ContainsKey(ColorChannel.GREEN))
+            if (GammaRamp.ContainsKey(ColorChannel.Green))
             {
-                result.Green = GammaRamp[ColorChannel.GREEN].ToArray();
+                result.Green = GammaRamp[ColorChannel.Green].ToArray();
             }
 
-            if (GammaRamp.ContainsKey(ColorChannel.BLUE))
+            if (GammaRamp.ContainsKey(ColorChannel.Blue))
             {
-                result.Blue = GammaRamp[ColorChannel.BLUE].ToArray();
+                result.Blue = GammaRamp[ColorChannel.Blue].ToArray();
             }
 
             // The entry count is taken from the red channel alone; for example, three 256-value
@@ -384,9 +384,9 @@ namespace Solvimex.Display.Color.DataType
 
             var result = new ColorConfig();
             result.InitGammaRamp();
-            result.GammaRamp[ColorChannel.RED].AddRange(data.Red);
-            result.GammaRamp[ColorChannel.GREEN].AddRange(data.Green);
-            result.GammaRamp[ColorChannel.BLUE].AddRange(data.Blue);
+            result.GammaRamp[ColorChannel.Red].AddRange(data.Red);
+            result.GammaRamp[ColorChannel.Green].AddRange(data.Green);
+            result.GammaRamp[ColorChannel.Blue].AddRange(data.Blue);
             result.IsUseGammaRamp = true;
             return result;
         }
@@ -567,7 +567,7 @@ namespace Solvimex.Display.Color.DataType
                     // Each value in this ramp must exist at the same index in the other ramp and
                     // match it. A channel key missing from either side throws inside the try, and
                     // the result is false.
-                    foreach (var key in new[] { ColorChannel.RED, ColorChannel.BLUE, ColorChannel.GREEN })
+                    foreach (var key in new[] { ColorChannel.Red, ColorChannel.Blue, ColorChannel.Green })
                     {
                         for (int i = 0; i < this.GammaRamp[key].Count; ++i)
                         {

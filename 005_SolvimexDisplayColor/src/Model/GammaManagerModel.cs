@@ -35,7 +35,7 @@ namespace Solvimex.Display.Color.Model
 			_hue = _path.TargetMode.Colors.Hue.Clone();
 			_saturation = _path.TargetMode.Colors.Saturation.Clone();
 			_gammaModels = new Dictionary<ColorChannel, GammaModel>();
-			foreach (ColorChannel channel in new ColorChannel[] { ColorChannel.R, ColorChannel.G, ColorChannel.B, ColorChannel.White })
+			foreach (ColorChannel channel in new ColorChannel[] { ColorChannel.Red, ColorChannel.Green, ColorChannel.Blue, ColorChannel.White })
 			{
 				_gammaModels.Add(channel, new GammaModel(channel, _path.TargetMode.Colors[channel], GammaModel.DefSize));
 			}
@@ -132,7 +132,7 @@ namespace Solvimex.Display.Color.Model
         public void SyncColorsToWhite()
         {
             _isIgnoreSetColor = true;
-            foreach (ColorChannel color in new ColorChannel[] { ColorChannel.R, ColorChannel.G, ColorChannel.B })
+            foreach (ColorChannel color in new ColorChannel[] { ColorChannel.Red, ColorChannel.Green, ColorChannel.Blue })
 			{
 				_gammaModels[color].Gamma = _gammaModels[ColorChannel.White].Gamma.Clone();
 				_gammaModels[color].Brightness = _gammaModels[ColorChannel.White].Brightness.Clone();

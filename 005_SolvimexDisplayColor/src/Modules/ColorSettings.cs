@@ -57,7 +57,7 @@ namespace Solvimex.Display.Color.Modules
             // Support depends only on the system file having an entry for this one output
             // technology. If it has none, initalize stops here, user settings are not loaded, and
             // the constructor falls back to empty containers.
-            foreach (OutputTechnology tech in new OutputTechnology[] { OutputTechnology.eDENSETAStandaloneInProduction })
+            foreach (OutputTechnology tech in new OutputTechnology[] { OutputTechnology.INTERNAL })
             {
                 string outputName = tech.ToString();
                 if (!SysConfig.Configs.ContainsKey(outputName)) return;
@@ -130,7 +130,7 @@ namespace Solvimex.Display.Color.Modules
 
         private void updateDriverSettings()
         {
-            string outputName = OutputTechnology.eDENSETAStandaloneInProduction.ToString();
+            string outputName = OutputTechnology.INTERNAL.ToString();
             DriverConfig = ColorTools.GetConfig();
             // Only the supported output is marked enabled, which is what the startup loop checks
             // before clearing its gamma-ramp flag.

@@ -79,7 +79,7 @@ namespace Solvimex.Display.Color.Tools
                     {
                         DisplayPathInfo tpath = path;
 
-                        if (dd.GetColor(ref tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.GetColor(ref tpath) != DisplayErrorCode.Success)
                             return false;
 
                         return _isSameAsDefault(tpath.TargetMode.Colors);
@@ -99,7 +99,7 @@ namespace Solvimex.Display.Color.Tools
                     {
                         DisplayPathInfo tpath = path;
 
-                        if (dd.GetColor(ref tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.GetColor(ref tpath) != DisplayErrorCode.Success)
                             return false;
 
                         if (!_isSameAsDefault(tpath.TargetMode.Colors))
@@ -112,7 +112,7 @@ namespace Solvimex.Display.Color.Tools
         //---------------------------------------------------------------------
         public static bool IsSameAsDefault(IDisplayDevice dd, ref DisplayPathInfo path)
         {
-            if (dd.GetColor(ref path) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+            if (dd.GetColor(ref path) != DisplayErrorCode.Success)
                 return false;
 
             if (!_isSameAsDefault(path.TargetMode.Colors))
@@ -121,7 +121,7 @@ namespace Solvimex.Display.Color.Tools
             return true;
         }
         //---------------------------------------------------------------------
-        public static bool ResetActualColor(OutputTechnology tech = OutputTechnology.OUTPUT_TECHNOLOGY_INTERNAL)
+        public static bool ResetActualColor(OutputTechnology tech = OutputTechnology.INTERNAL)
         {
             using (IDisplayDevice dd = DisplayDevice.CreateInstance())
             {
@@ -131,11 +131,11 @@ namespace Solvimex.Display.Color.Tools
                     {
                         DisplayPathInfo tpath = path;
 
-                        if (dd.GetColor(ref tpath) == DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.GetColor(ref tpath) == DisplayErrorCode.Success)
                         {
                             tpath.TargetMode.Colors.ResetToDefault();
                             LogHelper.Write("Reset {0} Actual Color Configuration by Native API", tech.ToString());
-                            return (dd.SetColor(tpath) == DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR);
+                            return (dd.SetColor(tpath) == DisplayErrorCode.Success);
                         }
                         else
                         {
@@ -153,7 +153,7 @@ namespace Solvimex.Display.Color.Tools
                             }
                             tpath.TargetMode.GammaTable = gamma;
                             LogHelper.Write("Reset {0} Actual Color Configuration by OS API", tech.ToString());
-                            return (dd.SetGammaRamp(tpath) == DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR);
+                            return (dd.SetGammaRamp(tpath) == DisplayErrorCode.Success);
                         }
                     }
                 }
@@ -172,12 +172,12 @@ namespace Solvimex.Display.Color.Tools
                     {
                         DisplayPathInfo tpath = path;
 
-                        if (dd.GetColor(ref tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.GetColor(ref tpath) != DisplayErrorCode.Success)
                             return false;
 
                         tpath.TargetMode.Colors.ResetToDefault();
 
-                        if (dd.SetColor(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.SetColor(tpath) != DisplayErrorCode.Success)
                             return false;
                     }
                 }
@@ -212,14 +212,14 @@ namespace Solvimex.Display.Color.Tools
 
                             tpath.TargetMode.IsUseGammaTable = true;
 
-                            if (dd.SetGammaRamp(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                            if (dd.SetGammaRamp(tpath) != DisplayErrorCode.Success)
                                 return false;
                         }
                         else
                         {
                             tpath.TargetMode.Colors = config.Configs[devname].Colors;
 
-                            if (dd.SetColor(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                            if (dd.SetColor(tpath) != DisplayErrorCode.Success)
                                 return false;
                         }
                     }
@@ -254,14 +254,14 @@ namespace Solvimex.Display.Color.Tools
 
                             tpath.TargetMode.IsUseGammaTable = true;
 
-                            if (dd.SetGammaRamp(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                            if (dd.SetGammaRamp(tpath) != DisplayErrorCode.Success)
                                 return false;
                         }
                         else
                         {
                             tpath.TargetMode.Colors = config.Configs[devname].Colors;
 
-                            if (dd.SetColor(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                            if (dd.SetColor(tpath) != DisplayErrorCode.Success)
                                 return false;
                         }
                     }
@@ -284,14 +284,14 @@ namespace Solvimex.Display.Color.Tools
                             tpath.TargetMode.GammaTable = config.GammaArray;
                             tpath.TargetMode.IsUseGammaTable = true;
                             
-                            if (dd.SetGammaRamp(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                            if (dd.SetGammaRamp(tpath) != DisplayErrorCode.Success)
                                 return false;
                         }
                         else
                         {
                             tpath.TargetMode.Colors = config.Colors;
 
-                            if (dd.SetColor(tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                            if (dd.SetColor(tpath) != DisplayErrorCode.Success)
                                 return false;
                         }
                         return true;
@@ -311,8 +311,8 @@ namespace Solvimex.Display.Color.Tools
                 {
                     DisplayPathInfo tpath = path;
 
-                    if (dd.GetGammaRamp(ref tpath) == DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR &&
-                        dd.GetColor(ref tpath) == DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                    if (dd.GetGammaRamp(ref tpath) == DisplayErrorCode.Success &&
+                        dd.GetColor(ref tpath) == DisplayErrorCode.Success)
                     {
                         ColorConfig cc = new ColorConfig();
                         cc.GammaArray = tpath.TargetMode.GammaTable;
@@ -344,8 +344,8 @@ namespace Solvimex.Display.Color.Tools
                     {
                         DisplayPathInfo tpath = path; //configに問題がある値が取得されていた場合でも問答無用で取得して表示してしまう
 
-                        if (dd.GetGammaRamp(ref tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR ||
-                            dd.GetColor(ref tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.GetGammaRamp(ref tpath) != DisplayErrorCode.Success ||
+                            dd.GetColor(ref tpath) != DisplayErrorCode.Success)
                         {
                             break;
                         }
@@ -381,7 +381,7 @@ namespace Solvimex.Display.Color.Tools
                     {
                         DisplayPathInfo tpath = path; //configに問題がある値が取得されていた場合でも問答無用で取得して表示してしまう
 
-                        if (dd.GetGammaRamp(ref tpath) != DisplayErrorCode.DISPLAY_ERRORCODE_NOERROR)
+                        if (dd.GetGammaRamp(ref tpath) != DisplayErrorCode.Success)
                         {
                             break;
                         }
@@ -747,7 +747,7 @@ namespace Solvimex.Display.Color.Tools
                 DisplayItem items = dd.GetAllDisplayPaths();
                 foreach (DisplayPathInfo path in items)
                 {
-                    if (path.OutputConnector == OutputTechnology.OUTPUT_TECHNOLOGY_INTERNAL)
+                    if (path.OutputConnector == OutputTechnology.INTERNAL)
                     {
                         uint man = path.TargetDevice.EdidManufactureId;
                         uint pro = path.TargetDevice.EdidProductCodeId;
