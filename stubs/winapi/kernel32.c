@@ -1,7 +1,7 @@
 /*
  * Stand-in for the kernel32.dll calls the display core makes on Linux (built as libkernel32.so):
- * LoadLibraryW/GetProcAddress/FreeLibrary load only the display stand-ins "gdi32.dll" and "user32.dll" (from the
- * folder of this library); vendor driver DLLs (nvapi64.dll, atiadlxx.dll, ...) are absent. No device file
+ * LoadLibraryW/GetProcAddress/FreeLibrary load only the display stand-ins "gdi32.dll" and "user32.dll" and the GPU
+ * driver stand-in "atiadlxx.dll" (from the folder of this library); other vendor driver DLLs (nvapi64.dll, ...) are absent. No device file
  * exists: CreateFileW fails, DeviceIoControl and CloseHandle too. Not Windows code.
  */
 #define _GNU_SOURCE
@@ -25,11 +25,11 @@ static int is_name(const WCHAR *s, const char *base)
 
 EXPORT void *LoadLibraryW(const WCHAR *lpLibFileName)
 {
-    static const char *libs[] = {"gdi32", "user32"};
+    static const char *libs[] = {"gdi32", "user32", "atiadlxx"};
     char path[4096];
     Dl_info info;
     void *h;
-    for (size_t k = 0; lpLibFileName && k < 2; k++) {
+    for (size_t k = 0; lpLibFileName && k < sizeof libs / sizeof libs[0]; k++) {
         if (!is_name(lpLibFileName, libs[k]) || !dladdr((void *)LoadLibraryW, &info)) continue;
         snprintf(path, sizeof path, "%s", info.dli_fname);
         char *slash = strrchr(path, '/');

@@ -95,6 +95,8 @@ static int parse_data(stub_world *w, FILE *f)
             t->nmodes++;
         } else if (!strcmp(key, "default")) {
             snprintf(w->deftopo, sizeof w->deftopo, "%s", rest);
+        } else if (!strcmp(key, "gpu")) {
+            snprintf(w->gpu, sizeof w->gpu, "%s", rest);
         } else {
             return -1;
         }

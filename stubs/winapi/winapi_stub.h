@@ -65,6 +65,7 @@ typedef struct {
     stub_target t[MAX_TARGETS]; int nt;
     int nsrc;
     char deftopo[16];
+    char gpu[16];                    /* "gpu amd": the GPU driver stand-in (atiadlxx.c) is on */
     stub_tstate ts[MAX_TARGETS];
     stub_sstate ss[MAX_SOURCES];
     char statefile[4096];
