@@ -20,12 +20,13 @@
 #define ADL_GAMMA_RAMP_SIZE  256
 #define ADL_USE_GAMMA_RAMP   (1 << 4)
 
-/* colour types and their range: current (= default until set), default, min, max, step */
+/* colour types and the panel's ranges (those of the program's editor): current (= default until set), default,
+   min, max, step */
 static const struct { int type, def, min, max, step; } colors[] = {
-    {1 << 0, 0, -100, 100, 1},     /* brightness */
-    {1 << 1, 100, 0, 200, 1},      /* contrast */
-    {1 << 2, 100, 0, 200, 1},      /* saturation */
-    {1 << 3, 0, -30, 30, 1},       /* hue */
+    {1 << 0, 0, -60, 100, 1},      /* brightness */
+    {1 << 1, 50, 40, 100, 1},      /* contrast */
+    {1 << 2, 0, -100, 100, 1},     /* saturation */
+    {1 << 3, 0, 0, 360, 1},        /* hue */
 };
 
 typedef struct {

@@ -170,11 +170,12 @@ namespace Solvimex.Display.Color.ViewModel
         {
             GammaModel model = Current;
             if (model == null) return;
+            // GammaModel checks the value against the channel's range (a value out of it is refused)
             switch (param)
             {
-                case ColorParam.Gamma: model.Gamma = new ColorData(value, model.Gamma); break;
-                case ColorParam.Brightness: model.Brightness = new ColorData(value, model.Brightness); break;
-                case ColorParam.Contrast: model.Contrast = new ColorData(value, model.Contrast); break;
+                case ColorParam.Gamma: model.Gamma = new ColorData(value); break;
+                case ColorParam.Brightness: model.Brightness = new ColorData(value); break;
+                case ColorParam.Contrast: model.Contrast = new ColorData(value); break;
             }
             OnPropertyChanged(param.ToString(), "Current");
         }
