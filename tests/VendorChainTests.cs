@@ -5,7 +5,7 @@ using Xunit;
 namespace Solvimex.Tests
 {
     /// <summary>
-    /// The device chain on a machine without vendor drivers (the stand-in loads no atiadlxx.dll or nvapi, Mono has no
+    /// The device chain on a machine without vendor drivers (atiadlxx.dll's stand-in is off, no nvapi, Mono has no
     /// Intel CUI COM server): the vendor nodes come up unsupported without throwing, and the chain goes on past them.
     /// </summary>
     public class VendorChainTests
