@@ -128,20 +128,22 @@ namespace Solvimex.Tests
             Assert.False(new ColorSettings().DoConf(data, ApplyStage.NonVolatile));
         }
         [Fact]
-        public void Editor_RedBrightness_UndoResetAndSyncToWhite()
+        public void Editor_RedGammaAndBrightness_UndoResetAndSyncToWhite()
         {
-            // The GPU driver stand-in's back-end (AMD) reports brightness and contrast, not gamma.
             GammaViewModel editor = Page().GammaViewModel;
             Assert.Equal(new[] { "INTERNAL" }, editor.Displays);
 
             editor.Channel = ColorChannel.Red;
+            editor.Gamma = 2.0;
             editor.Brightness = 10;
             editor.Brightness = 101;                  // above the device's maximum: refused, the value stays
 
+            Assert.Equal(2.0, editor.Gamma);
             Assert.Equal(10, editor.Brightness);
             Assert.Equal(0, editor.Manager[ColorChannel.Green].Brightness.Value);
             Assert.True(editor.UndoCommand.CanExecute());
             editor.UndoCommand.Execute();
+            Assert.Equal(1.0, editor.Gamma);
             Assert.Equal(0, editor.Brightness);
             Assert.False(editor.UndoCommand.CanExecute());
 

@@ -240,7 +240,8 @@ namespace Solvimex.Display.Control.AMD
             if (ADL_Display_ColorCaps_Get(adapter, (int)path.TargetID, ref caps, ref valids) != ADLDefines.ADL_OK)
                 return DisplayErrorCode.Fail;
 
-            ColorsData colors = (path.TargetMode.Colors != null) ? path.TargetMode.Colors.Clone() : new ColorsData();
+            // ADL has no gamma: the display keeps the default gamma (and its range) of the colour editor
+            ColorsData colors = new ColorsData(new GammaData(ColorData.FromColorParam(ColorParam.Gamma)));
             ColorParam got = 0;
             ColorData data;
             if (GetADLColor(adapter, (int)path.TargetID, caps & valids, ADLDefines.ADL_DISPLAY_COLOR_BRIGHTNESS, out data))
