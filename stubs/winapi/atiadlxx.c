@@ -62,6 +62,7 @@ typedef struct { int Feature; uint16_t gamma[ADL_GAMMA_RAMP_SIZE * 3]; int coeff
 
 typedef void *(*ADL_Main_Memory_Alloc)(int);
 static ADL_Main_Memory_Alloc alloc_cb;
+static int creates;                  /* ADL_Main_Control_Create calls not yet destroyed (one per back-end instance) */
 
 /* the data file, with the driver on; ADL_ERR_NOT_INIT before ADL_Main_Control_Create */
 static int load(stub_world *w)
@@ -102,17 +103,19 @@ EXPORT int ADL_Main_Control_Create(ADL_Main_Memory_Alloc callback, int iEnumConn
     stub_world w;
     (void)iEnumConnectedAdapters;
     if (!callback) return ADL_ERR_INVALID_PARAM;
+    ADL_Main_Memory_Alloc previous = alloc_cb;
     alloc_cb = callback;
     if (load(&w) != ADL_OK) {
-        alloc_cb = NULL;
+        alloc_cb = previous;
         return ADL_ERR;
     }
+    creates++;
     return ADL_OK;
 }
 
 EXPORT int ADL_Main_Control_Destroy(void)
 {
-    alloc_cb = NULL;
+    if (creates > 0 && --creates == 0) alloc_cb = NULL;
     return ADL_OK;
 }
 
