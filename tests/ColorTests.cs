@@ -177,7 +177,7 @@ namespace Solvimex.Tests
         public void GammaLut_BinaryForm_RoundTrips_AndItsChecksumRejectsACorruptTable()
         {
             var config = new ColorConfig { IsUseGammaRamp = true };
-            ushort[] reversed = ColorProfileFixture.Factory.Reverse().ToArray();
+            ushort[] reversed = Enumerable.Reverse(ColorProfileFixture.Factory).ToArray();
             config.GammaArray = new Solvimex.Display.Color.DataType.GammaArray { Red = ColorProfileFixture.Factory, Green = reversed, Blue = ColorProfileFixture.Factory };
             byte[] bytes = config.GetGammaLutStructure().Serialize();
             Assert.Equal(LUTSTRUCT<ushort>.GetSize(256), bytes.Length);
