@@ -3,12 +3,18 @@
  * (GetDisplayConfigBufferSizes, QueryDisplayConfig, SetDisplayConfig, DisplayConfigGetDeviceInfo) and the GDI
  * display-settings calls (EnumDisplayDevicesW, EnumDisplaySettingsExW, ChangeDisplaySettingsExW), with the
  * wingdi.h / winuser.h layouts. It serves the monitors of the data file and the state file (winapi_stub.c).
+ * SystemParametersInfoW (mouse speed, non-client metrics) and GetDpiForSystem serve the user's system parameters
+ * kept in the same state file (its dpi line is the DPI the session started with).
+ * It also registers and posts window messages (RegisterWindowMessageW, PostMessageW) into a message log (below).
  * Not Windows code.
  */
 #include <errno.h>
 #include <stddef.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
+#include <strings.h>
+#include <sys/file.h>
 #include "winapi_stub.h"
 
 typedef struct { uint32_t LowPart; int32_t HighPart; } LUID;
@@ -700,4 +706,267 @@ EXPORT long ChangeDisplaySettingsExW(const WCHAR *lpszDeviceName, DEVMODEW *lpDe
         return done(stub_save(&w) ? DISP_CHANGE_FAILED : DISP_CHANGE_SUCCESSFUL);
     }
     return done(apply_pending(&w, dwflags & CDS_TEST));
+}
+
+/* SystemParametersInfoW: the mouse speed and the non-client metrics, kept in the state file */
+#define SPI_GETNONCLIENTMETRICS 0x0029
+#define SPI_SETNONCLIENTMETRICS 0x002A
+#define SPI_GETMOUSESPEED       0x0070
+#define SPI_SETMOUSESPEED       0x0071
+
+typedef struct {
+    int32_t lfHeight, lfWidth, lfEscapement, lfOrientation, lfWeight;
+    uint8_t lfItalic, lfUnderline, lfStrikeOut, lfCharSet, lfOutPrecision, lfClipPrecision, lfQuality, lfPitchAndFamily;
+    WCHAR lfFaceName[32];
+} LOGFONTW;
+
+typedef struct {
+    uint32_t cbSize;
+    int32_t iBorderWidth, iScrollWidth, iScrollHeight, iCaptionWidth, iCaptionHeight;
+    LOGFONTW lfCaptionFont;
+    int32_t iSmCaptionWidth, iSmCaptionHeight;
+    LOGFONTW lfSmCaptionFont;
+    int32_t iMenuWidth, iMenuHeight;
+    LOGFONTW lfMenuFont, lfStatusFont, lfMessageFont;
+    int32_t iPaddedBorderWidth;
+} NONCLIENTMETRICSW;
+
+static int32_t *ncm_metric(NONCLIENTMETRICSW *n, int k)
+{
+    int32_t *m[STUB_NMETRICS] = {&n->iBorderWidth, &n->iScrollWidth, &n->iScrollHeight, &n->iCaptionWidth, &n->iCaptionHeight,
+                                 &n->iSmCaptionWidth, &n->iSmCaptionHeight, &n->iMenuWidth, &n->iMenuHeight, &n->iPaddedBorderWidth};
+    return m[k];
+}
+
+static LOGFONTW *ncm_font(NONCLIENTMETRICSW *n, int k)
+{
+    LOGFONTW *f[STUB_NFONTS] = {&n->lfCaptionFont, &n->lfSmCaptionFont, &n->lfMenuFont, &n->lfStatusFont, &n->lfMessageFont};
+    return f[k];
+}
+
+EXPORT int SystemParametersInfoW(uint32_t uiAction, uint32_t uiParam, void *pvParam, uint32_t fWinIni)
+{
+    stub_world w;
+    NONCLIENTMETRICSW *n = pvParam;
+    /* without iPaddedBorderWidth (before Vista) the structure is 4 bytes shorter */
+    int ncm_ok = (uiAction == SPI_GETNONCLIENTMETRICS || uiAction == SPI_SETNONCLIENTMETRICS) && n &&
+                 (n->cbSize == sizeof *n || n->cbSize == sizeof *n - 4) && uiParam == n->cbSize;
+    (void)fWinIni;
+    if (stub_load(&w)) return fail(0, ERROR_GEN_FAILURE);
+    switch (uiAction) {
+    case SPI_GETMOUSESPEED:
+        if (!pvParam) return fail(0, ERROR_INVALID_PARAMETER);
+        *(int32_t *)pvParam = w.sp.mousespeed;
+        return (int)done(1);
+    case SPI_SETMOUSESPEED:
+        if ((intptr_t)pvParam < 1 || (intptr_t)pvParam > 20) return fail(0, ERROR_INVALID_PARAMETER);
+        w.sp.mousespeed = (int)(intptr_t)pvParam;
+        break;
+    case SPI_GETNONCLIENTMETRICS:
+        if (!ncm_ok) return fail(0, ERROR_INVALID_PARAMETER);
+        for (int k = 0; k < STUB_NMETRICS; k++)
+            if (k < STUB_NMETRICS - 1 || n->cbSize == sizeof *n) *ncm_metric(n, k) = w.sp.metrics[k];
+        for (int k = 0; k < STUB_NFONTS; k++) {
+            LOGFONTW *lf = ncm_font(n, k);
+            memset(lf, 0, sizeof *lf);
+            lf->lfHeight = w.sp.font[k].height;
+            lf->lfWeight = w.sp.font[k].weight;
+            lf->lfCharSet = 1;   /* DEFAULT_CHARSET */
+            stub_wcopy(lf->lfFaceName, 32, w.sp.font[k].face);
+        }
+        return (int)done(1);
+    case SPI_SETNONCLIENTMETRICS:
+        if (!ncm_ok) return fail(0, ERROR_INVALID_PARAMETER);
+        for (int k = 0; k < STUB_NMETRICS; k++) {
+            int v = (k < STUB_NMETRICS - 1 || n->cbSize == sizeof *n) ? *ncm_metric(n, k) : w.sp.metrics[k];
+            if (v < 0 || (k != 0 && k != STUB_NMETRICS - 1 && v == 0)) return fail(0, ERROR_INVALID_PARAMETER);
+            w.sp.metrics[k] = v;
+        }
+        for (int k = 0; k < STUB_NFONTS; k++) {
+            LOGFONTW *lf = ncm_font(n, k);
+            int i;
+            w.sp.font[k].height = lf->lfHeight;
+            w.sp.font[k].weight = lf->lfWeight;
+            for (i = 0; i < 31 && lf->lfFaceName[i]; i++) w.sp.font[k].face[i] = lf->lfFaceName[i] < 128 ? (char)lf->lfFaceName[i] : '?';
+            w.sp.font[k].face[i] = 0;
+        }
+        break;
+    default:
+        return fail(0, ERROR_INVALID_PARAMETER);
+    }
+    return stub_save(&w) ? fail(0, ERROR_GEN_FAILURE) : (int)done(1);
+}
+
+/* the DPI the session started with (the state file's dpi line) */
+EXPORT uint32_t GetDpiForSystem(void)
+{
+    stub_world w;
+    return stub_load(&w) ? 96 : (uint32_t)w.sp.dpi;
+}
+
+/*
+ * Window messages: RegisterWindowMessageW and PostMessageW. No window exists here. The message log (the file named by
+ * SOLVIMEX_MESSAGE_LOG, default: the data file's name + ".messages") holds the registered names, so that a name gets
+ * the same number (0xC000-0xFFFF, case-insensitive, in order of first registration) in every process, and each
+ * message posted to HWND_BROADCAST:
+ *   register <number> <name>
+ *   post HWND_BROADCAST <name, or the number of an unregistered message> <number> wParam=<hex> lParam=<hex>
+ */
+#define HWND_BROADCAST              ((void *)0xFFFF)
+#define MAXINTATOM                  0xC000u
+#define ERROR_NOT_ENOUGH_MEMORY     8
+#define ERROR_INVALID_WINDOW_HANDLE 1400
+
+/* opens the message log for reading and appending, locked against the other processes; NULL if it cannot */
+static FILE *open_message_log(void)
+{
+    char path[4096];
+    const char *e = getenv("SOLVIMEX_MESSAGE_LOG");
+    FILE *f;
+    if (e && *e) {
+        snprintf(path, sizeof path, "%s", e);
+    } else {
+        stub_data_file(path, sizeof path - 10);
+        strcat(path, ".messages");
+    }
+    if (!(f = fopen(path, "a+"))) return NULL;
+    flock(fileno(f), LOCK_EX);
+    if (fseek(f, 0, SEEK_END) == 0 && ftell(f) == 0)
+        fprintf(f, "# window messages of the user32 stand-in (stubs/winapi): registered names, posts to HWND_BROADCAST\n");
+    return f;
+}
+
+static void close_message_log(FILE *f)
+{
+    fflush(f);
+    flock(fileno(f), LOCK_UN);
+    fclose(f);
+}
+
+/* the number registered for name, or with name empty the name registered for msg (0 if none); count: names registered */
+static uint32_t find_message(FILE *f, char *name, size_t n, uint32_t msg, uint32_t *count)
+{
+    char line[1024], reg[800];
+    uint32_t num, k = 0, found = 0;
+    rewind(f);
+    while (!found && fgets(line, sizeof line, f)) {
+        if (sscanf(line, "register %x %799[^\n]", &num, reg) != 2) continue;
+        k++;
+        if (*name ? !strcasecmp(reg, name) : num == msg) found = num;
+    }
+    if (found && !*name) snprintf(name, n, "%s", reg);
+    if (count) *count = k;
+    fseek(f, 0, SEEK_END);
+    return found;
+}
+
+EXPORT uint32_t RegisterWindowMessageW(const WCHAR *lpString)
+{
+    char name[800];
+    size_t o = 0, k;
+    uint32_t num, count;
+    FILE *f;
+    for (k = 0; lpString && lpString[k]; k++) { /* the name in UTF-8, at most 255 characters as an atom */
+        WCHAR c = lpString[k];
+        if (k == 255) return fail(0, ERROR_INVALID_PARAMETER);
+        if (c < 0x80) {
+            name[o++] = (char)c;
+        } else if (c < 0x800) {
+            name[o++] = (char)(0xC0 | c >> 6); name[o++] = (char)(0x80 | (c & 0x3F));
+        } else {
+            name[o++] = (char)(0xE0 | c >> 12); name[o++] = (char)(0x80 | (c >> 6 & 0x3F)); name[o++] = (char)(0x80 | (c & 0x3F));
+        }
+    }
+    name[o] = 0;
+    if (!o) return fail(0, ERROR_INVALID_PARAMETER);
+    if (!(f = open_message_log())) return fail(0, ERROR_GEN_FAILURE);
+    if (!(num = find_message(f, name, sizeof name, 0, &count)) && count <= 0xFFFF - MAXINTATOM) {
+        num = MAXINTATOM + count;
+        fprintf(f, "register 0x%04X %s\n", num, name);
+    }
+    close_message_log(f);
+    return num ? (uint32_t)done(num) : (uint32_t)fail(0, ERROR_NOT_ENOUGH_MEMORY);
+}
+
+EXPORT int PostMessageW(void *hWnd, uint32_t Msg, uintptr_t wParam, intptr_t lParam)
+{
+    char name[800] = "";
+    FILE *f;
+    if (hWnd != HWND_BROADCAST) return fail(0, ERROR_INVALID_WINDOW_HANDLE);
+    if (!(f = open_message_log())) return fail(0, ERROR_GEN_FAILURE);
+    if (Msg < MAXINTATOM || !find_message(f, name, sizeof name, Msg, NULL)) snprintf(name, sizeof name, "0x%04X", Msg);
+    fprintf(f, "post HWND_BROADCAST %s 0x%04X wParam=0x%lX lParam=0x%lX\n", name, Msg, (unsigned long)wParam, (unsigned long)lParam);
+    close_message_log(f);
+    return (int)done(1);
+}
+
+/*
+ * SetWindowPos for the windows of Mono's WinForms on X11, whose HWND is an X window id: moves and sizes the
+ * top-level X window that holds it on the display named by DISPLAY, and restacks it (HWND_TOP/HWND_TOPMOST: on top;
+ * another window: just below that one's top-level window). SWP_SHOWWINDOW is left to the toolkit's own Show, which
+ * keeps its Visible in step. libX11 is loaded when first needed; an X error (no such window) fails the call as
+ * Windows does for a bad handle.
+ */
+#include <dlfcn.h>
+
+#define SWP_NOSIZE   0x0001
+#define SWP_NOMOVE   0x0002
+#define SWP_NOZORDER 0x0004
+
+typedef struct { int x, y, width, height, border_width; unsigned long sibling; int stack_mode; } XWindowChanges;
+#define CWX (1 << 0)
+#define CWY (1 << 1)
+#define CWWidth (1 << 2)
+#define CWHeight (1 << 3)
+#define CWSibling (1 << 5)
+#define CWStackMode (1 << 6)
+#define Above 0
+#define Below 1
+
+static void *x11;
+static int x_failed;
+static int x_error(void *dpy, void *ev) { (void)dpy; (void)ev; x_failed = 1; return 0; }
+
+/* the child of the root window that holds w (w itself for a top-level window) */
+static unsigned long x_toplevel(void *dpy, unsigned long w)
+{
+    int (*query)(void *, unsigned long, unsigned long *, unsigned long *, unsigned long **, unsigned int *) = dlsym(x11, "XQueryTree");
+    int (*xfree)(void *) = dlsym(x11, "XFree");
+    unsigned long root, parent, *children;
+    unsigned int n;
+    while (!x_failed && query(dpy, w, &root, &parent, &children, &n)) {
+        if (children) xfree(children);
+        if (parent == root) break;
+        w = parent;
+    }
+    return w;
+}
+
+EXPORT int SetWindowPos(void *hWnd, void *hWndInsertAfter, int X, int Y, int cx, int cy, uint32_t uFlags)
+{
+    void *(*open_display)(const char *), *(*set_handler)(void *), *old, *dpy;
+    int (*configure)(void *, unsigned long, unsigned int, XWindowChanges *), (*sync)(void *, int), (*close_display)(void *);
+    XWindowChanges c = { X, Y, cx > 0 ? cx : 1, cy > 0 ? cy : 1, 0, 0, Below };
+    unsigned int mask = 0;
+    if (!x11 && !(x11 = dlopen("libX11.so.6", RTLD_NOW))) return fail(0, ERROR_MOD_NOT_FOUND);
+    open_display = dlsym(x11, "XOpenDisplay"); configure = dlsym(x11, "XConfigureWindow");
+    sync = dlsym(x11, "XSync"); close_display = dlsym(x11, "XCloseDisplay"); set_handler = dlsym(x11, "XSetErrorHandler");
+    if (!hWnd) return fail(0, ERROR_INVALID_WINDOW_HANDLE);
+    if (!(dpy = open_display(NULL))) return fail(0, ERROR_GEN_FAILURE);
+    if (!(uFlags & SWP_NOMOVE)) mask |= CWX | CWY;
+    if (!(uFlags & SWP_NOSIZE)) mask |= CWWidth | CWHeight;
+    if (!(uFlags & SWP_NOZORDER)) {
+        mask |= CWStackMode;
+        if ((intptr_t)hWndInsertAfter == 0 || (intptr_t)hWndInsertAfter == -1) c.stack_mode = Above;  /* HWND_TOP, HWND_TOPMOST */
+        else if ((intptr_t)hWndInsertAfter < 0) mask &= ~CWStackMode;                                  /* HWND_BOTTOM, NOTOPMOST */
+        else mask |= CWSibling;
+    }
+    x_failed = 0;
+    old = set_handler((void *)x_error);
+    if (mask & CWSibling) c.sibling = x_toplevel(dpy, (unsigned long)(uintptr_t)hWndInsertAfter);
+    configure(dpy, x_toplevel(dpy, (unsigned long)(uintptr_t)hWnd), mask, &c);
+    sync(dpy, 0);
+    set_handler(old);
+    close_display(dpy);
+    return x_failed ? fail(0, ERROR_INVALID_WINDOW_HANDLE) : (int)done(1);
 }

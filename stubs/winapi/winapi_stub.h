@@ -7,6 +7,7 @@
 #ifndef WINAPI_STUB_H
 #define WINAPI_STUB_H
 
+#include <stddef.h>
 #include <stdint.h>
 
 #define EXPORT __attribute__((visibility("default")))
@@ -60,13 +61,26 @@ typedef struct {                     /* one source (\\.\DISPLAYn) */
     uint32_t pw, ph, prot, phz, pbpp; int32_t px, py;
 } stub_sstate;
 
+typedef struct { int32_t height, weight; char face[32]; } stub_font;
+
+/* the user's system parameters (SystemParametersInfoW, GetDpiForSystem) */
+#define STUB_NMETRICS 10     /* border, scroll w/h, caption w/h, small caption w/h, menu w/h, padded border */
+#define STUB_NFONTS   5      /* caption, small caption, menu, status, message */
+typedef struct {
+    int dpi, mousespeed;
+    int metrics[STUB_NMETRICS];
+    stub_font font[STUB_NFONTS];
+} stub_params;
+
 typedef struct {
     stub_adapter ad[MAX_ADAPTERS]; int nad;
     stub_target t[MAX_TARGETS]; int nt;
     int nsrc;
     char deftopo[16];
+    char gpu[16];                    /* "gpu amd": the GPU driver stand-in (atiadlxx.c) is on */
     stub_tstate ts[MAX_TARGETS];
     stub_sstate ss[MAX_SOURCES];
+    stub_params sp;
     char statefile[4096];
 } stub_world;
 
@@ -86,5 +100,6 @@ int stub_primary(const stub_world *w);
 void stub_wcopy(WCHAR *dst, int n, const char *src);
 int stub_wmatch(const WCHAR *a, const char *b);   /* case-insensitive */
 void stub_gdi_name(char *buf, int gs);
+void stub_data_file(char *buf, size_t n);          /* SOLVIMEX_DISPLAY_STUB, or displays.txt beside the library */
 
 #endif
