@@ -77,6 +77,18 @@ namespace Solvimex.Tests
         }
 
         [Fact]
+        public void ShowingThePageAgain_RereadsTheListOnlyIfTheMonitorsChanged()
+        {
+            var before = _model.AvailableDisplaySettings;
+            _vm.RaiseEventIfUpdated();
+            Assert.Same(before, _model.AvailableDisplaySettings);
+
+            TestEnvironment.Displays(hdmiConnected: false);
+            _vm.RaiseEventIfUpdated();
+            Assert.Equal(new[] { Panel }, _vm.AvailableDisplays.Select(d => d.Value.TargetID));
+        }
+
+        [Fact]
         public void AnUnpluggedMonitor_LeavesTheListAfterTheDeviceChangesSettle()
         {
             TestEnvironment.Displays(hdmiConnected: false);
