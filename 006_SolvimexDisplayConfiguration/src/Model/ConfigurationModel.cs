@@ -189,9 +189,14 @@ namespace Solvimex.Display.Configuration.Model
             return false;
         }
 
+        /// <summary>
+        /// A device arriving or leaving brings a burst of display changes, so the refresh waits
+        /// for the timer's five ticks and the changes meanwhile are skipped.
+        /// </summary>
         public void UpdateConnectedDisplayDevices()
         {
-            UpdateDisplaySettings();
+            _connecteidinterval = 0;
+            _dispatchTimer.Start();
         }
 
         public void UpdateDisplaySettings()
@@ -214,6 +219,8 @@ namespace Solvimex.Display.Configuration.Model
             }
 
             DisplayItem newsettings = NowDisplaySettings.Clone();
+            // The caller's path is the available list's own, which other layouts may hold too.
+            path = path.Clone();
 
             // Single mode holds one display, so the new path replaces whatever is there.
             if (SelectedTopology == Topology.Single && NowDisplaySettings.Count > 0)
