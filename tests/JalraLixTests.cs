@@ -17,7 +17,7 @@ namespace Solvimex.Tests
     /// The main program's own jobs that run without WPF: the second instance's messages to the first (IPC), the
     /// store of committed pages (DspConfModel), the page list (ItemManagerModel) and the /notify lookup.
     /// </summary>
-    public class JalraLixTests
+    public class JalraLixTests : IClassFixture<ColorProfileFixture>
     {
         static string TempPath(string name)
         {
@@ -99,9 +99,13 @@ namespace Solvimex.Tests
         [Fact]
         public void PageList_BesideTheProgram_CreatesThePagesThatLoadHere()
         {
-            // Mono loads the pages whose assemblies stand beside the tests and need no WPF to start.
+            // Each page is created once a process: here on the machine the page tests set up (the stand-in's monitors
+            // with its GPU driver on, the Color page's system profile). Mono loads the pages beside the tests.
+            File.AppendAllText(TestEnvironment.Displays(), "gpu amd" + Environment.NewLine);
             ItemManagerModel items = new ItemManagerModel(ItemManagerModel.DefaultItemListPath);
-            Assert.Contains(items[0], item => item.NameSpace + "." + item.Name == "Solvimex.Display.TextScale");
+            Assert.Equal(new[] { "Configuration", "Color", "TextScale" }, items[0].Select(item => item.Name));
+            // The ResolutionPlus wrapper (004) is not beside the tests: left out.
+            Assert.Equal(new[] { "SplitScreen", "SplitScreenInstall" }, items[1].Select(item => item.Name));
         }
 
         [Fact]
