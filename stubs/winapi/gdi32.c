@@ -1,15 +1,13 @@
 /*
  * Stand-in for gdi32.dll's display calls on Linux (built as libgdi32.so, reached through the <dllmap> in
  * Solvimex.Display.proxy.dll.config or through LoadLibrary/GetProcAddress): CreateDCW, DeleteDC,
- * GetDeviceGammaRamp and SetDeviceGammaRamp. A display's gamma ramp (WORD[3][256], identity at first) is kept
+ * GetDeviceGammaRamp, SetDeviceGammaRamp and GetDeviceCaps (the DPI). A display's gamma ramp (WORD[3][256], identity at first) is kept
  * in the state file (winapi_stub.c). Not Windows code.
  */
 #include <errno.h>
 #include <stdint.h>
 #include <string.h>
 #include "winapi_stub.h"
-
-#define HDC_BASE 0x4DC00000u   /* a display DC is HDC_BASE + source number */
 
 static int source_of_dc(const stub_world *w, void *hdc)
 {
@@ -72,4 +70,13 @@ EXPORT int SetDeviceGammaRamp(void *hdc, void *lpRamp)
     if (stub_save(&w)) return fail(ERROR_GEN_FAILURE);
     errno = 0;
     return 1;
+}
+
+/* LOGPIXELSX / LOGPIXELSY of a display DC: the DPI the session started with (the state file's dpi line) */
+EXPORT int GetDeviceCaps(void *hdc, int index)
+{
+    stub_world w;
+    if ((index != 88 && index != 90) || stub_load(&w) || source_of_dc(&w, hdc) < 0) return fail(ERROR_INVALID_PARAMETER);
+    errno = 0;
+    return w.sp.dpi;
 }

@@ -3,7 +3,7 @@
  * (GetDisplayConfigBufferSizes, QueryDisplayConfig, SetDisplayConfig, DisplayConfigGetDeviceInfo) and the GDI
  * display-settings calls (EnumDisplayDevicesW, EnumDisplaySettingsExW, ChangeDisplaySettingsExW), with the
  * wingdi.h / winuser.h layouts. It serves the monitors of the data file and the state file (winapi_stub.c).
- * SystemParametersInfoW (mouse speed, non-client metrics) and GetDpiForSystem serve the user's system parameters
+ * SystemParametersInfoW (mouse speed, non-client metrics) and GetDC (the screen DC for gdi32's GetDeviceCaps) serve the user's system parameters
  * kept in the same state file (its dpi line is the DPI the session started with).
  * It also registers and posts window messages (RegisterWindowMessageW, PostMessageW) into a message log (below).
  * Not Windows code.
@@ -797,11 +797,19 @@ EXPORT int SystemParametersInfoW(uint32_t uiAction, uint32_t uiParam, void *pvPa
     return stub_save(&w) ? fail(0, ERROR_GEN_FAILURE) : (int)done(1);
 }
 
-/* the DPI the session started with (the state file's dpi line) */
-EXPORT uint32_t GetDpiForSystem(void)
+/* the screen DC (hWnd NULL): the primary display's DC of the gdi32 stand-in, whose GetDeviceCaps gives the DPI */
+EXPORT void *GetDC(void *hWnd)
 {
     stub_world w;
-    return stub_load(&w) ? 96 : (uint32_t)w.sp.dpi;
+    int g;
+    if (hWnd || stub_load(&w) || (g = stub_primary(&w)) < 0) return (void *)(uintptr_t)fail(0, ERROR_INVALID_PARAMETER);
+    return (void *)(uintptr_t)done(HDC_BASE + g + 1);
+}
+
+EXPORT int ReleaseDC(void *hWnd, void *hDC)
+{
+    (void)hWnd;
+    return (uintptr_t)hDC > HDC_BASE ? (int)done(1) : fail(0, ERROR_INVALID_PARAMETER);
 }
 
 /*

@@ -63,7 +63,9 @@ typedef struct {                     /* one source (\\.\DISPLAYn) */
 
 typedef struct { int32_t height, weight; char face[32]; } stub_font;
 
-/* the user's system parameters (SystemParametersInfoW, GetDpiForSystem) */
+#define HDC_BASE 0x4DC00000u   /* a display DC of the gdi32 stand-in is HDC_BASE + source number */
+
+/* the user's system parameters (SystemParametersInfoW, GetDC + GetDeviceCaps) */
 #define STUB_NMETRICS 10     /* border, scroll w/h, caption w/h, small caption w/h, menu w/h, padded border */
 #define STUB_NFONTS   5      /* caption, small caption, menu, status, message */
 typedef struct {
