@@ -213,6 +213,26 @@ namespace Solvimex.Tests
         }
 
         [Fact]
+        public void RevertAfterAMoveOrAnotherPrimary_PutsTheScreensBack()
+        {
+            TestEnvironment.Displays("extend");
+            _model.UpdateDisplaySettings();
+            string before = Applied();
+
+            Screen(Panel).Position = new Point(300, 1500);
+            _model.Commit();
+            Assert.NotEqual(before, Applied());
+            _model.UndoDisplaySettings();
+            Assert.Equal(before, Applied());
+
+            Screen(Hdmi).IsMainDisplay = true;
+            _model.Commit();
+            Assert.NotEqual(before, Applied());
+            _model.UndoDisplaySettings();
+            Assert.Equal(before, Applied());
+        }
+
+        [Fact]
         public void CommitWithAnotherPrimary_AppliesThatScreenAtTheOrigin()
         {
             _vm.SelectedTopology = Topology.Extend;

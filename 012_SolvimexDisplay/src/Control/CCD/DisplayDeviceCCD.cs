@@ -306,6 +306,7 @@ namespace Solvimex.Display.Control.CCD
                 }
             }
             item.TopologyId = DisplayDeviceBase.CalcTopology(item);
+            item.IsSourceResolution = true;
             flag |= DisplayProcFlag.GetDevice | DisplayProcFlag.GetResolution;
             return DisplayErrorCode.Success;
         }
