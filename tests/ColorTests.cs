@@ -86,6 +86,7 @@ namespace Solvimex.Tests
             page.IsEnabled = true;
             page.CommitCommand.Execute();
             Assert.False(page.CommitCommand.CanExecute());
+            Assert.True(page.CancelCommand.CanExecute());     // the host's Cancel stays open while another page has a change
             page.IsEnabled = false;
             Assert.True(page.CommitCommand.CanExecute());
             GpuOn();
@@ -155,6 +156,22 @@ namespace Solvimex.Tests
             editor.ResetCommand.Execute();
             Assert.Equal(50, editor.Contrast);
             Assert.Equal(60, editor.Manager[ColorChannel.Green].Contrast.Value);
+        }
+
+        [Fact]
+        public void Editor_FirstChannelEdit_IsSentAsANewColourSet()
+        {
+            GpuOn();
+            var displays = new Solvimex.Display.Color.Model.DisplayManagerModel();
+            displays.UpdateDevices();
+            Solvimex.Display.DataType.DisplayPathInfo path = displays[0].Item1;
+            ColorsData reported = path.TargetMode.Colors;
+
+            displays[0].Item2[ColorChannel.Red].Gamma = new ColorData(2.0);
+
+            // SetColor sends only a set that differs from the one the device reported: the edit must not change that one
+            Assert.Equal(1.0, reported.Red.Gamma.Value);
+            Assert.Equal(2.0, path.TargetMode.Colors.Red.Gamma.Value);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Solvimex.Display.Color.Model
 			_gammaModels = new Dictionary<ColorChannel, GammaModel>();
 			foreach (ColorChannel channel in new ColorChannel[] { ColorChannel.Red, ColorChannel.Green, ColorChannel.Blue, ColorChannel.White })
 			{
-				_gammaModels.Add(channel, new GammaModel(channel, _path.TargetMode.Colors[channel], GammaModel.DefSize));
+				_gammaModels.Add(channel, new GammaModel(channel, _path.TargetMode.Colors[channel].Clone(), GammaModel.DefSize));
 			}
 			foreach (ColorChannel color in _gammaModels.Keys)
 			{

@@ -127,7 +127,7 @@ namespace Solvimex.Display.Color.ViewModel
 
         protected override bool canDoCancel()
         {
-            return _model.IsModified;
+            return true;
         }
 
         protected override void DoHelp()
