@@ -120,6 +120,22 @@ namespace Solvimex.Tests
         }
 
         [Fact]
+        public void AStartWithOnlyAnExternalDisplayOn_ShowsThatDisplayAsTheSingleLayout_Unmodified()
+        {
+            // A DP monitor (target 4353) ahead of the HDMI one: the first external monitor, which "external" turns on.
+            string data = TestEnvironment.Displays("external");
+            string[] lines = File.ReadAllLines(data);
+            File.WriteAllLines(data, lines.TakeWhile(l => !l.StartsWith("target 4354"))
+                .Concat(new[] { "target 4353 dp external connected", "pnp ABC1900 5&1C3D5E7F&0&UID4353", "mode 1920 1200 60 preferred", "" })
+                .Concat(lines.SkipWhile(l => !l.StartsWith("target 4354"))));
+            _model.UpdateDisplaySettings();
+
+            Assert.Equal(Topology.Single, _model.SelectedTopology);
+            Assert.Equal("4353:0@0,0 1024x768", Layout());
+            Assert.False(_model.IsModifiedDisplaySettings());
+        }
+
+        [Fact]
         public void AddingHdmiInExtend_PlacesItRightOfThePanel_ThenCloneAndBackToSingle()
         {
             _vm.SelectedTopology = Topology.Extend;

@@ -101,11 +101,11 @@ namespace Solvimex.Display.Configuration.Model
         /// </summary>
         public Topology SelectedTopology
         {
-            // Internal maps to Single because the internal-only layout is stored under the Single
-            // key. A mode with no stored layout is ignored, so the previous selection stays.
+            // Internal and External map to Single because a one-display layout is stored under the
+            // Single key. A mode with no stored layout is ignored, so the previous selection stays.
             set
             {
-                if (value == Topology.Internal)
+                if (value == Topology.Internal || value == Topology.External)
                 {
                     value = Topology.Single;
                 }
@@ -603,12 +603,12 @@ namespace Solvimex.Display.Configuration.Model
 
                     _currentdisplay = mgr.GetCurrentDisplayState();
 
-                    // The Internal key enters the loop only when the current state is
-                    // internal-only; it is stored under Single below.
+                    // The Internal or External key enters the loop only when the current state is
+                    // that one-display layout; it is stored under Single below.
                     Topology cutst = Topology.Single;
-                    if (_currentdisplay.TopologyId == Topology.Internal)
+                    if (_currentdisplay.TopologyId == Topology.Internal || _currentdisplay.TopologyId == Topology.External)
                     {
-                        cutst = Topology.Internal;
+                        cutst = _currentdisplay.TopologyId;
                     }
 
                     // For example, with the system in extend mode, Single and Clone come from the
@@ -654,7 +654,7 @@ namespace Solvimex.Display.Configuration.Model
                         {
                             // Non-extend layouts are reset to source 0 at the origin with a
                             // 1024x768 placeholder, and only extend compares source modes.
-                            Topology rev = ((top == Topology.Internal) ? Topology.Single : top);
+                            Topology rev = ((top == Topology.Internal || top == Topology.External) ? Topology.Single : top);
                             if (rev == Topology.Extend)
                             {
                                 update.IsSourceResolution = true;
@@ -675,7 +675,7 @@ namespace Solvimex.Display.Configuration.Model
                         }
                     }
 
-                    // The setter maps Internal to Single and ignores a mode that has no layout.
+                    // The setter maps Internal and External to Single and ignores a mode that has no layout.
                     SelectedTopology = _currentdisplay.TopologyId;
                 }
                 finally
