@@ -187,6 +187,30 @@ namespace Solvimex.Tests
         }
 
         [Fact]
+        public async Task AStartWithoutASavedSelection_SelectsTheRunningScale_WhenTheBaseIsPanelBased()
+        {
+            Setup(192, perMonitor: true);
+            using (var key = Registry.CurrentUser.CreateSubKey(Desktop))
+            {
+                key.SetValue("Win8DpiScaling", 1);
+            }
+            // The panel's EDID size 23 x 12 cm: 1920x1080 on 10.2 inches is 216 DPI, a panel-based Normal of 160 %.
+            using (var key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\DISPLAY\SHP14BA\4&1F7A2C3B&0&UID8388688\Device Parameters", true))
+            {
+                var edid = (byte[])key.GetValue("EDID");
+                edid[21] = 23;
+                edid[22] = 12;
+                key.SetValue("EDID", edid, RegistryValueKind.Binary);
+            }
+            var model = await Initialize();
+
+            Assert.Equal(new[] { 160, 145, 200 },
+                new[] { TextSizeType.Normal, TextSizeType.Small, TextSizeType.Large }.Select(k => model.GetItem(k).VirtualDPI.Scale));
+            Assert.Equal(TextSizeType.Large, model.SelectedKind);
+            Assert.False(model.IsModified);
+        }
+
+        [Fact]
         public void RequireStage_LogoffOnlyForAnotherDpi_MouseOnlyWhenAdjusted()
         {
             Setup();

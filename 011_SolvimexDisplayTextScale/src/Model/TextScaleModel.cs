@@ -315,12 +315,12 @@ namespace Solvimex.Display.TextScale.Model {
 				_wmScenarios[k].MouseSpeed = calcMouseSpeed(_wmScenarios[BaseTextSizeKind].VirtualDPI, _wmScenarios[k].VirtualDPI);
 			}
 
-            // If a saved selection file exists, the matching entry is selected. Otherwise the base
-            // kind is selected only when its virtual and real DPI agree, and in every other case
-            // SelectedKind stays unchanged.
-            if (System.IO.File.Exists(_profilefullname)) {
+            // Without a saved selection file the base kind is selected when its virtual and real
+            // DPI agree. Otherwise the entry matching the saved selection, or without the file the
+            // running DPI, is selected.
+            if (System.IO.File.Exists(_profilefullname) || _wmScenarios[BaseTextSizeKind].VirtualDPI.DPI!=_wmScenarios[BaseTextSizeKind].RealDPI.DPI) {
                 findNowSetting();
-            } else if (_wmScenarios[BaseTextSizeKind].VirtualDPI.DPI==_wmScenarios[BaseTextSizeKind].RealDPI.DPI) {
+            } else {
                 SelectedKind= BaseTextSizeKind;
             }
 

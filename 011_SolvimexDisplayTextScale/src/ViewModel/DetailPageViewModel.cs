@@ -163,7 +163,7 @@ namespace Solvimex.Display.TextScale.ViewModel
             set;
         }
 
-        private bool _isEditable = true;
+        private bool _isEditable = false;
 
         /// <summary>
         /// Windowメトリック編集可能
