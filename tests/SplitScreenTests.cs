@@ -128,46 +128,90 @@ namespace Solvimex.Tests
         }
 
         /// <summary>
-        /// The settings page opens the editor (FormSplitControl, ShowDialog) on a Custom profile of two columns; the
-        /// left area is split into two rows, the right column closed, and OK gives the profile the new regions.
-        /// Mono raises neither the off-screen controller's Paint nor the covered overlay's first Paint (which loads the
-        /// profile), so the steps raise them as Windows does.
+        /// Opens the editor (FormSplitControl, ShowDialog) on <paramref name="profile"/> as the settings page does, on
+        /// the stand-in's extend layout (the panel and the HDMI monitor, the Xvfb screen's two monitors), and runs the
+        /// steps on the primary overlay, one per 200 ms after the first 600 ms, in which the forms show and paint.
         /// </summary>
-        [Fact]
-        public void Editor_SplitCloseAndOK_GivesTheProfileTheNewRegions()
+        static DialogResult Edit(ProfileItemType profile, params Action<FormSplitScreen>[] steps)
         {
-            TestEnvironment.Displays();   // the internal panel alone, on the Xvfb screen
-            ProfileItemType profile = Profile("work", 1280, 640);
-            FormSplitScreen overlay = null;
-            Func<SplitPanelControl[]> areas = () => All(overlay).OfType<SplitPanelControl>().Where(a => a.Visible).OrderBy(a => a.PointToScreen(default(System.Drawing.Point)).X).ToArray();
-            var steps = new Queue<Action>(new Action[]
-            {
-                () => { var c = Application.OpenForms.OfType<FormSplitControl>().Single(); overlay = (FormSplitScreen)c.OwnedForms[0]; Raise(c, "OnPaint", new PaintEventArgs(c.CreateGraphics(), c.ClientRectangle)); },
-                () => Raise(overlay, "OnPaint", new PaintEventArgs(overlay.CreateGraphics(), overlay.ClientRectangle)),
-                () => { var left = areas()[0]; Raise(left, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, left.Width / 4, left.Height / 2, 0)); },
-                () => areas().Last().Controls.OfType<Button>().Single().PerformClick(),
-                () => All(overlay).OfType<Button>().Single(b => b.Name == "buttonOK").PerformClick(),
-            });
+            TestEnvironment.Displays("extend");
+            var queue = new Queue<Action<FormSplitScreen>>(steps);
             var timer = new Timer { Interval = 200 };
             Exception failed = null;
+            int ticks = 0;
             timer.Tick += (s, e) =>
             {
+                if (++ticks < 3) return;
                 // A failed step, or steps that leave the editor open, close it: ShowDialog returns and the test fails.
-                try { if (steps.Count > 0) steps.Dequeue()(); else Application.OpenForms.OfType<FormSplitControl>().ToList().ForEach(f => f.Close()); }
-                catch (Exception ex) { failed = ex; steps.Clear(); }
+                var editor = Application.OpenForms.OfType<FormSplitControl>().ToList();
+                try { if (queue.Count > 0) queue.Dequeue()((FormSplitScreen)editor.Single().OwnedForms[0]); else editor.ForEach(f => f.Close()); }
+                catch (Exception ex) { failed = ex; queue.Clear(); }
             };
             timer.Start();
 
             DialogResult result = SplitScreenSettingsItemViewModel.Instance.EditProfile(profile);
             timer.Dispose();
-
             Assert.Null(failed);
+            return result;
+        }
+
+        static void Press(FormSplitScreen overlay, string button)
+        {
+            All(overlay).OfType<Button>().Single(b => b.Name == button).PerformClick();
+        }
+
+        /// <summary>
+        /// On a Custom profile of two columns the left area is split into two rows, the right column closed, and OK
+        /// gives the profile the new regions; the HDMI monitor, not in the profile, gets one area.
+        /// </summary>
+        [Fact]
+        public void Editor_SplitCloseAndOK_GivesTheProfileTheNewRegions()
+        {
+            ProfileItemType profile = Profile("work", 1280, 640);
+            Func<FormSplitScreen, SplitPanelControl[]> areas = overlay => All(overlay).OfType<SplitPanelControl>().Where(a => a.Visible).OrderBy(a => a.PointToScreen(default(System.Drawing.Point)).X).ToArray();
+
+            DialogResult result = Edit(profile,
+                overlay => { var left = areas(overlay)[0]; Raise(left, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, left.Width / 4, left.Height / 2, 0)); },
+                overlay => areas(overlay).Last().Controls.OfType<Button>().Single().PerformClick(),
+                overlay => Press(overlay, "buttonOK"));
+
             Assert.Equal(DialogResult.OK, result);
-            ProfileItemType.MonitorType m = profile.Monitors.Single();
+            ProfileItemType.MonitorType m = profile.Monitors[0];
             Assert.Equal(new uint[] { 1920 }, m.HSize);
             Assert.Equal(2, m.VSize.Single().Length);
             Assert.Equal(1080u, m.VSize[0].Sum(v => v));
             Assert.InRange((int)m.VSize[0][0], 538, 542);
+            Assert.Equal(new uint[] { 2560 }, profile.Monitors[1].HSize);
+        }
+
+        /// <summary>A stored profile whose 2nd screen is split opens with that screen enabled, and OK keeps its areas.</summary>
+        [Fact]
+        public void Editor_OKWithoutAChange_KeepsTheSecondScreensAreas()
+        {
+            ProfileItemType profile = Profile("work", 1920);
+            var hdmi = new ProfileItemType.MonitorType { Resolution = new System.Windows.Size(2560, 1440), HSize = new uint[] { 1280, 1280 } };
+            hdmi.VSize = new[] { new uint[] { 1440 }, new uint[] { 1440 } };
+            profile.Monitors = new[] { profile.Monitors[0], hdmi };
+
+            Assert.Equal(DialogResult.OK, Edit(profile, overlay => Press(overlay, "buttonOK")));
+
+            Assert.Equal(new uint[] { 1280, 1280 }, profile.Monitors[1].HSize);
+            Assert.Equal(2, profile.Monitors[1].VSize.Length);
+        }
+
+        /// <summary>The page's "Edit areas" on a profile without areas, cancelled: the profile stays without, nothing to apply.</summary>
+        [Fact]
+        public void Editor_CancelOnAProfileWithoutAreas_LeavesItWithout()
+        {
+            var page = SplitScreenSettingsItemViewModel.Instance;
+            page.Config.ProfileItems.Clear();
+            page.AddProfileCommand.Execute();
+            page.CommitCommand.Execute();
+
+            Assert.Equal(DialogResult.Cancel, Edit(page.SelectedProfile, overlay => Press(overlay, "buttonCancel")));
+
+            Assert.Null(page.SelectedProfile.Monitors);
+            Assert.False(page.CommitCommand.CanExecute());
         }
     }
 }

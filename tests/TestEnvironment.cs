@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Xunit;
 
@@ -35,6 +36,50 @@ namespace Solvimex.Tests
                 Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(home, ".mono", "machine-registry"));
             }
         }
+
+        /// <summary>
+        /// Mono's WinForms reads the X screens once (Xinerama, which the X server answers from its RandR monitors). The
+        /// test command's Xvfb has one screen: before any form asks, it gets two monitors laid out as the stand-in's
+        /// extend layout, the panel at 0,0 (1920x1080) and the HDMI monitor right of it (2560x1440). The connection
+        /// stays open for the test run, which the monitors need.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void UseTwoMonitorsOnX()
+        {
+            IntPtr display = Environment.GetEnvironmentVariable("DISPLAY") == null ? IntPtr.Zero : XOpenDisplay(IntPtr.Zero);
+            if (display == IntPtr.Zero) return;
+            IntPtr root = XDefaultRootWindow(display);
+            var resources = Marshal.PtrToStructure<XRRScreenResources>(XRRGetScreenResources(display, root));
+            int[][] monitors = { new[] { 0, 0, 1920, 1080 }, new[] { 1920, 0, 2560, 1440 } };
+            for (int i = 0; i < monitors.Length; i++)
+            {
+                // The first takes the screen's output, so it stands in place of that output's own monitor.
+                IntPtr m = XRRAllocateMonitor(display, i == 0 ? 1 : 0);
+                var info = Marshal.PtrToStructure<XRRMonitorInfo>(m);
+                info.name = XInternAtom(display, "SOLVIMEX-" + i, false);
+                info.primary = i == 0 ? 1 : 0;
+                info.x = monitors[i][0]; info.y = monitors[i][1]; info.width = monitors[i][2]; info.height = monitors[i][3];
+                info.mwidth = info.width / 4; info.mheight = info.height / 4;
+                if (i == 0) Marshal.WriteIntPtr(info.outputs, Marshal.ReadIntPtr(resources.outputs));
+                Marshal.StructureToPtr(info, m, false);
+                XRRSetMonitor(display, root, m);
+            }
+            XSync(display, false);
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct XRRScreenResources { public IntPtr timestamp, configTimestamp; public int ncrtc; public IntPtr crtcs; public int noutput; public IntPtr outputs; }
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct XRRMonitorInfo { public IntPtr name; public int primary, automatic, noutput, x, y, width, height, mwidth, mheight; public IntPtr outputs; }
+
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] static extern int XSync(IntPtr display, bool discard);
+        [DllImport("libXrandr.so.2")] static extern IntPtr XRRGetScreenResources(IntPtr display, IntPtr window);
+        [DllImport("libXrandr.so.2")] static extern IntPtr XRRAllocateMonitor(IntPtr display, int outputs);
+        [DllImport("libXrandr.so.2")] static extern void XRRSetMonitor(IntPtr display, IntPtr window, IntPtr monitor);
 
         /// <summary>
         /// Points the stand-in at a fresh copy of stubs/winapi/displays.txt (its state starts from the data file's

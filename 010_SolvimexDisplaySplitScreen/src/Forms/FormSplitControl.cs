@@ -324,8 +324,8 @@ namespace Solvimex.Display.SplitScreen.Forms
                 }
                 IsShowSplitScreen = true;
 
-                //プライマリのform1nのcheckbox1のチェックを外す
-                fss[primaryIdxT].checkBox1_Check(false);
+                //プライマリのform1nのcheckbox1は、２画面目以降が分割されていればチェック、なければ外す
+                fss[primaryIdxT].checkBox1_Check(m_bCheckAvail);
 
                 // プライマリ以外は透明度を変更する。
                 for (int i = 0; i < fss.Length; i++)

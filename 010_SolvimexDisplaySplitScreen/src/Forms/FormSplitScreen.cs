@@ -115,8 +115,8 @@ namespace Solvimex.Display.SplitScreen.Forms
             {
                 screen = Screen.PrimaryScreen;
                 // Only the origin of the requested display is used. A display at (0,0) maps to the
-                // Screen whose bounds start at (0,0), and any other display maps to the first
-                // Screen found with a different origin.
+                // Screen whose bounds start at (0,0), and any other display maps to the Screen
+                // whose bounds start at the display's source position.
                 var disps = DisplayTools.GetCurrentDisplays();
                 var disp = disps[scrn];
 
@@ -139,7 +139,7 @@ namespace Solvimex.Display.SplitScreen.Forms
                     {
                         var scr = Screen.AllScreens[i];
 
-                        if ((scr.Bounds.X != 0) || (scr.Bounds.Y != 0))
+                        if ((scr.Bounds.X == disp.SourceMode.Position.X) && (scr.Bounds.Y == disp.SourceMode.Position.Y))
                         {
                             screen = scr;
                             break;

@@ -148,11 +148,12 @@ namespace Solvimex.Display.SplitScreen.ViewModel
         }
 
         /// <summary>
-        /// 分割エリア編集画面を開く。OKで閉じるとprofileのMonitorsが書き換わる。
+        /// 分割エリア編集画面を開く。OKで閉じるとprofileのMonitorsが書き換わり、それ以外では元に戻る。
         /// モニタ情報のないプロファイルは、現在の各ディスプレイ全体を１エリアとして始める。
         /// </summary>
         public DialogResult EditProfile(ProfileItemType profile)
         {
+            var before = profile.Monitors;
             if (profile.Monitors == null || profile.Monitors.Length == 0)
             {
                 var monitors = new List<ProfileItemType.MonitorType>();
@@ -168,7 +169,12 @@ namespace Solvimex.Display.SplitScreen.ViewModel
             }
             using (var form = new FormSplitControl(profile))
             {
-                return form.ShowDialog();
+                DialogResult result = form.ShowDialog();
+                if (result != DialogResult.OK)
+                {
+                    profile.Monitors = before;
+                }
+                return result;
             }
         }
 
