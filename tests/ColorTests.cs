@@ -12,16 +12,23 @@ namespace Solvimex.Tests
     /// <summary>
     /// The system's factory colour profile (ColorSettings.xml under ProfileClass.CommonProgramDataFolderName) with
     /// the internal panel's ramp, written before the page's model (a process-wide singleton) first reads it, and
-    /// removed at the end. The public copy goes below the current folder (Mono has no CommonDocuments): a temporary one.
+    /// removed at the end with the folders made for it (under Mono the common data folder is /usr/share). The public
+    /// copy goes below the current folder (Mono has no CommonDocuments): a temporary one.
     /// </summary>
     public sealed class ColorProfileFixture : IDisposable
     {
         internal static readonly ushort[] Factory = Enumerable.Range(0, 256).Select(i => (ushort)(Math.Pow(i / 255.0, 1.2) * 65535)).ToArray();
         readonly string _systemFile = ProfileClass.CommonProgramDataFolderName + "Color\\ColorSettings.xml";
+        /// <summary>The outermost folder of the system profile's path that did not exist before, else null.</summary>
+        readonly string _madeFolder;
 
         public ColorProfileFixture()
         {
             Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "solvimex-color-" + Guid.NewGuid().ToString("N"))).FullName;
+            for (string dir = Path.GetFullPath(ProfileClass.CommonProgramDataFolderName); !Directory.Exists(dir); dir = Path.GetDirectoryName(dir))
+            {
+                _madeFolder = dir;
+            }
             Directory.CreateDirectory(ProfileClass.CommonProgramDataFolderName);
             var system = new ColorConfigContainer { IsEnabled = true };
             var panel = new ColorConfig { IsEnabled = true, IsUseGammaRamp = true };
@@ -33,6 +40,10 @@ namespace Solvimex.Tests
         public void Dispose()
         {
             File.Delete(_systemFile);
+            if (_madeFolder != null)
+            {
+                Directory.Delete(_madeFolder, true);
+            }
         }
     }
 

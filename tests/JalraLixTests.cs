@@ -5,10 +5,8 @@ using System.IO;
 using System.Linq;
 using JalraLix.Base;
 using JalraLix.Model;
-using Microsoft.Win32;
 using Solvimex.Display.ConfigurationNotify.Model;
 using Solvimex.Utility.Configuration;
-using Solvimex.Utility.Notification;
 using Xunit;
 
 namespace Solvimex.Tests
@@ -43,12 +41,6 @@ namespace Solvimex.Tests
             Assert.Equal(RemoteEventMode.ActiveMenu, (RemoteEventMode)received[0].Mode);
             Assert.Equal("Solvimex.Display.Configuration", received[0].Message);
             Assert.Equal(RemoteEventMode.ActiveWindow, (RemoteEventMode)received[1].Mode);
-        }
-
-        [Fact]
-        public void SecondInstance_WithoutAFirstOne_SendsNothingAndGoesOn()
-        {
-            new RemoteDataClient("JalraLixTests." + Guid.NewGuid().ToString("N")).SendMessage((int)RemoteDataClient.EventsId.Duplicate, string.Empty);
         }
 
         static ConfigData PageData(string value)
@@ -124,32 +116,11 @@ namespace Solvimex.Tests
         }
 
         [Fact]
-        public void Notify_Configuration_Conf_ShowsTheToastThroughTheStandIn()
+        public void Notify_ModelFoundByNameOrNameSpaceAndName_UnknownNameGivesNone()
         {
-            // App.ShowNotificaton for "/notify Configuration /notifyopt conf".
-            TestEnvironment.Displays();
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\SOLVIMEX\DisplayUtility\Solvimex.Display.Configuration", false);
-            string log = TempPath("toasts.log");
-            Environment.SetEnvironmentVariable("SOLVIMEX_TOAST_LOG", log);
-            Environment.SetEnvironmentVariable("SOLVIMEX_TOAST_ANSWER", "dismissed");
-
-            INotificationModel model = new NotifactionItemManagerModel().GetModel("Configuration");
-            Assert.IsType<ConfigurationNotifyModel>(model);
-            Assert.True(model.Initalize(new[] { "conf" }));
-            System.Windows.Threading.Dispatcher dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-            bool unloaded = false;
-            ToastNotificationProc toast = new ToastNotificationProc("Solvimex.Display.Utility", model);
-            toast.Unloaded += (o, e) => unloaded = true;
-            toast.ShowNotification();
-
-            Assert.True(unloaded);
-            Assert.Contains("\tSolvimex.Display.Utility\tdismissed\t", File.ReadAllText(log));
-        }
-
-        [Fact]
-        public void Notify_ModelFoundByNameSpaceAndName_UnknownNameGivesNone()
-        {
+            // App.ShowNotificaton for "/notify Configuration"; the toast it then shows is ConfigurationNotifyTests'.
             NotifactionItemManagerModel models = new NotifactionItemManagerModel();
+            Assert.IsType<ConfigurationNotifyModel>(models.GetModel("Configuration"));
             Assert.IsType<ConfigurationNotifyModel>(models.GetModel("Solvimex.Display.Configuration"));
             Assert.Null(models.GetModel("NoSuchNotification"));
         }

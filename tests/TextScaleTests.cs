@@ -86,7 +86,7 @@ namespace Solvimex.Tests
         }
 
         [Fact]
-        public async Task CommitPreset_WritesDpiAndMetrics_AndAsksForLogoff()
+        public async Task CommitPreset_WritesDpiMetricsAndMouseSpeed_AndAsksForLogoff()
         {
             Setup();
             var model = await Initialize();
@@ -96,13 +96,17 @@ namespace Solvimex.Tests
 
             model.SelectedKind = TextSizeType.Large;
             Assert.True(model.IsModified);
+            Assert.True(model.IsAdjustMouseSpeed);
             ApplyStage stage = model.CommitSettings();
 
             Assert.Equal(ApplyStage.Session, stage & ApplyStage.Session);
+            Assert.Equal(ApplyStage.Stage3, stage & ApplyStage.Stage3);
             Assert.Equal(120, DesktopValue("LogPixels"));
             // border, scroll w/h, caption w/h, small caption w/h, menu w/h, padded border at 125 %
             Assert.Equal("1 21 21 28 28 22 22 24 24 5", string.Join(" ", Stub("metrics").Skip(1)));
             Assert.Equal("-15", Stub("font")[2]);
+            // round(8 x 100 / 125)
+            Assert.Equal("6", Stub("mousespeed")[1]);
         }
 
         [Fact]
@@ -118,21 +122,6 @@ namespace Solvimex.Tests
             Assert.Equal(168, DesktopValue("LogPixels"));
             Assert.Equal("39", Stub("metrics")[5]);
             Assert.Equal("10", Stub("mousespeed")[1]);
-        }
-
-        [Fact]
-        public async Task CommitPreset_AdjustsMouseSpeedToTheScale()
-        {
-            Setup();
-            var model = await Initialize();
-
-            model.SelectedKind = TextSizeType.Large;
-            Assert.True(model.IsAdjustMouseSpeed);
-            ApplyStage stage = model.CommitSettings();
-
-            // round(8 x 100 / 125)
-            Assert.Equal("6", Stub("mousespeed")[1]);
-            Assert.Equal(ApplyStage.Stage3, stage & ApplyStage.Stage3);
         }
 
         [Fact]

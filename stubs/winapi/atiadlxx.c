@@ -5,7 +5,7 @@
  * display maps, colour caps and values, and the gamma ramp (Regamma). It answers from the same monitor data
  * file as the display API stand-in (winapi_stub.c) and keeps the ramp it is given in the same state file (the
  * "gamma" line of the display's source, which GetDeviceGammaRamp reads too). Off unless the data file has the
- * line "gpu amd": then ADL_Main_Control_Create fails, as without the driver. Not AMD code.
+ * line "gpu amd": without it ADL_Main_Control_Create fails, as without the driver. Not AMD code.
  */
 #include <stdint.h>
 #include <string.h>

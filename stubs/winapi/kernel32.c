@@ -2,14 +2,18 @@
  * Stand-in for the kernel32.dll calls the display core makes on Linux (built as libkernel32.so):
  * LoadLibraryW/GetProcAddress/FreeLibrary load only the display stand-ins "gdi32.dll" and "user32.dll" and the GPU
  * driver stand-in "atiadlxx.dll" (from the folder of this library); other vendor driver DLLs (nvapi64.dll, ...) are
- * absent. No device file exists: CreateFileW fails, DeviceIoControl and CloseHandle too. Not Windows code.
+ * absent. No device file exists: CreateFileW fails, DeviceIoControl and CloseHandle too. It also holds the INI
+ * profile calls of the ResolutionPlus plug-in (GetPrivateProfileStringW, WritePrivateProfileStringW), below.
+ * Not Windows code.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
+#include <strings.h>
 #include <ctype.h>
 #include "winapi_stub.h"
 
@@ -91,8 +95,6 @@ EXPORT int CloseHandle(void *hObject)
  * the blanks around names and values and one pair of quotes around a value dropped. The file is UTF-8; the strings
  * are UTF-16.
  */
-#include <stdlib.h>
-#include <strings.h>
 
 typedef struct { char *p; size_t n, cap; } ini_buf;
 

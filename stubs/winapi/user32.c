@@ -8,6 +8,7 @@
  * It also registers and posts window messages (RegisterWindowMessageW, PostMessageW) into a message log (below).
  * Not Windows code.
  */
+#include <dlfcn.h>
 #include <errno.h>
 #include <stddef.h>
 #include <stdio.h>
@@ -915,7 +916,6 @@ EXPORT int PostMessageW(void *hWnd, uint32_t Msg, uintptr_t wParam, intptr_t lPa
  * keeps its Visible in step. libX11 is loaded when first needed; an X error (no such window) fails the call as
  * Windows does for a bad handle.
  */
-#include <dlfcn.h>
 
 #define SWP_NOSIZE   0x0001
 #define SWP_NOMOVE   0x0002

@@ -25,7 +25,7 @@ namespace RPlusPluginCommon.Enums
         /// </summary>
         BothEnabled = DemoModeEnabled | ResolutionPlusEnabled,
 
-        // 同じ状态的其他名称（插件的视图模型与配置中使用）
+        // 同一状态的其他名称（插件的视图模型与配置中使用）
         UNKNOWN = NothingEnabled,
         RESOLUTION_ON = ResolutionPlusEnabled,
         DEMO_ON = DemoModeEnabled,

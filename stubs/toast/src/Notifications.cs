@@ -1,6 +1,7 @@
 /*
  * Stand-in for the Windows toast API (not Windows code): the Windows.UI.Notifications types that the toast code
- * calls. GetTemplateContent gives a template's XML as Windows documents it (its text and image elements, empty).
+ * calls. GetTemplateContent knows the one template that code asks for, ToastText02: its XML as Windows documents it
+ * (two text elements, empty).
  * A notifier's Show writes the toast to a log a user can read and then answers as the user would:
  * - SOLVIMEX_TOAST_LOG: the log (default: SolvimexToasts.log in the temporary folder); one line a toast:
  *   time, app id, answer and the toast's XML, separated by tabs.
@@ -16,31 +17,15 @@ namespace Windows.UI.Notifications
 {
     public enum ToastTemplateType
     {
-        ToastImageAndText01 = 0,
-        ToastImageAndText02 = 1,
-        ToastImageAndText03 = 2,
-        ToastImageAndText04 = 3,
-        ToastText01 = 4,
         ToastText02 = 5,
-        ToastText03 = 6,
-        ToastText04 = 7,
     }
 
     public static class ToastNotificationManager
     {
-        /// <summary>Text elements of the templates 01 to 04 (image and text-only alike).</summary>
-        private static readonly int[] TextCount = { 1, 2, 2, 3 };
-
         public static XmlDocument GetTemplateContent(ToastTemplateType type)
         {
-            // ToastImageAndText01-04: an image before the text elements.
-            string binding = (type < ToastTemplateType.ToastText01) ? "<image id=\"1\" src=\"\"/>" : string.Empty;
-            for (int id = 1; id <= TextCount[(int)type % 4]; id++)
-            {
-                binding += string.Format("<text id=\"{0}\"></text>", id);
-            }
             XmlDocument xml = new XmlDocument();
-            xml.LoadXml(string.Format("<toast><visual><binding template=\"{0}\">{1}</binding></visual></toast>", type, binding));
+            xml.LoadXml(string.Format("<toast><visual><binding template=\"{0}\"><text id=\"1\"></text><text id=\"2\"></text></binding></visual></toast>", type));
             return xml;
         }
 
