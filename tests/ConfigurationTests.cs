@@ -77,6 +77,26 @@ namespace Solvimex.Tests
         }
 
         [Fact]
+        public void ForceShow_MakesThePageSupported_WithoutTheBIOS()
+        {
+            const string key = @"Software\SOLVIMEX\DisplayUtility\Plugins\Solvimex.Display.Configuration";
+            try
+            {
+                using (var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+                {
+                    k.SetValue("ForceShow", 1);
+                }
+                // The model decides once, in its constructor; the program's own instance was made without the value.
+                var model = (ConfigurationModel)System.Activator.CreateInstance(typeof(ConfigurationModel), true);
+                Assert.True(model.IsWorkOnThisSystem);
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key, false);
+            }
+        }
+
+        [Fact]
         public void ShowingThePageAgain_RereadsTheListOnlyIfTheMonitorsChanged()
         {
             var before = _model.AvailableDisplaySettings;

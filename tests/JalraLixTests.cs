@@ -98,6 +98,10 @@ namespace Solvimex.Tests
             Assert.Equal(new[] { "Configuration", "Color", "TextScale" }, items[0].Select(item => item.Name));
             // The ResolutionPlus wrapper (004) is not beside the tests: left out.
             Assert.Equal(new[] { "SplitScreen", "SplitScreenInstall" }, items[1].Select(item => item.Name));
+            // What the host's list shows: Configuration only where the BIOS answers (absent here) or ForceShow is set;
+            // TextScale sets its flag in InitializeComponent, with its WPF view.
+            Assert.Equal(new[] { false, true }, items[0].Take(2).Select(item => item.IsSupprotedBySystem));
+            Assert.All(items[1], item => Assert.True(item.IsSupprotedBySystem));
         }
 
         [Fact]

@@ -55,6 +55,7 @@ namespace Solvimex.Tests
             var model = getter.Invoke(null, new object[] { }) as IItemViewModel;
 
             Assert.NotNull(model);
+            Assert.True(model.IsSupprotedBySystem);
             Assert.Same(model, getter.Invoke(null, new object[] { }));
             Assert.True(File.Exists(Path.Combine(outDir, "ResolutionPlus", "Configuration.xml")));
         }

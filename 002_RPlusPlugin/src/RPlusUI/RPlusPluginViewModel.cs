@@ -44,6 +44,7 @@ namespace RPlusPlugin.RPlusUI
         private RPlusPluginViewModel()
         {
             CurrentLanguage = CultureInfo.CurrentUICulture.Name;
+            IsSupprotedBySystem = true;
         }
 
         public override ConfigData GetConfigData()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using Solvimex.Utility.Misc;
 using JalraLix.Base;
@@ -497,6 +498,13 @@ namespace JalraLix.ViewModel
                     OtherViewModelItems[i].ChangeCulture(ci);
                 }
                 OtherViewModelItems[i].InitializeComponent();
+            }
+
+            // このシステムで動作しない項目は一覧に表示せず、起動時や /launch でも選ばない
+            foreach (IItemViewModel item in MainViewModelItems.Concat(OtherViewModelItems).Where(item => !item.IsSupprotedBySystem).ToList())
+            {
+                MainViewModelItems.Remove(item);
+                OtherViewModelItems.Remove(item);
             }
 
             OnPropertyChanged("MainViewModelItems", "OtherViewModelItems");

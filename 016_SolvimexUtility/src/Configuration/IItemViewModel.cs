@@ -1,6 +1,6 @@
 /*
  * A settings page as the host sees it: its names (the host selects a page by "NameSpace.Name" or
- * by Name), its view, the four commands behind the host's Commit/Default/Cancel/Help buttons, the
+ * by Name), whether it works on this system (the host shows only such pages), its view, the four commands behind the host's Commit/Default/Cancel/Help buttons, the
  * data and stages the host stores after a commit, and the culture resources it merges.
  */
 using System.Globalization;
@@ -18,6 +18,11 @@ namespace Solvimex.Utility.Configuration
         string Name { get; }
 
         string NameSpace { get; }
+
+        /// <summary>
+        /// このシステムで動作するかどうか
+        /// </summary>
+        bool IsSupprotedBySystem { get; }
 
         /// <summary>
         /// 表示するビュー
