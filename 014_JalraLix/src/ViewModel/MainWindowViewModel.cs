@@ -501,7 +501,7 @@ namespace JalraLix.ViewModel
             }
 
             // このシステムで動作しない項目は一覧に表示せず、起動時や /launch でも選ばない
-            foreach (IItemViewModel item in MainViewModelItems.Concat(OtherViewModelItems).Where(item => !item.IsSupprotedBySystem).ToList())
+            foreach (IItemViewModel item in MainViewModelItems.Concat(OtherViewModelItems).Where(page => !page.IsSupprotedBySystem).ToList())
             {
                 MainViewModelItems.Remove(item);
                 OtherViewModelItems.Remove(item);
