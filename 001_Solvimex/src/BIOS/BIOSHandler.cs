@@ -216,6 +216,8 @@ namespace Solvimex.BIOS
 
 			byte b_i2csw	= 0x00;
 			byte b_i2csta	= 0x00;
+			byte bak_0x81	= 0x00;
+			bool b_restore	= false;
 
 			try
 			{
@@ -226,8 +228,9 @@ namespace Solvimex.BIOS
 					throw (new Exception(string.Format("Config 80h bit7 is Zero val = {0:X2}h", b_i2csw)));
 				}
 
-				// Saved so the channel setting can be written back after both reads.
-				byte bak_0x81 = ReadECConfig(ECConfigType.EC1_1, 0x81);
+				// Saved so the channel setting can be written back after both reads or on failure.
+				bak_0x81 = ReadECConfig(ECConfigType.EC1_1, 0x81);
+				b_restore = true;
 							
 				//	チャネル設定
 				//	0x81	0x00	FourCh Ch0/Ch1 Type				
@@ -356,6 +359,7 @@ namespace Solvimex.BIOS
 				secondaryVersion = ReadECConfig(ECConfigType.EC1_1, 0x9A);
 
 				WriteECConfig(ECConfigType.EC1_1, 0x81, bak_0x81);
+				b_restore = false;
 
 			}
 			catch (Exception e)
@@ -364,6 +368,10 @@ namespace Solvimex.BIOS
 			}
 			finally
 			{
+				if (b_restore)
+				{
+					WriteECConfig(ECConfigType.EC1_1, 0x81, bak_0x81);
+				}
 			}
 
 			return string.Format("v{0:X}.{1:X2}", primaryVersion, secondaryVersion);
