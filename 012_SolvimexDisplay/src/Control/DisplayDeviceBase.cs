@@ -163,7 +163,7 @@ namespace Solvimex.Display.Control
                     tmp_sm1.Width, tmp_sm1.Height,
                     tmp_sm1.PixelFormat, tmp_point);
                 tmp_sm2 = display2.SourceMode;
-                tmp_point = new Solvimex.Display.DataType.PointL((int)tmp_sm2.Width, 0);
+                tmp_point = new Solvimex.Display.DataType.PointL((int)tmp_sm1.Width, 0);
                 display2.SourceMode = new Solvimex.Display.DataType.SourceModeInfo(
                     tmp_sm2.Width, tmp_sm2.Height,
                     tmp_sm2.PixelFormat, tmp_point);

@@ -262,9 +262,9 @@ namespace Solvimex.Display.Control
 
                 // セカンダリは横方向に配置する
                 uint wtmp = secondary.SourceMode.Width;
-                // The secondary is always placed on the same row (Y = 0) to the right of X = 0,
+                // The secondary is always placed on the same row (Y = 0) right of the primary,
                 // keeping its own size and pixel format.
-                PointL secondPosition = new PointL((int)wtmp, 0);
+                PointL secondPosition = new PointL((int)primary.SourceMode.Width, 0);
                 SourceModeInfo smodeinfo = new SourceModeInfo(wtmp, secondary.SourceMode.Height, secondary.SourceMode.PixelFormat, secondPosition);
                 secondary.SourceMode = smodeinfo;
 
@@ -1305,6 +1305,7 @@ namespace Solvimex.Display.Control
             catch (Exception)
             {
                 // Managedでサポートしない場合はこちらにくる
+                ret = null;
             }
             return ret;
         }
