@@ -57,7 +57,7 @@ namespace Solvimex.Display.Control.Intel {
                         }
                     }
 
-                    if (dvitbl.Count != dvimaxcount || dpcount != maxcount) {
+                    if (dvitbl.Count > dvimaxcount && dpcount < maxcount) {
                         if( dvitbl.Count > 0 ) {
                             i = dvitbl.Values[0];
                             item[i].OutputConnectorAlias = OutputTechnology.DISPLAYPORT_EXTERNAL;

@@ -58,7 +58,7 @@ namespace Solvimex.Display.Control.Intel {
                         }
                     }
 
-                    if (hdmitbl.Count != hdmimaxcount || dpcount != maxcount) {
+                    if (hdmitbl.Count > hdmimaxcount && dpcount < maxcount) {
                         if( hdmitbl.Count > 0 ) {
                             i = hdmitbl.Values[0];
                             item[i].OutputConnectorAlias = OutputTechnology.DISPLAYPORT_EXTERNAL;

@@ -75,10 +75,10 @@ namespace Solvimex.Display.Control.Intel
 					}
 				}
 
-				// Any mismatch in either count relabels the lowest-TargetID DVI path as DP. For
-				// example, with DISPORT and DVI set, finding 2 DVI and 0 DP relabels the first
+				// More DVI and fewer DP paths than expected relabels the lowest-TargetID DVI path as
+				// DP. For example, with DISPORT and DVI set, finding 2 DVI and 0 DP relabels the first
 				// DVI.
-				if (target.Count != cde || dispport.Count != requires)
+				if (target.Count > cde && dispport.Count < requires)
 				{
 					if (target.Count > 0)
 					{
@@ -149,7 +149,7 @@ namespace Solvimex.Display.Control.Intel
 				}
 
 				// Same rule as the DVI check, applied to paths reported as HDMI.
-				if (target.Count != cde || dispport.Count != requires)
+				if (target.Count > cde && dispport.Count < requires)
 				{
 					if (target.Count > 0)
 					{
