@@ -1,3 +1,4 @@
+using System.Linq;
 using Solvimex.BIOS;
 using Solvimex.Display;
 using Solvimex.Display.DataType;
@@ -58,6 +59,12 @@ namespace Solvimex.Tests
 
                 Assert.True(dm.SetDisplayState(new DisplayItem { Generator = script }));
                 Assert.Equal(layout, Applied());
+
+                // A script that names a refresh rate applies the monitor's mode at that rate.
+                string[] at50 = script.Select(l => !l.Contains("device=\"HDMI\"") ? l : System.Text.RegularExpressions.Regex.Replace(
+                    l.Replace("width=\"2560\" height=\"1440\"", "width=\"1920\" height=\"1080\""), "freqn=.* freqd=\"[0-9A-F]+\"", "freq=\"50\"")).ToArray();
+                Assert.True(dm.SetDisplayState(new DisplayItem { Generator = at50 }));
+                Assert.Contains("path 4354 2 1 1 1920x1080@50", System.IO.File.ReadAllLines(System.Environment.GetEnvironmentVariable("SOLVIMEX_DISPLAY_STUB") + ".state"));
             }
         }
     }

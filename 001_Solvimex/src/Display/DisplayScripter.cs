@@ -121,8 +121,7 @@ namespace Solvimex.Display
             TargetModeInfo mode = displayDevice.GetPreferredMode(allpaths[devid]);
             dp.TargetMode = mode;
             // The refresh rate is taken from the preferred mode before any freq attribute is read.
-            // A later freq or freqn/freqd changes only TargetMode.vSyncFreq and leaves RefreshRate
-            // unchanged.
+            // A later freq or freqn/freqd changes both TargetMode.vSyncFreq and RefreshRate.
             Rational vsync = dp.TargetMode.vSyncFreq;
             dp.RefreshRate = vsync;
 
@@ -171,9 +170,10 @@ namespace Solvimex.Display
             if (reader.MoveToAttribute("freq"))
             {
                 TargetModeInfo m = dp.TargetMode;
-                Rational r = new Rational(double.Parse(reader.GetAttribute("freq")));
+                Rational r = new Rational(double.Parse(reader.GetAttribute("freq"), CultureInfo.InvariantCulture));
                 m.vSyncFreq = r;
                 dp.TargetMode = m;
+                dp.RefreshRate = r;
             }
 
             // Both attributes must be present. They are read as hex, so freqn="EA60" freqd="3E8"
@@ -184,6 +184,7 @@ namespace Solvimex.Display
                 Rational r = new Rational((uint)int.Parse(reader.GetAttribute("freqn"), NumberStyles.HexNumber), (uint)int.Parse(reader.GetAttribute("freqd"), NumberStyles.HexNumber));
                 m.vSyncFreq = r;
                 dp.TargetMode = m;
+                dp.RefreshRate = r;
             }
 
             if (reader.MoveToAttribute("rot"))
@@ -881,11 +882,11 @@ namespace Solvimex.Display
             }
 
 
-            // Unlike genMonitor, RefreshRate here follows the freq attributes.
+            // As in genMonitor, RefreshRate here follows the freq attributes.
             if (reader.MoveToAttribute("freq"))
             {
                 TargetModeInfo m = dpathinfo.TargetMode;
-                Rational r = new Rational(double.Parse(reader.GetAttribute("freq")));
+                Rational r = new Rational(double.Parse(reader.GetAttribute("freq"), CultureInfo.InvariantCulture));
                 m.vSyncFreq = r;
                 dpathinfo.TargetMode = m;
                 Rational vsync = dpathinfo.TargetMode.vSyncFreq;
