@@ -1286,6 +1286,8 @@ namespace Solvimex.Display
             try
             {
                 val = displayDevice.GetCurrentDisplay();
+                if (val.Count <= 0)
+                    return true;
                 primaryIndex = 0;
                 for (int num = 0; num < val.Count; num++)
                 {

@@ -1083,9 +1083,8 @@ namespace Solvimex.Display
 			try {
 				//1.カレント状態とってくる
 				item = displayDevice.GetCurrentDisplay();
-				// Count is never below zero, so this only stops here on a negative count; an empty
-				// layout reaches item[0] and ends in the catch with false.
-				if(item.Count<0)
+				// An empty layout has nothing to switch, so it returns true here.
+				if(item.Count<=0)
 					return true;
 
 				//プライマリ回転なしを前提とする
