@@ -76,8 +76,8 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 						throw (new Exception("Cannot Open Registry"));
 					}
 
-						PointL grid = new PointL((int)subkey.GetValue("GridX", (int)pathinfo.SourceMode.Grid.X), (int)subkey.GetValue("GridY", (int)pathinfo.SourceMode.Grid.X));
-						PointL pos = new PointL((int)subkey.GetValue("PosX", (int)pathinfo.SourceMode.Position.X), (int)subkey.GetValue("PosY", (int)pathinfo.SourceMode.Position.X));
+						PointL grid = new PointL((int)subkey.GetValue("GridX", (int)pathinfo.SourceMode.Grid.X), (int)subkey.GetValue("GridY", (int)pathinfo.SourceMode.Grid.Y));
+						PointL pos = new PointL((int)subkey.GetValue("PosX", (int)pathinfo.SourceMode.Position.X), (int)subkey.GetValue("PosY", (int)pathinfo.SourceMode.Position.Y));
 						pathinfo.SourceMode = new SourceModeInfo((UInt32)(int)subkey.GetValue("Width", (int)pathinfo.SourceMode.Width), (UInt32)(int)subkey.GetValue("Height", (int)pathinfo.SourceMode.Height), (ColorFormat)subkey.GetValue("PixelFormat", (int)pathinfo.SourceMode.PixelFormat), pos, grid);
 						subkey.Close();
 
@@ -402,6 +402,7 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 						RegistryKey skey = rkey.OpenSubKey(key, true);
 						if (skey != null)
 						{
+							skey.Close();
 							rkey.DeleteSubKeyTree(key);
 							rkey.Close();
 							hr = true;
