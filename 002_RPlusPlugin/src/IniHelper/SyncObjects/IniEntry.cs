@@ -122,7 +122,7 @@ namespace RPlusPlugin.IniHelper.SyncObjects
 
             set
             {
-                if (_Section != null && value != null)
+                if (_Section != null && value != null && _Section != value)
                 {
                     throw new Exception("");
                 }

@@ -58,9 +58,9 @@ namespace RPlusPlugin.IniHelper.SyncObjects
                 // this entry are not skipped by the guard above.
                 _HandlingEntry = null;
             }
-            // The Contains check stops duplicates: appending the same entry twice keeps one copy
+            // The Contains check stops duplicates: appending an entry that is already here keeps one copy
             // and leaves the timestamp unchanged.
-            if (!_AppendedEntries.Contains(entry))
+            if (!_AppendedEntries.Contains(entry) && (_Entries == null || !_Entries.Contains(entry)))
             {
                 _AppendedEntries.Add(entry);
                 _EntriesTimeStamp = DateTime.Now;
