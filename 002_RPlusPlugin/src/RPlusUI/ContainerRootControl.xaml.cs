@@ -93,7 +93,7 @@ namespace RPlusPlugin.RPlusUI
 
         public bool canDoCommit()
         {
-            return (Model == null || Elements[0].Model.CanDoCommit());
+            return (Model == null || Model.CanDoCommit());
         }
 
         public void DoDefault()
