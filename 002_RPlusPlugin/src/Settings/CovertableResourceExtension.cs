@@ -22,8 +22,10 @@ namespace RPlusPlugin.Settings
                 return result;
             }
 
+            result = new StaticResourceExtension(ResourceKey).ProvideValue(serviceProvider);
+
             IDestinationTypeProvider dtp = serviceProvider.GetService(typeof(IDestinationTypeProvider)) as IDestinationTypeProvider;
-            return Converter.Convert(result, dtp.GetDestinationType(), null, null);
+            return Converter.Convert(result, dtp != null ? dtp.GetDestinationType() : typeof(Object), null, null);
         }
 
     }
