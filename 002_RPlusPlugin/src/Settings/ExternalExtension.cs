@@ -73,7 +73,7 @@ namespace RPlusPlugin.Settings
 
             adder.Invoke(collection, new object[] { obj });
 
-            return obj;
+            return collection;
         }
 
 
