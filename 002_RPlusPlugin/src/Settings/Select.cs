@@ -49,7 +49,7 @@ namespace RPlusPlugin.Settings
                 }
             }
 
-            if (!flag)
+            if (!flag && Other != null)
             {
                 Other.DealObject(writer, param);
             }
