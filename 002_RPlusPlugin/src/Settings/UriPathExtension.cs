@@ -43,7 +43,7 @@ namespace RPlusPlugin.Settings
                     basePath = Path.GetDirectoryName(System.Reflection.Assembly.Load(Assembly).Location);
                     break;
                 case FilePathBase.Absolution:
-                    return Relative;
+                    return new Uri(Relative);
                 default:
                     break;
             }
