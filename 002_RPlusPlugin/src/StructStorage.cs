@@ -39,6 +39,10 @@ namespace RPlusPlugin
             list.Clear();
 
             var installedSection = LoadInstalled(root);
+            if (installedSection == null)
+            {
+                return;
+            }
             foreach (var i in installedSection.Subsections())
             {
                 var program = GetNamedSubsection(root, i.Content);
