@@ -246,8 +246,6 @@ namespace Solvimex.Display.Color.DataType
                 return null;
             }
 
-            CIExyYCollection ret = new CIExyYCollection();
-
             if ((data.Red == null) || (data.Green == null) || (data.Blue == null))
             {
                 return null;
@@ -263,6 +261,8 @@ namespace Solvimex.Display.Color.DataType
             {
                 return null;
             }
+
+            CIExyYCollection ret = new CIExyYCollection(measurement);
 
             // Step i comes from offsets 3i, 3i+1 and 3i+2 as x, y and Y. For example, step 2 reads
             // floats 6, 7 and 8.
