@@ -268,7 +268,7 @@ namespace Solvimex.Display.Color.DataType
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
     }
