@@ -90,6 +90,7 @@ namespace Solvimex.Display.Color.DataType
         {
             int readtable = 15;
             int readlength = readtable * Marshal.SizeOf(typeof(Int16));
+            data.CollectionArray = new COLORTEMPERATURECOLLECTION[(int)(reader.BaseStream.Length / (3 * readlength))];
 
             for (int i = 0; i < data.CollectionArray.Length; i++)
             {
@@ -119,7 +120,7 @@ namespace Solvimex.Display.Color.DataType
             }
             catch (Exception)
             {
-
+                throw;
             }
             return data;
 
@@ -156,7 +157,7 @@ namespace Solvimex.Display.Color.DataType
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
     }
