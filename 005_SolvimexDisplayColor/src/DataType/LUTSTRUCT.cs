@@ -243,9 +243,9 @@ namespace Solvimex.Display.Color.DataType
                     writer.Write(Serialize());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-
+                throw;
             }
         }
 
