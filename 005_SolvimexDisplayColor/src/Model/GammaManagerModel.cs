@@ -90,7 +90,16 @@ namespace Solvimex.Display.Color.Model
             }
             set
             {
+                GammaModel old;
+                if (_gammaModels.TryGetValue(ctype, out old) && old != null)
+                {
+                    old.PropertyChanged -= GammaManagerModel_PropertyChanged;
+                }
                 _gammaModels[ctype] = value;
+                if (value != null)
+                {
+                    value.PropertyChanged += GammaManagerModel_PropertyChanged;
+                }
             }
 		}
 
