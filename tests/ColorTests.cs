@@ -138,6 +138,10 @@ namespace Solvimex.Tests
 
             Assert.Equal(ColorProfileFixture.Factory, Ramp(1)[2]);
             Assert.False(new ColorSettings().DoConf(data, ApplyStage.NonVolatile));
+
+            // A settings file that cannot be read starts over as on the first run.
+            File.WriteAllText(ProfileClass.ProfileFolderName + "Color\\ColorSettings.xml", "<not xml");
+            Assert.NotNull(new ColorSettings().UserConfig);
         }
         [Fact]
         public void Editor_RedGammaAndBrightness_UndoResetAndSyncToWhite()

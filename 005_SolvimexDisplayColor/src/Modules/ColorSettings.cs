@@ -71,10 +71,10 @@ namespace Solvimex.Display.Color.Modules
             {
                 UserConfig = XMLSerializable<ColorConfigContainer>.LoadFromXMLFile(_settingsfile);
             }
-            else
+            if (UserConfig == null)
             {
-                // First run: the profile starts enabled but using the system curves, and is saved
-                // at once so the file exists next time.
+                // First run, or a file that could not be read: the profile starts enabled but using
+                // the system curves, and is saved at once so the file exists next time.
                 UserConfig = new ColorConfigContainer();
                 UserConfig.IsEnabled = true;
                 UserConfig.IsUseUserConfig = false;
