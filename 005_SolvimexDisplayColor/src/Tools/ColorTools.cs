@@ -326,7 +326,8 @@ namespace Solvimex.Display.Color.Tools
                         {
                             cc.IsUseGammaRamp = false;
                         }
-                        config.Configs.Add(path.OutputConnector.ToString(), cc);
+                        if (!config.Configs.ContainsKey(path.OutputConnector.ToString()))
+                            config.Configs.Add(path.OutputConnector.ToString(), cc);
                     }
                 }
             }
