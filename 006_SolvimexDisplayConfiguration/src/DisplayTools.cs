@@ -552,7 +552,7 @@ namespace Solvimex.Display.Configuration
             // A block that would run past the end of the array gives an empty string.
             if (edid.Length - bi < 18)
                 return string.Empty;
-            if (edid[bi] != 0 && edid[bi + 1] != 0 && edid[bi + 2] != 0 && edid[bi + 4] != 0)
+            if (edid[bi] != 0 || edid[bi + 1] != 0 || edid[bi + 2] != 0 || edid[bi + 4] != 0)
                 return string.Empty;
             // A block that passes the check above is read as serial text only when its fourth byte
             // is 255. The text starts at the block's sixth byte.
