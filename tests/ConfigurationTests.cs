@@ -99,6 +99,10 @@ namespace Solvimex.Tests
         [Fact]
         public void ShowingThePageAgain_RereadsTheListOnlyIfTheMonitorsChanged()
         {
+            // The system lists the monitors in another order than by target id; the same set is no change.
+            string data = System.Environment.GetEnvironmentVariable("SOLVIMEX_DISPLAY_STUB");
+            File.WriteAllLines(data, File.ReadAllLines(data).Select(l => l.StartsWith("target 4354") ? l.Replace("4354", "4351") : l));
+            _model.UpdateDisplaySettings();
             var before = _model.AvailableDisplaySettings;
             _vm.RaiseEventIfUpdated();
             Assert.Same(before, _model.AvailableDisplaySettings);

@@ -162,15 +162,16 @@ namespace Solvimex.Display.Configuration.Model
         }
 
         /// <summary>
-        /// Compares a fresh read of the available displays with the stored list, first by count,
-        /// then position by position on adapter path and target ID. A changed order therefore also
-        /// counts as an update.
+        /// Compares a fresh read of the available displays, sorted like the stored list, with the
+        /// stored list, first by count, then position by position on adapter path and target ID.
+        /// A changed order alone therefore does not count as an update.
         /// </summary>
         public bool IsUpdatedConnectedDisplays()
         {
             using (DisplayManager mgr = new DisplayManager())
             {
                 DisplayItem item = mgr.GetAvailableDisplays();
+                item.Sort(new DisplayPathInfoSortByTargetID(false));
 
                 if (item.Count != _availableitem.Count)
                 {
