@@ -194,7 +194,7 @@ namespace Solvimex.Display.Configuration.Model
                 {
                     sbDevName.AppendFormat("{0}+{1}", Environment.NewLine, Environment.NewLine);
                 }
-                sbDevName.AppendFormat("{0}", (int)item.OutputConnector == -214748364 ? Resources.Dev_InernalLCD : item.TargetDevice.MonitorFriendlyDeviceName);
+                sbDevName.AppendFormat("{0}", item.OutputConnector == OutputTechnology.INTERNAL ? Resources.Dev_InernalLCD : item.TargetDevice.MonitorFriendlyDeviceName);
                 keysList.Add(string.Format("{0}{1:X8}", item.AdapterDevicePath, item.TargetID));
             }
             this.Keys = keysList.ToArray();
