@@ -230,6 +230,11 @@ namespace Solvimex.Tests
             Screen(Panel).Position = new Point(300, 1500);
 
             Assert.Equal("4352:1@300,1440 1920x1080 4354:0@0,0 2560x1440", Layout());
+
+            // With no other screen to snap to, the one left stays at the origin.
+            Check(Hdmi).IsEnabled = false;
+            Screen(Panel).Position = new Point(300, 200);
+            Assert.Equal("4352:0@0,0 1920x1080", Layout());
         }
 
         [Fact]

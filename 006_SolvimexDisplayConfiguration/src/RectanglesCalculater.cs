@@ -803,7 +803,7 @@ namespace Solvimex.Display.Configuration
             // First step: snap the dragged item onto its nearest neighbour, which already moves
             // the item.
             Tuple<DisplayItemViewType, PushDirection> attachresult = AttachToNearestDisplay(item, items);
-            if (attachresult == null)
+            if (attachresult == null || attachresult.Item1 == null)
             {
                 return;
             }
