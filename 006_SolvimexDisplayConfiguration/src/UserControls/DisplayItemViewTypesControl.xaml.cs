@@ -320,8 +320,8 @@ namespace Solvimex.Display.Configuration.UserControls
             if (grid == null) return;
 
             _draggedTrans = grid.RenderTransform as TranslateTransform;
-            _draggedStartPos = new Point(_draggedTrans.X, _draggedTrans.Y);
             if (_draggedTrans == null) return;
+            _draggedStartPos = new Point(_draggedTrans.X, _draggedTrans.Y);
 
             //make magnetic field
             makeMagneticFiled(dataitem);
@@ -394,7 +394,7 @@ namespace Solvimex.Display.Configuration.UserControls
         {
             if (_draggedItem != null)
             {
-                _draggedItem.Background = Brushes.AliceBlue;
+                _draggedItem.ClearValue(UIElement.OpacityProperty);
             }
             
             _draggedItem = null;
