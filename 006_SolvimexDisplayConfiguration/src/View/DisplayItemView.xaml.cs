@@ -33,6 +33,7 @@ namespace Solvimex.Display.Configuration.View
 			new Guid(0x5B45201D, 0xF2F2, 0x4F3B, 0x85, 0xBB, 0x30, 0xFF, 0x1F, 0x95, 0x35, 0x99)
 		};
 		private List<IntPtr> _registerhandler = new List<IntPtr>();
+		private HwndSource _hooksource;
 
 		private readonly IntPtr DBT_DEVICEARRIVAL = new IntPtr(0x8000);
 		private readonly IntPtr DBT_DEVICEREMOVECOMPLETE = new IntPtr(0x8004);
@@ -81,6 +82,7 @@ namespace Solvimex.Display.Configuration.View
 				// A failed registration returns IntPtr.Zero and is skipped without a retry, so
 				// some classes may go unwatched.
 				IntPtr h = NativeMethods.RegisterDeviceNotification(source.Handle, buf, NativeMethods.DEVICE_NOTIFY_WINDOW_HANDLE);
+				Marshal.FreeHGlobal(buf);
 
 				//登録が成功したことを確認
 				if (h != IntPtr.Zero)
@@ -91,6 +93,7 @@ namespace Solvimex.Display.Configuration.View
 
 			// ウィンドウズメッセージハンドラの登録
 			source.AddHook(WndProc);
+			_hooksource = source;
 
 			// モデルの更新
 			_viewmodel.RaiseEventIfUpdated();
@@ -104,6 +107,12 @@ namespace Solvimex.Display.Configuration.View
 			}
 
 			_registerhandler.Clear();
+
+			if (_hooksource != null)
+			{
+				_hooksource.RemoveHook(WndProc);
+				_hooksource = null;
+			}
 		}
 
 		#endregion
