@@ -484,7 +484,7 @@ namespace Solvimex.Display
 		UDI_EXTERNAL = 12,
 		UDI_EMBEDDED = 13,
 		SDTVDONGLE = 14,
-		INTERNAL = -214748364,
+		INTERNAL = -2147483648,
 	}
 
 	[FlagsAttribute()]
