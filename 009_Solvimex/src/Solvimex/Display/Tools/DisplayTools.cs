@@ -18,6 +18,7 @@ namespace Solvimex.Display.Tools
             if (dev == null)
                 return false;
 
+            using (dev as IDisposable)
             foreach (DisplayPathInfo path in dev.GetAllDisplayPaths())
             {
                 if (path.GetOutputConnector() == OutputTechnology.INTERNAL)
@@ -39,7 +40,8 @@ namespace Solvimex.Display.Tools
             IDisplayDevice dev = DisplayDeviceBase.CreateInstance();
 
             if (dev != null)
-                return dev.GetCurrentDisplay();
+                using (dev as IDisposable)
+                    return dev.GetCurrentDisplay();
 
             return new DisplayItem();
         }
@@ -55,6 +57,7 @@ namespace Solvimex.Display.Tools
             if (dev == null)
                 return 0;
 
+            using (dev as IDisposable)
             foreach (DisplayPathInfo path in dev.GetAllDisplayPaths())
             {
                 if (path.GetOutputConnector() == OutputTechnology.INTERNAL)
