@@ -361,7 +361,7 @@ namespace Solvimex.Display.SplitScreen.Forms
                         }
                         if (screen.Bounds.Top < screen.WorkingArea.Top) //上
                         {
-                            g.FillRectangle(b2, new Rectangle(new Point(screen.Bounds.X, screen.WorkingArea.Y), new Size(screen.Bounds.Width, screen.WorkingArea.Top - screen.Bounds.Top)));
+                            g.FillRectangle(b2, new Rectangle(new Point(screen.Bounds.X, screen.Bounds.Y), new Size(screen.Bounds.Width, screen.WorkingArea.Top - screen.Bounds.Top)));
                         }
                         if (screen.WorkingArea.Right < screen.Bounds.Right) //右
                         {
@@ -373,6 +373,8 @@ namespace Solvimex.Display.SplitScreen.Forms
                         }
                     }
                 }
+                b1.Dispose();
+                b2.Dispose();
             }
             finally
             {
@@ -418,6 +420,10 @@ namespace Solvimex.Display.SplitScreen.Forms
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                SystemEvents.DisplaySettingsChanged -= displaySettingChanged;
             }
             //FormSplitScreen画面を閉じる
             if (disposing && (fss != null))
