@@ -184,11 +184,13 @@ namespace Solvimex.Tests
             Assert.Equal(new uint[] { 2560 }, profile.Monitors[1].HSize);
         }
 
-        /// <summary>A stored profile whose 2nd screen is split opens with that screen enabled, and OK keeps its areas.</summary>
+        /// <summary>A stored profile whose 2nd screen is split opens with that screen enabled, and OK keeps its areas
+        /// and the first screen's two rows.</summary>
         [Fact]
         public void Editor_OKWithoutAChange_KeepsTheSecondScreensAreas()
         {
             ProfileItemType profile = Profile("work", 1920);
+            profile.Monitors[0].VSize = new[] { new uint[] { 300, 780 } };
             var hdmi = new ProfileItemType.MonitorType { Resolution = new System.Windows.Size(2560, 1440), HSize = new uint[] { 1280, 1280 } };
             hdmi.VSize = new[] { new uint[] { 1440 }, new uint[] { 1440 } };
             profile.Monitors = new[] { profile.Monitors[0], hdmi };
@@ -197,6 +199,7 @@ namespace Solvimex.Tests
 
             Assert.Equal(new uint[] { 1280, 1280 }, profile.Monitors[1].HSize);
             Assert.Equal(2, profile.Monitors[1].VSize.Length);
+            Assert.InRange((int)profile.Monitors[0].VSize[0][0], 298, 302);
         }
 
         /// <summary>The page's "Edit areas" on a profile without areas, cancelled: the profile stays without, nothing to apply.</summary>

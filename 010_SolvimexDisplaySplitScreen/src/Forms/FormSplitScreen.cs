@@ -408,7 +408,7 @@ namespace Solvimex.Display.SplitScreen.Forms
                         }
                         else
                         {
-                            SetAreaRealHeight(x, y, h);
+                            SetAreaRealHeight(hsize == 1 ? (int)Horizontal.Center : x, y, h);
                         }
                     }
                 }
