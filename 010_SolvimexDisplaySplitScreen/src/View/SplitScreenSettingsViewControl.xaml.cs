@@ -42,7 +42,7 @@ namespace Solvimex.Display.SplitScreen.View
             // FromVisual returns null when the control is not connected to a window, and in that
             // case no hook is added.
             var source = PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource;
-            if (source != null) source.AddHook(WndProc);
+            if (source != null) { source.RemoveHook(WndProc); source.AddHook(WndProc); }
         }
 
         private System.IntPtr WndProc(System.IntPtr hwnd, int msg, System.IntPtr wParam, System.IntPtr lParam, ref bool handled)
