@@ -33,6 +33,7 @@ public partial class TextScaleAllView : UserControl
         _viewmodel = TextScaleItemViewModel.Instance;
         _viewmodel.InitializeComponent();
 
+        _viewmodel.PropertyChanged -= _viewmodel_PropertyChanged;
         _viewmodel.PropertyChanged += _viewmodel_PropertyChanged;
 
         if (_viewmodel.IsReady)
