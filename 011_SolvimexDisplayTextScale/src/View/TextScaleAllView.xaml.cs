@@ -77,7 +77,8 @@ public partial class TextScaleAllView : UserControl
     private void BindDataContext()
     {
         this.DataContext = _viewmodel;
-        selectview.DataContext = new UserSelectViewModel();
+        selectview.DataContext = selectview.DataContext as UserSelectViewModel ?? new UserSelectViewModel();
+        (customview.DataContext as DetailPageViewModel)?.Release();
         customview.DataContext = new DetailPageViewModel();
         mainGrid.Visibility = Visibility.Visible;
     }

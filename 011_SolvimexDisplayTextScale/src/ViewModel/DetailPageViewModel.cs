@@ -368,6 +368,14 @@ namespace Solvimex.Display.TextScale.ViewModel
         }
 
         /// <summary>
+        /// Modelのプロパチェンジイベントのハンドラを解除する
+        /// </summary>
+        internal void Release()
+        {
+            _model.PropertyChanged -= _model_PropertyChanged;
+        }
+
+        /// <summary>
         /// 詳細設定を行う
         /// </summary>
         public DelegateCommand CustomizeCommand
