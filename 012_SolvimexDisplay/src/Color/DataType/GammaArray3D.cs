@@ -247,6 +247,15 @@ namespace Solvimex.Display.Color.DataType
 
 				XmlSerializer bytesSerializer = new XmlSerializer( typeof( byte[] ) );
 				dbe = Solvimex.Display.DataType.ValueSerializeTool<byte[]>.Deserialize( reader, "LUT", bytesSerializer ); 
+				if( dbe != null && _colorcount > 0 )
+				{
+					int cells = dbe.Length / _colorcount;
+					int d = ( int )Math.Round( Math.Pow( cells, 1.0 / 3.0 ) );
+					if( d * d * d * _colorcount == dbe.Length )
+					{
+						_depth = d;
+					}
+				}
 				reader.ReadEndElement(); //	GammaArray3D
 			}
 			return;
