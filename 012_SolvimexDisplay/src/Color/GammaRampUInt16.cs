@@ -81,7 +81,7 @@ namespace Solvimex.Display.Color
                 if (len > 0)
                 {
                     v = ramp[0];
-                    if (v == 0)
+                    if (v == 0 && ramp[len - 1] >= MAX)
                         ramp[0] = 0;
                     else if (v > 0)
                         brightness = v;
@@ -103,7 +103,7 @@ namespace Solvimex.Display.Color
                     for (int k = start = 0; k < ramp.Length; k++)
                     {
                         v = ramp[k];
-                        if (0 < v && v < MAX)
+                        if (0 < k && 0 < v && v < MAX)
                         {
                             mi = k / scale;
                             val = v / (double)MAX;
@@ -125,7 +125,7 @@ namespace Solvimex.Display.Color
                     for (j = start = 0; j < ramp.Length; j++)
                     {
                         v = ramp[j];
-                        if (0 < v && v < MAX)
+                        if (0 < j && 0 < v && v < MAX)
                         {
                             avg += Math.Pow(v / (double)MAX, gamma) / (j / scale);
                             cnt++;
