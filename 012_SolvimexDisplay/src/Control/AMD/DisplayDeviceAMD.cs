@@ -412,7 +412,7 @@ namespace Solvimex.Display.Control.AMD
 
             }
 
-            return (type == (int)Control.AMD.ADLDisplayControllerType.CONTROLLER_INT) ? (OutputTechnology)(-214748364) : (OutputTechnology)(-1);
+            return (type == (int)Control.AMD.ADLDisplayControllerType.CONTROLLER_INT) ? OutputTechnology.INTERNAL : (OutputTechnology)(-1);
         }
 
         /// <summary>
