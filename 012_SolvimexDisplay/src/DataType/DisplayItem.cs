@@ -129,6 +129,7 @@ namespace Solvimex.Display.DataType
             this.IsUseNativeMethod = item.IsUseNativeMethod;
             this.IsSticky = item.IsSticky;
             this.IsFavorite = item.IsFavorite;
+            this.Generator = item.Generator;
 
             this.pathinfos = new List<DisplayPathInfo>();
 
