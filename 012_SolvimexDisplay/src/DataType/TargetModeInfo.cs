@@ -354,7 +354,7 @@ namespace Solvimex.Display.DataType {
 			return ((this.pixelRate == other.pixelRate) && (this.hsyncFreq == other.hsyncFreq)
 				&& (this.vsyncFreq == other.vsyncFreq) && (this.activeSize == other.activeSize)
 				 && (this.totalSize == other.totalSize) && (this.videoStandard == other.videoStandard)
-				&& (this.scanLineOrdering == other.scanLineOrdering) && (this.isUseGammaTable == other.isUseGammaTable) && (this.colors == other.colors)
+				&& (this.scanLineOrdering == other.scanLineOrdering) && (this.isUseGammaTable == other.isUseGammaTable) && (this.isUseGamma3DTable == other.isUseGamma3DTable) && (this.colors == other.colors)
 				&& (this.gammaTable == other.gammaTable) && (this.gamma3DTable == other.gamma3DTable));
 		}
 
