@@ -384,6 +384,7 @@ namespace Solvimex.BIOS
         {
             byte status, VerMajor, VerMinior;
             int i, j;
+            byte? ConFig81Bak = null;
             byte[,] psc_enter_config = new byte[,] {
                 { 0x81, 0x00 }, // CONFIG 81H set 00 to PSCi (Select PSC 0xa0h)
                 { 0x83, 40 }, // CONFIG 83H set PSC address with Write bit 0 (PSC address A0)
@@ -396,7 +397,7 @@ namespace Solvimex.BIOS
                 {
                     throw new Exception(string.Format("Config 80h bit7 is Zero val = {0:X2}h", status));
                 }
-                byte ConFig81Bak = ReadECConfig(ECConfigType.EC1_1, 0x81);
+                ConFig81Bak = ReadECConfig(ECConfigType.EC1_1, 0x81);
 
                 for (i = 0; i < 3; i++) 
                 {
@@ -490,7 +491,6 @@ namespace Solvimex.BIOS
                 }
                 // Check CONFIG 9AH value for Minior version.
                 VerMinior = ReadECConfig(ECConfigType.EC1_1, 0x9A);
-                WriteECConfig(ECConfigType.EC1_1, 0x81, ConFig81Bak);
             }
             catch (Exception e)
             {
@@ -498,6 +498,10 @@ namespace Solvimex.BIOS
             }
             finally
             {
+                if (ConFig81Bak.HasValue)
+                {
+                    WriteECConfig(ECConfigType.EC1_1, 0x81, ConFig81Bak.Value);
+                }
             }
             return string.Format(@"v{0:X}.{1:X2}", VerMajor, VerMinior);
         }
