@@ -16,7 +16,7 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
 
         bool ReadPathInfo(RegistryKey key, ref DisplayPathInfo pathinfo)
         {
-            RegistryKey skey;
+            RegistryKey skey = null;
             bool ret = false;
             try{
                 if( key == null ){
@@ -45,10 +45,10 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
                     (ColorFormat)skey.GetValue("PixelFormat",	(int)pathinfo.SourceMode.PixelFormat),
                     new PointL(
                         (int)skey.GetValue("PosX",				pathinfo.SourceMode.Position.X),
-                        (int)skey.GetValue("PosY",				pathinfo.SourceMode.Position.X)),
+                        (int)skey.GetValue("PosY",				pathinfo.SourceMode.Position.Y)),
                     new PointL(
                         (int)skey.GetValue("GridX",				pathinfo.SourceMode.Grid.X),
-                        (int)skey.GetValue("GridY",				pathinfo.SourceMode.Grid.X))
+                        (int)skey.GetValue("GridY",				pathinfo.SourceMode.Grid.Y))
                     );
                 skey.Close();
                 skey = key.OpenSubKey("Target", false);
@@ -91,7 +91,9 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
                 ret = false;
             }
             finally{
-
+                if( skey != null ){
+                    skey.Close();
+                }
             }
             return ret;
         }
@@ -318,7 +320,10 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
                             if( pkey == null ){
                                 throw new Exception(String.Format("Cannot Write Registry Key={0}", key));
                             }
-                            WritePathInfo(pkey, item[i]);
+                            if( !WritePathInfo(pkey, item[i]) ){
+                                pkey.Close();
+                                throw new Exception(String.Format("Cannot Write Registry Key={0}", key));
+                            }
                             pkey.Close();
                         }
                         ret = true;
@@ -405,7 +410,9 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
                 try
                 {
                     rkey = Registry.CurrentUser.OpenSubKey(rootKeyName, true);
-                    if( rkey != null && rkey.OpenSubKey(key, true) != null ){
+                    RegistryKey ekey = (rkey != null) ? rkey.OpenSubKey(key, true) : null;
+                    if( ekey != null ){
+                        ekey.Close();
                         rkey.DeleteSubKeyTree(key);
                         rkey.Close();
                         ret = true;
@@ -561,7 +568,9 @@ namespace Solvimex.Display.Storage.RegistryKeyDB
                 {
                     key = Registry.CurrentUser.OpenSubKey(keyname, false);
                     if( key != null ){
-                        ReadPathInfo(key, ref path);
+                        if( !ReadPathInfo(key, ref path) ){
+                            return null;
+                        }
                     }
                 }
                 catch (Exception ex)
