@@ -73,7 +73,7 @@ namespace Solvimex.Display
     {
         Unknown                 = -1,
         HD15                    =  0,
-        INTERNAL                = -214748364,
+        INTERNAL                = -2147483648,
         SVIDEO                  =  1,
         COMPOSITE_VIDEO         =  2,
         COMPONENT_VIDEO         =  3,
