@@ -25,15 +25,15 @@ namespace Solvimex.Display.Control.CCD {
                         SortedList<uint, int> tblIdx = new SortedList<uint, int>(); // 物理IDとitemを格納するテーブル(キー：物理ID、値：itemのインデックス)
                         for (i = 0; i < item.Count; i++) 
                         {
-                            DataType.DisplayPathInfo ytm_info = item[i];
-                            if (ytm_info.IsTargetAvailable) {
-                                if (ytm_info.AdapterDevicePath.StartsWith("PCI#VEN_1002")) {
-                                    switch (ytm_info.OutputConnector) {
+                            DataType.DisplayPathInfo info = item[i];
+                            if (info.IsTargetAvailable) {
+                                if (info.AdapterDevicePath.StartsWith("PCI#VEN_1002")) {
+                                    switch (info.OutputConnector) {
                                         case OutputTechnology.DVI:
                                         case OutputTechnology.HDMI:
                                         case OutputTechnology.DISPLAYPORT_EXTERNAL:
                                             {
-                                                tblIdx.Add(ytm_info.TargetID, i); 
+                                                tblIdx.Add(info.TargetID, i); 
                                                 break;
                                             }
                                         default: { break; }

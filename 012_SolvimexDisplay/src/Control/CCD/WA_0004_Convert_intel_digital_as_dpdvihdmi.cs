@@ -26,15 +26,15 @@ namespace Solvimex.Display.Control.CCD {
                         SortedList<uint, int> ldtm_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
                         // デジタルポートの検索＆格納
                         for (i = 0; i < item.Count; i++) {
-                            DataType.DisplayPathInfo ytm_info = item[i];
-                            if( ytm_info.IsTargetAvailable ) {
-                                if( ytm_info.AdapterDevicePath.StartsWith( @"PCI#VEN_8086" ) ) {
-                                    switch( ytm_info.OutputConnector ) {
+                            DataType.DisplayPathInfo info = item[i];
+                            if( info.IsTargetAvailable ) {
+                                if( info.AdapterDevicePath.StartsWith( @"PCI#VEN_8086" ) ) {
+                                    switch( info.OutputConnector ) {
                                         case OutputTechnology.DVI:
                                         case OutputTechnology.HDMI:
                                         case OutputTechnology.DISPLAYPORT_EXTERNAL:
                                             {
-                                                ldtm_table.Add( ytm_info.TargetID, i ); // 物理IDとitemのインデックスを格納
+                                                ldtm_table.Add( info.TargetID, i ); // 物理IDとitemのインデックスを格納
                                                 break;
                                             }
                                         default: { break; }

@@ -26,7 +26,7 @@ namespace Solvimex.Display.Control.CCD
             string vendorId = null;
             string deviceId = null;
             uint[] narraytmp = null;
-            DataType.DisplayPathInfo ytm_info = null;
+            DataType.DisplayPathInfo info = null;
             uint tallyid = 0;
             uint[] conversiontbl = null;
             
@@ -37,18 +37,18 @@ namespace Solvimex.Display.Control.CCD
                     convertdevicearray = conversiontbl;
 
                     for( i = 0; i < item.Count; i++ ) {
-                        ytm_info = item[i];
+                        info = item[i];
 
-                        if (!ytm_info.IsTargetAvailable ){
+                        if (!info.IsTargetAvailable ){
                             continue;
                         }
 
-                        if( ytm_info.OutputConnector != OutputTechnology.DISPLAYPORT_EXTERNAL ) {
+                        if( info.OutputConnector != OutputTechnology.DISPLAYPORT_EXTERNAL ) {
                             continue;
                         }
 
                         // 対象デバイスかどうかの判定
-                        m = regex.Match( ytm_info.AdapterDevicePath );
+                        m = regex.Match( info.AdapterDevicePath );
                         if( m.Success && m.Groups.Count > 2 ) {
                             vendorId = m.Groups[1].Value;
                             deviceId = m.Groups[2].Value;

@@ -27,7 +27,7 @@ namespace Solvimex.Display.Control.CCD {
             int dpcount = 0;
             string devicePath = null;
             Match m = null;
-            DataType.DisplayPathInfo ytm_info = null;
+            DataType.DisplayPathInfo info = null;
             uint[] conversiontbl = { 0x156, 0x166 };
             uint[] convertdevicearray = null;
             int j;
@@ -71,17 +71,17 @@ namespace Solvimex.Display.Control.CCD {
                 regex = new Regex(@"PCI#VEN_8086&DEV_([0-9A-Fa-f]{4})");
                 convertdevicearray = conversiontbl;
                 for (i = 0; i < item.Count; i++) {
-                    ytm_info = item[i];
-                    if (!ytm_info.IsTargetAvailable) {
+                    info = item[i];
+                    if (!info.IsTargetAvailable) {
                         continue;
                     }
 
-                    if( ytm_info.OutputConnector != OutputTechnology.INTERNAL ) {
+                    if( info.OutputConnector != OutputTechnology.INTERNAL ) {
                         continue;
                     }
 
                     // 対象デバイスかどうかの判定
-                    m = regex.Match(ytm_info.AdapterDevicePath);
+                    m = regex.Match(info.AdapterDevicePath);
                     if (m.Success && m.Groups.Count > 1) {
                         devicePath = m.Groups[1].Value;
                         if (devicePath != null && !string.IsNullOrEmpty(devicePath)) {

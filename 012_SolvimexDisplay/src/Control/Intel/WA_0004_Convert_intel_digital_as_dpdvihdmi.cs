@@ -25,14 +25,14 @@ namespace Solvimex.Display.Control.Intel {
                         SortedList<uint, int> ldtm_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
                         // デジタルポートの検索＆格納
                         for (i = 0; i < item.Count; i++) {
-                            DataType.DisplayPathInfo ytm_info = item[i].Clone();
-                            if( ytm_info.IsTargetAvailable ) {
-                                switch( ytm_info.OutputConnector ) {
+                            DataType.DisplayPathInfo info = item[i].Clone();
+                            if( info.IsTargetAvailable ) {
+                                switch( info.OutputConnector ) {
                                     case OutputTechnology.DVI:
                                     case OutputTechnology.HDMI:
                                     case OutputTechnology.DISPLAYPORT_EXTERNAL:
                                         {
-                                            ldtm_table.Add( ytm_info.TargetID, i ); // 物理IDとitemのインデックスを格納
+                                            ldtm_table.Add( info.TargetID, i ); // 物理IDとitemのインデックスを格納
                                             break;
                                         }
                                     default: { break; }

@@ -31,8 +31,8 @@ namespace Solvimex.Display.Control.Intel {
                     int dviCount = 0;
                     int HdmiCount = 0;
 
-                    foreach (DataType.DisplayPathInfo ytm_info in item) {
-                        switch( ytm_info.OutputConnector ) {
+                    foreach (DataType.DisplayPathInfo info in item) {
+                        switch( info.OutputConnector ) {
                             case OutputTechnology.DVI: {
                                     dviCount++;
                                     break;

@@ -39,11 +39,11 @@ namespace Solvimex.Display.Control.Intel {
                     int dpcount = 0;
                     SortedList<uint, int> dvitbl = new SortedList<uint, int>();
                     for( i = 0; i < item.Count; i++ ) {
-                        DataType.DisplayPathInfo ytm_item = item[i];
-                        if( ytm_item.IsTargetAvailable ) {
-                            switch( ytm_item.OutputConnector ) {
+                        DataType.DisplayPathInfo info = item[i];
+                        if( info.IsTargetAvailable ) {
+                            switch( info.OutputConnector ) {
                                 case OutputTechnology.DVI: {
-                                        dvitbl.Add( ytm_item.TargetID, i );
+                                        dvitbl.Add( info.TargetID, i );
                                         break;
                                     }
                                 case OutputTechnology.DISPLAYPORT_EXTERNAL: {

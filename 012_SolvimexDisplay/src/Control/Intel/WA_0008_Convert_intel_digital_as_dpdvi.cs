@@ -28,10 +28,10 @@ namespace Solvimex.Display.Control.Intel {
                         // デジタルポートの検索＆格納
                         for (i = 0; i < item.Count; i++) {
                             OutputTechnology lc_output = OutputTechnology.Unknown;
-                            DataType.DisplayPathInfo ytm_info = item[i];
+                            DataType.DisplayPathInfo info = item[i];
 
-                            if (ytm_info.IsTargetAvailable) {
-                                lc_output = ytm_info.OutputConnector;
+                            if (info.IsTargetAvailable) {
+                                lc_output = info.OutputConnector;
                             } else {
                                 continue;
                             }
@@ -40,7 +40,7 @@ namespace Solvimex.Display.Control.Intel {
                                 case OutputTechnology.DVI:
                                 case OutputTechnology.HDMI:
                                 case OutputTechnology.DISPLAYPORT_EXTERNAL: {
-                                        ldtm_table.Add(ytm_info.TargetID, i); // 物理IDとitemのインデックスを格納
+                                        ldtm_table.Add(info.TargetID, i); // 物理IDとitemのインデックスを格納
                                         break;
                                     }
                                 default: { break; }
