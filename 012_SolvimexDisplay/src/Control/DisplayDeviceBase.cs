@@ -1432,8 +1432,8 @@ namespace Solvimex.Display.Control
                     edid[7] == 0x00)
                 {
                     int le_pixel_rate, width, width_rb, height, height_rb;
-                    float refresh_rate;
-                    float le_hz;
+                    float hsync_khz;
+                    float vsync_hz;
                     le_pixel_rate = edid[55] * 256 + edid[54];
 
                     // Horizontal
@@ -1442,10 +1442,10 @@ namespace Solvimex.Display.Control
                     width = edid[56] | (work_tmp & 0xF0) << 4;
                     width_rb = edid[57] | (work_tmp & 0x0F) << 8;
 
-                    refresh_rate = 0;
+                    hsync_khz = 0;
                     if ((width_rb + width) > 0)
                     {
-                        refresh_rate = (float)(le_pixel_rate * 10d / (width_rb + width));
+                        hsync_khz = (float)(le_pixel_rate * 10d / (width_rb + width));
                     }
 
                     // Vertical
@@ -1453,16 +1453,16 @@ namespace Solvimex.Display.Control
                     height = edid[59] | (work_tmp & 0xF0) << 4;
                     height_rb = edid[60] | (work_tmp & 0x0F) << 8;
 
-                    le_hz = 0;
+                    vsync_hz = 0;
                     if ((height_rb + height) > 0)
                     {
-                        le_hz = (float)(refresh_rate * 1000d / (height_rb + height));
+                        vsync_hz = (float)(hsync_khz * 1000d / (height_rb + height));
                     }
 
                     tm.PixelRate = le_pixel_rate;
 
-                    tm.hSyncFreq = new Solvimex.Display.DataType.Rational((uint)(refresh_rate * 1000d), 1000);
-                    tm.vSyncFreq = new Solvimex.Display.DataType.Rational((uint)(le_hz * 1000d), 1000);
+                    tm.hSyncFreq = new Solvimex.Display.DataType.Rational((uint)(hsync_khz * 1000d), 1000);
+                    tm.vSyncFreq = new Solvimex.Display.DataType.Rational((uint)(vsync_hz * 1000d), 1000);
 
                     tm.ActiveSize = new Solvimex.Display.DataType.Region2D((uint)width, (uint)height);
                     tm.TotalSize = new Solvimex.Display.DataType.Region2D((uint)(width + width_rb), (uint)(height + height_rb));
