@@ -23,7 +23,7 @@ namespace Solvimex.Display.Control.CCD {
                     if ((capableflag & (uint)CapableFlag.HDMI_DISPLAYPORT) == (uint)CapableFlag.HDMI_DISPLAYPORT || (capableflag & (uint)CapableFlag.HDMI2K) == (uint)CapableFlag.HDMI2K)
                     {
                         int i = 0;
-                        SortedList<uint, int> ldtm_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
+                        SortedList<uint, int> target_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
                         // デジタルポートの検索＆格納
                         for (i = 0; i < item.Count; i++) {
                             DataType.DisplayPathInfo info = item[i];
@@ -34,7 +34,7 @@ namespace Solvimex.Display.Control.CCD {
                                         case OutputTechnology.HDMI:
                                         case OutputTechnology.DISPLAYPORT_EXTERNAL:
                                             {
-                                                ldtm_table.Add( info.TargetID, i ); // 物理IDとitemのインデックスを格納
+                                                target_table.Add( info.TargetID, i ); // 物理IDとitemのインデックスを格納
                                                 break;
                                             }
                                         default: { break; }
@@ -43,20 +43,20 @@ namespace Solvimex.Display.Control.CCD {
                             }
                         }
 
-						if (ldtm_table.Count >= 1) {
+						if (target_table.Count >= 1) {
                             int idx;
                             // 優先度:大きい物理ID
-                            int tbl_idx = ldtm_table.Count - 1;
+                            int tbl_idx = target_table.Count - 1;
                             if ((hotkeyflag & (uint)HotkeyType.DP) == (uint)HotkeyType.DP)
                             {
-                                idx = ldtm_table.Values[tbl_idx];
+                                idx = target_table.Values[tbl_idx];
                                 item[idx].OutputConnectorAlias = OutputTechnology.DISPLAYPORT_EXTERNAL;
                                 item[idx].IsUseOutputConnectorAlias = true;
                                 tbl_idx--;
                             }
                             else if ((hotkeyflag & (uint)HotkeyType.HDMI) == (uint)HotkeyType.HDMI)
                             {
-                                idx = ldtm_table.Values[tbl_idx];
+                                idx = target_table.Values[tbl_idx];
                                 item[idx].OutputConnectorAlias = OutputTechnology.HDMI;
                                 item[idx].IsUseOutputConnectorAlias = true;
                                 tbl_idx--;
@@ -78,7 +78,7 @@ namespace Solvimex.Display.Control.CCD {
                                     return;
                                 }
 
-                                idx = ldtm_table.Values[tbl_idx];
+                                idx = target_table.Values[tbl_idx];
                                 item[idx].OutputConnectorAlias = connectorAlias;
                                 item[idx].IsUseOutputConnectorAlias = true;
                             }

@@ -22,7 +22,7 @@ namespace Solvimex.Display.Control.Intel {
                     if ((capableflag & (uint)CapableFlag.HDMI_DISPLAYPORT) == (uint)CapableFlag.HDMI_DISPLAYPORT || (capableflag & (uint)CapableFlag.HDMI2K) == (uint)CapableFlag.HDMI2K)
                     {
                         int i = 0;
-                        SortedList<uint, int> ldtm_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
+                        SortedList<uint, int> target_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
                         // デジタルポートの検索＆格納
                         for (i = 0; i < item.Count; i++) {
                             DataType.DisplayPathInfo info = item[i].Clone();
@@ -32,7 +32,7 @@ namespace Solvimex.Display.Control.Intel {
                                     case OutputTechnology.HDMI:
                                     case OutputTechnology.DISPLAYPORT_EXTERNAL:
                                         {
-                                            ldtm_table.Add( info.TargetID, i ); // 物理IDとitemのインデックスを格納
+                                            target_table.Add( info.TargetID, i ); // 物理IDとitemのインデックスを格納
                                             break;
                                         }
                                     default: { break; }
@@ -40,8 +40,8 @@ namespace Solvimex.Display.Control.Intel {
                             }
                         }
 
-						if (ldtm_table.Count >= 1) {
-                            OutputTechnology[] displayconnector=new OutputTechnology[ldtm_table.Count];
+						if (target_table.Count >= 1) {
+                            OutputTechnology[] displayconnector=new OutputTechnology[target_table.Count];
                             for( int tbl_idx = 0; tbl_idx < displayconnector.Length; tbl_idx++ ) {
                                 displayconnector[tbl_idx] = OutputTechnology.Unknown;
                             }
@@ -120,7 +120,7 @@ namespace Solvimex.Display.Control.Intel {
                             {
                                 if (displayconnector[idx] != OutputTechnology.Unknown)
                                 {
-                                    int dpidx = ldtm_table.Values[idx];
+                                    int dpidx = target_table.Values[idx];
                                     item[dpidx].OutputConnectorAlias = displayconnector[idx];
                                     item[dpidx].IsUseOutputConnectorAlias = true;
 

@@ -23,7 +23,7 @@ namespace Solvimex.Display.Control.Intel {
                         int i = 0;
                         int idx = 0;
                         int tbl_idx = 0;
-                        SortedList<uint, int> ldtm_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
+                        SortedList<uint, int> target_table = new SortedList<uint, int>(); // 物理IDとitemのインデックスを格納するテーブル(key:物理ID,value:itemのインデックス)
 
                         // デジタルポートの検索＆格納
                         for (i = 0; i < item.Count; i++) {
@@ -40,15 +40,15 @@ namespace Solvimex.Display.Control.Intel {
                                 case OutputTechnology.DVI:
                                 case OutputTechnology.HDMI:
                                 case OutputTechnology.DISPLAYPORT_EXTERNAL: {
-                                        ldtm_table.Add(info.TargetID, i); // 物理IDとitemのインデックスを格納
+                                        target_table.Add(info.TargetID, i); // 物理IDとitemのインデックスを格納
                                         break;
                                     }
                                 default: { break; }
                             }
                         }
 
-                        if (ldtm_table.Count >= 1) {
-                            OutputTechnology[] displayconnector = new OutputTechnology[ldtm_table.Count];
+                        if (target_table.Count >= 1) {
+                            OutputTechnology[] displayconnector = new OutputTechnology[target_table.Count];
                             for (tbl_idx = 0; tbl_idx < displayconnector.Length; tbl_idx++) {
                                 displayconnector[tbl_idx] = OutputTechnology.Unknown;
                             }
@@ -74,7 +74,7 @@ namespace Solvimex.Display.Control.Intel {
                             // デジタルコネクタのアイテムコネクタ変更
                             for (idx = 0; idx < displayconnector.Length; idx++) {
                                 if (displayconnector[idx] != OutputTechnology.Unknown) {
-                                    int dpidx = ldtm_table.Values[idx];
+                                    int dpidx = target_table.Values[idx];
                                     item[dpidx].OutputConnectorAlias = displayconnector[idx];
                                     item[dpidx].IsUseOutputConnectorAlias = true;
                                 }
