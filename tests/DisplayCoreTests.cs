@@ -7,7 +7,7 @@ using Xunit;
 namespace Solvimex.Tests
 {
     /// <summary>
-    /// The display core's own store and bookkeeping (issue 4) through <c>new DisplayManager()</c> as the pages create it,
+    /// The display core's own store and bookkeeping through <c>new DisplayManager()</c> as the pages create it,
     /// on the display API stand-in (an internal panel, target 4352, and an HDMI monitor, target 4354).
     /// </summary>
     public class DisplayCoreTests
