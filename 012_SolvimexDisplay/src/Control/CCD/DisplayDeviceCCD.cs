@@ -34,7 +34,6 @@ namespace Solvimex.Display.Control.CCD
         private const uint DISPLAYCONFIG_PATH_MODE_IDX_INVALID = 0xffffffff;
         private const uint DISPLAYCONFIG_MODE_INFO_TYPE_SOURCE = 1;
         private const uint DISPLAYCONFIG_MODE_INFO_TYPE_TARGET = 2;
-        private const uint DISPLAYCONFIG_OUTPUT_TECHNOLOGY_INTERNAL = 0x80000000;
         private const uint DISPLAYCONFIG_PIXELFORMAT_32BPP = 4;
         private const uint DISPLAYCONFIG_ROTATION_IDENTITY = 1;
         private const uint DISPLAYCONFIG_SCALING_PREFERRED = 128;
@@ -650,7 +649,7 @@ namespace Solvimex.Display.Control.CCD
                 p.targetInfo.adapterId = adapterId;
                 p.targetInfo.id = dpi.TargetID;
                 p.targetInfo.modeInfoIdx = DISPLAYCONFIG_PATH_MODE_IDX_INVALID;
-                p.targetInfo.outputTechnology = (dpi.OutputConnector == OutputTechnology.INTERNAL) ? DISPLAYCONFIG_OUTPUT_TECHNOLOGY_INTERNAL : (uint)dpi.OutputConnector;
+                p.targetInfo.outputTechnology = (uint)dpi.OutputConnector;
                 p.targetInfo.rotation = (dpi.Rotation == Rotation.Idintify) ? DISPLAYCONFIG_ROTATION_IDENTITY : (uint)dpi.Rotation;
                 p.targetInfo.scaling = (dpi.Scaling == ScalingType.Unknown) ? DISPLAYCONFIG_SCALING_PREFERRED : (uint)dpi.Scaling;
                 p.targetInfo.refreshRate.Numerator = dpi.RefreshRate.Numerator;
@@ -870,8 +869,6 @@ namespace Solvimex.Display.Control.CCD
 
         private static OutputTechnology ToOutputTechnology(uint tech)
         {
-            if (tech == DISPLAYCONFIG_OUTPUT_TECHNOLOGY_INTERNAL)
-                return OutputTechnology.INTERNAL;
             return Enum.IsDefined(typeof(OutputTechnology), (int)tech) ? (OutputTechnology)(int)tech : OutputTechnology.Unknown;
         }
 
