@@ -187,6 +187,11 @@ namespace Solvimex.Tests
             // SetColor sends only a set that differs from the one the device reported: the edit must not change that one
             Assert.Equal(1.0, reported.Red.Gamma.Value);
             Assert.Equal(2.0, path.TargetMode.Colors.Red.Gamma.Value);
+
+            // A hue change afterwards keeps the red curve
+            displays[0].Item2.Hue = new ColorData(10, displays[0].Item2.Hue);
+            Assert.Equal(10, path.TargetMode.Colors.Hue.Value);
+            Assert.Equal(2.0, path.TargetMode.Colors.Red.Gamma.Value);
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace Solvimex.Display.Color.Model
 			}
 		}
 
-		private bool SetColor(GammaModel model, DisplayPathInfo path)
+		private bool SetColor(GammaModel model, DisplayPathInfo path, bool syncWhite = true)
 		{
 			// Set while SyncColorsToWhite rewrites several channels. Without it, each changed
 			// value would push its own update, up to nine device calls instead of one.
@@ -65,8 +65,9 @@ namespace Solvimex.Display.Color.Model
 			{
 				ColorsData colors = _path.TargetMode.Colors.Clone();
 				colors[model.ColorChannelValue] = new GammaData(model.Gamma, model.Brightness, model.Contrast);
-				// A white change is copied to red, green and blue by SyncWhiteToRGB.
-				if (model.ColorChannelValue == ColorChannel.White)
+				// A white change is copied to red, green and blue by SyncWhiteToRGB; a hue or saturation
+				// change (syncWhite false) keeps their own curves.
+				if (syncWhite && model.ColorChannelValue == ColorChannel.White)
 				{
 					colors.SyncWhiteToRGB();
 				}
@@ -119,8 +120,8 @@ namespace Solvimex.Display.Color.Model
 				_hue = value;
 				OnPropertyChanged("Hue");
 				// Hue and saturation belong to no single channel; the white model only serves as
-				// the trigger to resend the whole set.
-				SetColor(_gammaModels[ColorChannel.White], _path);
+				// the trigger to resend the whole set, without copying white over red, green and blue.
+				SetColor(_gammaModels[ColorChannel.White], _path, false);
 			}
 		}
 
@@ -134,7 +135,7 @@ namespace Solvimex.Display.Color.Model
             {
                 _saturation = value;
                 OnPropertyChanged("Saturation");
-				SetColor(_gammaModels[ColorChannel.White], _path);
+				SetColor(_gammaModels[ColorChannel.White], _path, false);
             }
 		}
 
