@@ -108,6 +108,12 @@ namespace Solvimex.Tests
             Ini.IniSection read = Ini.IniDocument.Load(file).Section("Program");
             Assert.Equal(new[] { "Width=\"1920\"", "Depth=\"32\"" }, read.Entries().Select(u => u.ToString()));
             Assert.Equal("16", RPlusPluginHelper.GetProfileEntry("Program", "Height", "16", file).Single());
+
+            // A key removed and appended again before the flush keeps the new value
+            section.RemoveEntry("Width");
+            section.AppendEntry(new SyncIni.IniEntry("Width", "800"));
+            section.Flush();
+            Assert.Equal("800", RPlusPluginHelper.GetProfileEntry("Program", "Width", "16", file).Single());
             File.Delete(file);
         }
 

@@ -78,6 +78,12 @@ namespace RPlusPlugin.IniHelper.SyncObjects
                 }
             }
 
+            foreach (var it in _RemovedEntries)
+            {
+                ImpDeleteEntry(it);
+            }
+            _RemovedEntries.Clear();
+
             foreach (var it in _AppendedEntries)
             {
                 it.Flush();
@@ -87,12 +93,6 @@ namespace RPlusPlugin.IniHelper.SyncObjects
                 _Entries = _Entries.Concat(_AppendedEntries).ToArray();
             }
             _AppendedEntries.Clear();
-
-            foreach (var it in _RemovedEntries)
-            {
-                ImpDeleteEntry(it);
-            }
-            _RemovedEntries.Clear();
 
             FileTimeStamp = DateTime.Now;
         }
