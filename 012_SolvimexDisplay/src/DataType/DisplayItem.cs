@@ -767,6 +767,7 @@ namespace Solvimex.Display.DataType
             ValueSerializeTool<Boolean>.Serialize(writer, xmlTagIsUseNativeMethod, this.m_IsUseNativeMethod, tmp2_serializer_local);
             ValueSerializeTool<Boolean>.Serialize(writer, xmlTagIsSticky, this.m_IsSticky, tmp2_serializer_local);
             ValueSerializeTool<Boolean>.Serialize(writer, xmlTagIsFavorite, this.m_IsFavorite, tmp2_serializer_local);
+            ValueSerializeTool<OperationModeFlag>.Serialize(writer, "OperationMode", this.m_OperationMode, tmp4_serializer_local);
             ValueSerializeTool<string[]>.Serialize(writer, xmlTagGenerator, this.m_Generator, tmp5_serializer_local);
             ValueSerializeTool<List<DisplayPathInfo>>.Serialize(writer, xmlTagPathInfos, this.pathinfos, tmp6_serializer_local);
         }
@@ -813,6 +814,7 @@ namespace Solvimex.Display.DataType
                 this.m_IsUseNativeMethod = ValueSerializeTool<Boolean>.Deserialize(reader, xmlTagIsUseNativeMethod, tmp2_serializer_local);
                 this.m_IsSticky = ValueSerializeTool<Boolean>.Deserialize(reader, xmlTagIsSticky, tmp2_serializer_local);
                 this.m_IsFavorite = ValueSerializeTool<Boolean>.Deserialize(reader, xmlTagIsFavorite, tmp2_serializer_local);
+                this.m_OperationMode = ValueSerializeTool<OperationModeFlag>.Deserialize(reader, "OperationMode", tmp4_serializer_local);
                 this.m_Generator = ValueSerializeTool<string[]>.Deserialize(reader, xmlTagGenerator, tmp5_serializer_local);
                 this.pathinfos = ValueSerializeTool<List<DisplayPathInfo>>.Deserialize(reader, xmlTagPathInfos, tmp6_serializer_local);
                 reader.ReadEndElement();
