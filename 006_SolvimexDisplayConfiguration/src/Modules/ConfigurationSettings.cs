@@ -20,8 +20,8 @@ namespace Solvimex.Display.Configuration.Modules
 
         /// <summary>
         /// Only the NonVolatile stage is handled. A file URI's local path is loaded as ConfigData,
-        /// and a null result or a logged exception gives false. A successful load, a non-file URI
-        /// and an empty URI also end in false.
+        /// and a null result or a logged exception gives false, a successful load true. A non-file
+        /// URI and an empty URI also end in false.
         /// </summary>
         public bool DoConf(ConfigData data, ApplyStage stage)
         {
@@ -43,7 +43,7 @@ namespace Solvimex.Display.Configuration.Modules
                         {
                             return false;
                         }
-                        
+                        return true;
                     }
                     catch (Exception e)
                     {
