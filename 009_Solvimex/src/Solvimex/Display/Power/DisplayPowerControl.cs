@@ -60,11 +60,11 @@ namespace Solvimex.Display.Power
                 {
                     if (path.SourceID == isourceid)
                     {
-                        if (displayDevice.SetMonitorPowerState(path, ison ? PowerState.ON : PowerState.D2) != DisplayErrorCode.Success)
+                        f = displayDevice.SetMonitorPowerState(path, ison ? PowerState.ON : PowerState.D2) == DisplayErrorCode.Success;
+                        if (!f)
                             break;
                     }
                 }
-                f = true;
             }
             return f;
         }
@@ -96,11 +96,11 @@ namespace Solvimex.Display.Power
                         if (displayDevice.GetMonitorPowerState(path, ref savePower, ref power) == DisplayErrorCode.Success)
                         {
                             ison = (power == PowerState.ON) ? true : false;
+                            f = true;
                             break;
                         }
                     }
                 }
-                f = true;
             }
 
             return f;
