@@ -104,21 +104,21 @@ namespace Solvimex.Display.Control.CCD {
                                 }
                             }
                         }
-                        // 取得できたターゲットIDのみ、物理IDを設定を行う。
-                        if (hdmiTargetid != UInt32.MaxValue || dpTargetid != UInt32.MaxValue)
+                    }
+                    // 取得できたターゲットIDのみ、物理IDを設定を行う。
+                    if (hdmiTargetid != UInt32.MaxValue || dpTargetid != UInt32.MaxValue)
+                    {
+                        for (int i = 0; i < item.Count; i++)
                         {
-                            for (int i = 0; i < item.Count; i++)
+                            if (item[i].TargetID == hdmiTargetid)
                             {
-                                if (item[i].TargetID == hdmiTargetid)
-                                {
-                                    item[i].OutputConnectorAlias = OutputTechnology.DVI;
-                                    item[i].IsUseOutputConnectorAlias = true;
-                                }
-                                if (item[i].TargetID == dpTargetid)
-                                {
-                                    item[i].OutputConnectorAlias = OutputTechnology.DISPLAYPORT_EXTERNAL;
-                                    item[i].IsUseOutputConnectorAlias = true;
-                                }
+                                item[i].OutputConnectorAlias = OutputTechnology.DVI;
+                                item[i].IsUseOutputConnectorAlias = true;
+                            }
+                            if (item[i].TargetID == dpTargetid)
+                            {
+                                item[i].OutputConnectorAlias = OutputTechnology.DISPLAYPORT_EXTERNAL;
+                                item[i].IsUseOutputConnectorAlias = true;
                             }
                         }
                     }
