@@ -56,6 +56,9 @@ namespace Solvimex.Display.Control.CCD
                     {
                         while (iefck.MoveNext())
                         {
+                            if (!iefck.Current.IsTargetAvailable)
+                                continue;
+
                             switch (iefck.Current.OutputConnector)
                             {
                                 case OutputTechnology.DVI:
@@ -75,7 +78,7 @@ namespace Solvimex.Display.Control.CCD
                     {
                         for (result = 0; result < item.Count; result++)
                         {
-                            if (item[result].OutputConnector == OutputTechnology.DVI)
+                            if (item[result].IsTargetAvailable && item[result].OutputConnector == OutputTechnology.DVI)
                             {
                                 item[result].OutputConnectorAlias = OutputTechnology.HDMI;
                                 item[result].IsUseOutputConnectorAlias = true;

@@ -23,6 +23,7 @@ namespace Solvimex.Display.Control.CCD {
                     int countDVI   = 0;
                     int countHDMI  = 0;
                     foreach (DataType.DisplayPathInfo path in item) {
+                        if (!path.IsTargetAvailable) continue;
                         switch (path.OutputConnector) {
                             case OutputTechnology.DVI:
                                 countDVI++;
@@ -34,7 +35,7 @@ namespace Solvimex.Display.Control.CCD {
                     }
                     if (countDVI <= 0 || countHDMI != ht) {
                         for (int i = 0; i < item.Count; i++) {
-                            if (item[i].OutputConnector == OutputTechnology.DVI) {
+                            if (item[i].IsTargetAvailable && item[i].OutputConnector == OutputTechnology.DVI) {
                                 item[i].OutputConnectorAlias = OutputTechnology.HDMI;
                                 item[i].IsUseOutputConnectorAlias = true;
                             }
