@@ -216,8 +216,7 @@ namespace Solvimex.BIOS
 
 			byte b_i2csw	= 0x00;
 			byte b_i2csta	= 0x00;
-			byte bak_0x81	= 0x00;
-			bool b_restore	= false;
+			byte? bak_0x81	= null;
 
 			try
 			{
@@ -230,7 +229,6 @@ namespace Solvimex.BIOS
 
 				// Saved so the channel setting can be written back after both reads or on failure.
 				bak_0x81 = ReadECConfig(ECConfigType.EC1_1, 0x81);
-				b_restore = true;
 							
 				//	チャネル設定
 				//	0x81	0x00	FourCh Ch0/Ch1 Type				
@@ -358,9 +356,6 @@ namespace Solvimex.BIOS
 
 				secondaryVersion = ReadECConfig(ECConfigType.EC1_1, 0x9A);
 
-				WriteECConfig(ECConfigType.EC1_1, 0x81, bak_0x81);
-				b_restore = false;
-
 			}
 			catch (Exception e)
 			{
@@ -368,9 +363,9 @@ namespace Solvimex.BIOS
 			}
 			finally
 			{
-				if (b_restore)
+				if (bak_0x81.HasValue)
 				{
-					WriteECConfig(ECConfigType.EC1_1, 0x81, bak_0x81);
+					WriteECConfig(ECConfigType.EC1_1, 0x81, bak_0x81.Value);
 				}
 			}
 
